@@ -1,0 +1,622 @@
+using DG.Tweening;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Vectrosity;
+
+public class DrawCurve : MonoBehaviour
+{
+	public Texture2D lineTex2;
+
+	public Texture2D frontTex;
+
+	public Texture2D backTex;
+
+	public Texture lineTexture;
+
+	public Texture dottedLineTexture;
+
+	public GameObject anchorPoint;
+
+	public GameObject controlPoint;
+
+	public Transform canvas;
+
+	public Transform canvasParent;
+
+	public CanvasGroup canvasGroup;
+
+	public VectorLine line;
+
+	public VectorLine controlLine;
+
+	public SimgleCurve simgleCurve = new SimgleCurve();
+
+	public Color lineColor = Color.white;
+
+	public Color dottedLineColor = Color.yellow;
+
+	public int segments = 60;
+
+	private int numberOfCurves = 1;
+
+	[SerializeField]
+	private int pointIndex;
+
+	private CurvePointControl anchorObject;
+
+	private bool useDottedLine;
+
+	private int oldSegments;
+
+	public bool isSelected;
+
+	private bool isShowControl;
+
+	private int lastIndex;
+
+	public bool isShow;
+
+	private void Awake()
+	{
+		try
+		{
+			VectorLine.SetEndCap("arrow2", EndCap.Both, -0.5f, -1.5f, 1f, 2f, lineTex2, frontTex, backTex);
+		}
+		catch
+		{
+		}
+		canvasParent = canvas.parent;
+		pointIndex = 0;
+		oldSegments = segments;
+		List<Vector3> list = new List<Vector3>();
+		controlLine = new VectorLine("Control Line", list, lineTexture, 3f);
+		controlLine.rectTransform.gameObject.AddComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = 1;
+		controlLine.color = new Color(0f, 0.75f, 0.1f, 0f);
+		controlLine.rectTransform.DOLocalMoveZ(-1f, 0f, false);
+		line = new VectorLine("Curve", new List<Vector3>(segments + 1), lineTexture, 8f, LineType.Continuous, Joins.Weld)
+		{
+			smoothColor = true,
+			endCap = "arrow2",
+			name = "新的线条",
+			continuousTexture = true
+		};
+		line.rectTransform.DOLocalMoveZ(0f, 0f, false);
+	}
+
+	private void Start()
+	{
+		controlLine.rectTransform.SetParent(canvasParent);
+		line.rectTransform.SetParent(canvasParent);
+	}
+
+	public void SaveSingle()
+	{
+		simgleCurve.lineName = line.name;
+		List<SerializableVector3> list = new List<SerializableVector3>();
+		foreach (Vector3 points in controlLine.points3)
+		{
+			list.Add(points);
+		}
+		simgleCurve.curve_poi = list;
+	}
+
+	private void SetLine()
+	{
+		if (useDottedLine)
+		{
+			line.texture = dottedLineTexture;
+			line.color = dottedLineColor;
+			line.lineWidth = 32f;
+			line.textureScale = 4f;
+		}
+		else
+		{
+			line.texture = lineTexture;
+			line.color = lineColor;
+			line.lineWidth = 10f;
+			line.textureScale = 0f;
+		}
+	}
+
+	public void AddControlObjects()
+	{
+		anchorObject = Instantiate(anchorPoint, controlLine.points3[pointIndex], Quaternion.identity).GetComponent<CurvePointControl>();
+		anchorObject.transform.SetParent(canvas, true);
+		anchorObject.transform.DOLocalMoveZ(0f, 0f, false);
+		anchorObject.objectNumber = pointIndex++;
+		anchorObject.drawCurve = this;
+		CurvePointControl component = Instantiate(controlPoint, controlLine.points3[pointIndex], Quaternion.identity).GetComponent<CurvePointControl>();
+		component.transform.SetParent(anchorObject.transform, true);
+		component.transform.DOLocalMoveZ(0f, 0f, false);
+		component.objectNumber = pointIndex++;
+		component.drawCurve = this;
+		if (isShowControl)
+		{
+			anchorObject.SetFixSize(true);
+			component.SetFixSize(true);
+		}
+	}
+
+	public void AddControlObject()
+	{
+		if (pointIndex % 2 == 0)
+		{
+			anchorObject = Instantiate(anchorPoint, controlLine.points3[pointIndex], Quaternion.identity).GetComponent<CurvePointControl>();
+			anchorObject.transform.SetParent(canvas, true);
+			anchorObject.transform.DOLocalMoveZ(0f, 0f, false);
+			anchorObject.objectNumber = pointIndex++;
+			anchorObject.drawCurve = this;
+			if (isShowControl)
+			{
+				anchorObject.SetFixSize(true);
+			}
+		}
+		else
+		{
+			CurvePointControl component = Instantiate(controlPoint, controlLine.points3[pointIndex], Quaternion.identity).GetComponent<CurvePointControl>();
+			component.transform.SetParent(anchorObject.transform, true);
+			component.transform.DOLocalMoveZ(0f, 0f, false);
+			component.objectNumber = pointIndex++;
+			component.drawCurve = this;
+			if (isShowControl)
+			{
+				component.SetFixSize(true);
+			}
+		}
+	}
+
+	public void UpdateLine(int objectNumber, Vector3 pos)
+	{
+		Vector3 vector = controlLine.points3[objectNumber];
+		controlLine.points3[objectNumber] = pos;
+		int num = objectNumber / 4;
+		int num2 = num * 4;
+		line.MakeCurve(controlLine.points3[num2], controlLine.points3[num2 + 1], controlLine.points3[num2 + 2], controlLine.points3[num2 + 3], segments, num * segments);
+		if (objectNumber % 2 == 0)
+		{
+			controlLine.points3[objectNumber + 1] += pos - vector;
+			if (objectNumber > 0 && objectNumber < controlLine.points3.Count - 2)
+			{
+				controlLine.points3[objectNumber + 2] = pos;
+				controlLine.points3[objectNumber + 3] += pos - vector;
+				line.MakeCurve(controlLine.points3[num2 + 4], controlLine.points3[num2 + 5], controlLine.points3[num2 + 6], controlLine.points3[num2 + 7], segments, (num + 1) * segments);
+			}
+		}
+		line.Draw3D();
+		controlLine.Draw3D();
+		CancelInvoke(nameof(Save));
+		Invoke(nameof(Save), 10f);
+	}
+
+	public void InitPoint(List<SerializableVector3> vector3s)
+	{
+		List<Vector3> list = new List<Vector3>();
+		foreach (SerializableVector3 vector3 in vector3s)
+		{
+			list.Add(vector3);
+		}
+		controlLine.points3 = list;
+		pointIndex = 0;
+		while (canvas.childCount > 0)
+		{
+			DestroyImmediate(canvas.GetChild(0).gameObject);
+		}
+		numberOfCurves = vector3s.Count / 4;
+		line.Resize(segments * numberOfCurves + 1);
+		if (controlLine.points3.Count == 0)
+		{
+			return;
+		}
+		if (controlLine.points3.Count == 1)
+		{
+			AddControlObject();
+			return;
+		}
+		line.MakeCurve(controlLine.points3[0], controlLine.points3[1], controlLine.points3[2], controlLine.points3[3], segments);
+		line.Draw3D();
+		AddControlObjects();
+		AddControlObjects();
+		for (int i = 1; i < numberOfCurves; i++)
+		{
+			pointIndex++;
+			Vector3 pos = controlLine.points3[pointIndex];
+			CurvePointControl component = Instantiate(controlPoint, pos, Quaternion.identity).GetComponent<CurvePointControl>();
+			component.transform.SetParent(anchorObject.transform, true);
+			component.objectNumber = pointIndex++;
+			component.drawCurve = this;
+			AddControlObjects();
+			controlLine.Draw3D();
+			line.MakeCurve(controlLine.points3[pointIndex - 4], controlLine.points3[pointIndex - 3], controlLine.points3[pointIndex - 2], controlLine.points3[pointIndex - 1], segments, segments * i);
+			line.Draw3D();
+		}
+		line.color = Color.white;
+		SaveSingle();
+	}
+
+	public void Save()
+	{
+		SaveSingle();
+		DrawController.Instance.lastDrawCanvas.Save();
+	}
+
+	private void AddPoint()
+	{
+		if (line.points3.Count + controlLine.points3.Count + segments + 4 > 16383)
+		{
+			return;
+		}
+		controlLine.points3.Add(controlLine.points3[pointIndex - 2]);
+		controlLine.points3.Add(controlLine.points3[pointIndex - 1]);
+		Vector3 vector = (controlLine.points3[pointIndex - 2] - controlLine.points3[pointIndex - 4]) * 0.25f;
+		controlLine.points3.Add(controlLine.points3[pointIndex - 2] + vector);
+		controlLine.points3.Add(controlLine.points3[pointIndex - 1] + vector);
+		if (controlLine.points3[pointIndex + 2].x > (float)Screen.width || controlLine.points3[pointIndex + 2].y > (float)Screen.height || controlLine.points3[pointIndex + 2].x < 0f || controlLine.points3[pointIndex + 2].y < 0f)
+		{
+			controlLine.points3[pointIndex + 2] = controlLine.points3[pointIndex - 2] - vector;
+			controlLine.points3[pointIndex + 3] = controlLine.points3[pointIndex - 1] - vector;
+		}
+		Vector3 vector3 = controlLine.points3[pointIndex - 1] + (controlLine.points3[pointIndex] - controlLine.points3[pointIndex - 1]) * 2f;
+		pointIndex++;
+		controlLine.points3[pointIndex] = vector3;
+		CurvePointControl component = UnityEngine.Object.Instantiate(controlPoint, vector3, Quaternion.identity).GetComponent<CurvePointControl>();
+		component.transform.SetParent(anchorObject.transform, true);
+		component.objectNumber = pointIndex++;
+		component.drawCurve = this;
+		AddControlObjects();
+		controlLine.Draw3D();
+		line.Resize(segments * ++numberOfCurves + 1);
+		line.MakeCurve(controlLine.points3[pointIndex - 4], controlLine.points3[pointIndex - 3], controlLine.points3[pointIndex - 2], controlLine.points3[pointIndex - 1], segments, segments * (numberOfCurves - 1));
+		line.color = Color.red;
+		line.Draw3D();
+		CancelInvoke(nameof(Save));
+		Invoke(nameof(Save), 10f);
+	}
+
+	public void AddPoint(Vector3 vector3)
+	{
+		if (line.points3.Count + controlLine.points3.Count + segments + 4 > 16383)
+		{
+			return;
+		}
+		if (controlLine.points3.Count == 0)
+		{
+			controlLine.points3.Add(vector3);
+			AddControlObject();
+			CancelInvoke(nameof(Save));
+			Invoke(nameof(Save), 10f);
+		}
+		else if (controlLine.points3.Count == 1)
+		{
+			Vector3 vector = (vector3 - controlLine.points3[pointIndex - 1]) * 0.25f;
+			controlLine.points3.Add(controlLine.points3[pointIndex - 1] + vector);
+			controlLine.points3.Add(vector3);
+			controlLine.points3.Add(vector3 - vector);
+			controlLine.Draw3D();
+			line.MakeCurve(controlLine.points3[0], controlLine.points3[1], controlLine.points3[2], controlLine.points3[3], segments);
+			line.Draw3D();
+			AddControlObject();
+			AddControlObjects();
+			CancelInvoke(nameof(Save));
+			Invoke(nameof(Save), 10f);
+		}
+		else
+		{
+			Vector3 vector2 = (vector3 - controlLine.points3[pointIndex - 2]) * 0.25f;
+			controlLine.points3.Add(controlLine.points3[pointIndex - 2]);
+			controlLine.points3.Add(controlLine.points3[pointIndex - 2] + vector2);
+			controlLine.points3.Add(vector3);
+			controlLine.points3.Add(vector3 - vector2);
+			pointIndex++;
+			AddControlObject();
+			AddControlObjects();
+			controlLine.Draw3D();
+			line.Resize(segments * ++numberOfCurves + 1);
+			line.MakeCurve(controlLine.points3[pointIndex - 4], controlLine.points3[pointIndex - 3], controlLine.points3[pointIndex - 2], controlLine.points3[pointIndex - 1], segments, segments * (numberOfCurves - 1));
+			line.color = Color.red;
+			line.Draw3D();
+			CancelInvoke(nameof(Save));
+			Invoke(nameof(Save), 10f);
+		}
+	}
+
+	public void InsertPoint(int insertNumber, Vector3 vector3, Vector3 vector3_l, Vector3 vector3_r)
+	{
+		int num = insertNumber * 4;
+		if (line.points3.Count + controlLine.points3.Count + segments + 4 <= 16383)
+		{
+			Vector3 vector = (vector3 - vector3_r) * 1f;
+			Vector3 vector2 = (vector3_l - vector3) * 1f;
+			controlLine.points3.Insert(num + 2, vector3 - vector2);
+			controlLine.points3.Insert(num + 2, vector3);
+			controlLine.points3.Insert(num + 2, vector3 + vector);
+			controlLine.points3.Insert(num + 2, vector3);
+			line.MakeCurve(controlLine.points3[0], controlLine.points3[1], controlLine.points3[2], controlLine.points3[3], segments);
+			line.Draw3D();
+			line.Resize(segments * ++numberOfCurves + 1);
+			pointIndex = 0;
+			while (canvas.childCount > 0)
+			{
+				DestroyImmediate(canvas.GetChild(0).gameObject);
+			}
+			AddControlObjects();
+			AddControlObjects();
+			for (int i = 1; i < numberOfCurves; i++)
+			{
+				pointIndex++;
+				AddControlObject();
+				AddControlObjects();
+				controlLine.Draw3D();
+				line.MakeCurve(controlLine.points3[pointIndex - 4], controlLine.points3[pointIndex - 3], controlLine.points3[pointIndex - 2], controlLine.points3[pointIndex - 1], segments, segments * i);
+				line.Draw3D();
+			}
+			CancelInvoke(nameof(Save));
+			Invoke(nameof(Save), 10f);
+		}
+	}
+
+	public void DelPoint(int curveIndex)
+	{
+		if (controlLine.points3.Count == 4)
+		{
+			if (curveIndex == 2)
+			{
+				controlLine.points3.RemoveAt(controlLine.points3.Count - 1);
+				controlLine.points3.RemoveAt(controlLine.points3.Count - 1);
+				controlLine.points3.RemoveAt(controlLine.points3.Count - 1);
+			}
+			else
+			{
+				controlLine.points3.RemoveAt(0);
+				controlLine.points3.RemoveAt(0);
+				controlLine.points3.RemoveAt(controlLine.points3.Count - 1);
+			}
+			numberOfCurves = 1;
+			line.Resize(segments * numberOfCurves + 1);
+			pointIndex = 0;
+			while (canvas.childCount > 0)
+			{
+				DestroyImmediate(canvas.GetChild(0).gameObject);
+			}
+			AddControlObject();
+			line.MakeCurve(controlLine.points3[0], controlLine.points3[0], controlLine.points3[0], controlLine.points3[0], segments);
+			line.Draw3D();
+			controlLine.Draw3D();
+		}
+		else if (controlLine.points3.Count == 1)
+		{
+			DelLine();
+			return;
+		}
+		else
+		{
+			if (curveIndex == controlLine.points3.Count - 2)
+			{
+				controlLine.points3.RemoveAt(controlLine.points3.Count - 1);
+				controlLine.points3.RemoveAt(controlLine.points3.Count - 1);
+				controlLine.points3.RemoveAt(controlLine.points3.Count - 1);
+				controlLine.points3.RemoveAt(controlLine.points3.Count - 1);
+			}
+			else
+			{
+				Debug.Log(curveIndex);
+				controlLine.points3.RemoveAt(curveIndex);
+				controlLine.points3.RemoveAt(curveIndex);
+				controlLine.points3.RemoveAt(curveIndex);
+				controlLine.points3.RemoveAt(curveIndex);
+			}
+			line.Resize(segments * --numberOfCurves + 1);
+			line.MakeCurve(controlLine.points3[0], controlLine.points3[1], controlLine.points3[2], controlLine.points3[3], segments);
+			line.Draw3D();
+			controlLine.Draw3D();
+			pointIndex = 0;
+			while (canvas.childCount > 0)
+			{
+				DestroyImmediate(canvas.GetChild(0).gameObject);
+			}
+			AddControlObjects();
+			AddControlObjects();
+			for (int i = 1; i < numberOfCurves; i++)
+			{
+				pointIndex++;
+				AddControlObject();
+				AddControlObjects();
+				controlLine.Draw3D();
+				line.MakeCurve(controlLine.points3[pointIndex - 4], controlLine.points3[pointIndex - 3], controlLine.points3[pointIndex - 2], controlLine.points3[pointIndex - 1], segments, segments * i);
+				line.Draw3D();
+			}
+		}
+		CancelInvoke(nameof(Save));
+		Invoke(nameof(Save), 10f);
+	}
+
+	public void SetLinear(int curveIndex, CurvePointControl curvePointControl)
+	{
+		if (line.points3.Count + controlLine.points3.Count + segments + 4 <= 16383)
+		{
+			if (curveIndex % 4 == 1)
+			{
+				Vector3 vector = (controlLine.points3[curveIndex + 1] - controlLine.points3[curveIndex - 1]) * 0.25f;
+				controlLine.points3[curveIndex] = controlLine.points3[curveIndex - 1] + vector;
+			}
+			else if (curveIndex % 4 == 3)
+			{
+				Vector3 vector2 = (controlLine.points3[curveIndex - 1] - controlLine.points3[curveIndex - 3]) * 0.25f;
+				controlLine.points3[curveIndex] = controlLine.points3[curveIndex - 1] - vector2;
+			}
+			curvePointControl.transform.position = controlLine.points3[curveIndex];
+			controlLine.Draw3D();
+			if (curveIndex % 4 == 1)
+			{
+				line.MakeCurve(controlLine.points3[curveIndex - 1], controlLine.points3[curveIndex], controlLine.points3[curveIndex + 1], controlLine.points3[curveIndex + 2], segments, segments * (curveIndex / 4));
+			}
+			else if (curveIndex % 4 == 3)
+			{
+				line.MakeCurve(controlLine.points3[curveIndex - 3], controlLine.points3[curveIndex - 2], controlLine.points3[curveIndex - 1], controlLine.points3[curveIndex], segments, segments * (curveIndex / 4));
+			}
+			line.color = Color.red;
+			line.Draw3D();
+			CancelInvoke(nameof(Save));
+			Invoke(nameof(Save), 10f);
+		}
+	}
+
+	private void ChangeSegments()
+	{
+		if (segments * 4 * numberOfCurves <= 65534)
+		{
+			line.Resize(segments * numberOfCurves + 1);
+			for (int i = 0; i < numberOfCurves; i++)
+			{
+				line.MakeCurve(controlLine.points3[i * 4], controlLine.points3[i * 4 + 1], controlLine.points3[i * 4 + 2], controlLine.points3[i * 4 + 3], segments, segments * i);
+			}
+			line.Draw3D();
+		}
+	}
+
+	public void FixUpdate(Vector3 vector3)
+	{
+		controlLine.Draw3D();
+		line.Draw3D();
+	}
+
+	public void ShowControl(bool b)
+	{
+		if (isShowControl == b)
+		{
+			return;
+		}
+		isShowControl = b;
+		if (b)
+		{
+			DOTween.To(() => controlLine.color, delegate(Color x)
+			{
+				controlLine.color = x;
+			}, new Color(controlLine.color.r, controlLine.color.g, controlLine.color.b, 1f), 0.2f);
+			canvasGroup.DOFade(1f, 0.2f);
+			CanvasGroup group = canvasGroup;
+			bool blocksRaycasts = canvasGroup.interactable = true;
+			group.blocksRaycasts = blocksRaycasts;
+			try
+			{
+				CurvePointControl[] componentsInChildren = canvas.GetComponentsInChildren<CurvePointControl>();
+				foreach (CurvePointControl curvePointControl in componentsInChildren)
+				{
+					curvePointControl.SetFixSize(true);
+				}
+			}
+			catch
+			{
+			}
+		}
+		else
+		{
+			DOTween.To(() => controlLine.color, delegate(Color x)
+			{
+				controlLine.color = x;
+			}, new Color(controlLine.color.r, controlLine.color.g, controlLine.color.b, 0f), 0.2f);
+			canvasGroup.DOFade(0f, 0.2f);
+			CanvasGroup group = canvasGroup;
+			bool blocksRaycasts = canvasGroup.interactable = false;
+			group.blocksRaycasts = blocksRaycasts;
+			try
+			{
+				CurvePointControl[] componentsInChildren = canvas.GetComponentsInChildren<CurvePointControl>();
+				foreach (CurvePointControl curvePointControl in componentsInChildren)
+				{
+					curvePointControl.SetFixSize(false);
+				}
+			}
+			catch
+			{
+			}
+		}
+	}
+
+	private void LateUpdate()
+	{
+		if (DrawCurveManager.Instance.isEdit && line.rectTransform.position.z == 0f)
+		{
+			if (!ClickPOI.Instance.isDraged && (!DrawCurveManager.Instance.isAltDown || !(DrawCurveManager.Instance.currentCurve != null)) && Input.GetMouseButtonUp(0) && line.Selected(Input.mousePosition))
+			{
+				DrawCurveManager.Instance.SelectCurve(this);
+			}
+			if (!line.Selected(Input.mousePosition, out int num))
+			{
+				if (isSelected)
+				{
+					line.SetColor(Color.red, lastIndex);
+					lastIndex = num;
+				}
+				if (line.lineWidth != 8f)
+				{
+					line.SetWidth(8f);
+					line.Draw3D();
+				}
+			}
+			else
+			{
+				if (isSelected)
+				{
+					line.SetColor(Color.red, lastIndex);
+					line.SetColor(Color.yellow, num);
+					lastIndex = num;
+				}
+				if (line.lineWidth != 12f)
+				{
+					line.SetWidth(12f);
+					line.Draw3D();
+				}
+			}
+		}
+	}
+
+	public void DelLine()
+	{
+		controlLine.points3.Clear();
+		numberOfCurves = 1;
+		line.Resize(segments + 1);
+		pointIndex = 0;
+		while (canvas.childCount > 0)
+		{
+			DestroyImmediate(canvas.GetChild(0).gameObject);
+		}
+		DrawCurveManager.Instance.SelectCurve(null);
+		CancelInvoke(nameof(Save));
+		Save();
+		VectorLine.Destroy(ref line);
+		VectorLine.Destroy(ref controlLine, base.gameObject);
+	}
+
+	private void ChangeResolution()
+	{
+		GameObject[] array = GameObject.FindGameObjectsWithTag("GameController");
+		foreach (GameObject gameObject in array)
+		{
+			gameObject.transform.position = controlLine.points3[gameObject.GetComponent<CurvePointControl>().objectNumber];
+		}
+	}
+
+	private void OnDestroy()
+	{
+		SetFixSize(false);
+	}
+
+	public void SetFixSize(bool b)
+	{
+		if (isShow == b)
+		{
+			return;
+		}
+		isShow = b;
+		if (b)
+		{
+			GameController.Instance.delegate_func += new GameController.Delegate_func(FixUpdate);
+			FixUpdate(GameController.Instance.currentSize);
+		}
+		else if (GameController.Instance != null)
+		{
+			GameController.Instance.delegate_func -= new GameController.Delegate_func(FixUpdate);
+		}
+	}
+}

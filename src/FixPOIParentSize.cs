@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class FixPOIParentSize : MonoBehaviour
+{
+    public SpriteRenderer fixSize;
+    private void OnBecameVisible()
+    {
+        fixSize.GetComponent<FixSize>().ReUpdate();
+    }
+}

@@ -1,0 +1,121 @@
+using System;
+using System.Threading.Tasks;
+using UnityEngine;
+
+public class FixSize : MonoBehaviour
+{
+    Camera mainCamera;
+    public float sizeDelta = 1;
+    public float sizeDeltaMulti = 1;
+    float currentCameraSize;
+    public BoxCollider2D boxCollider2D;
+    public POIObj pOIObj;
+    public Transform transformSelf;
+
+    Vector3 currentSize;
+    // Start is called before the first frame update
+    void Start()
+    {
+        mainCamera = Camera.main;
+        currentCameraSize = mainCamera.orthographicSize;
+
+        var scale = MapRangeClamp(currentCameraSize,0,4096,0,7);
+        transformSelf.localScale = currentSize = new Vector3(scale, scale, 1); 
+
+    }
+
+    private void OnDisable()
+    {
+        if (transformSelf.tag == "POIV")
+        {
+            transformSelf.tag = "POI";
+            if(GameController.Instance != null)
+            { 
+                GameController.Instance.delegate_func -= FixUpdate;
+                GameController.Instance.iconRefresh -= pOIObj.iconRefresh.ChangeImage;
+            }
+           
+        }
+    }
+
+    private void OnBecameVisible()
+    {
+        if (transformSelf.tag != "POIV")
+        {
+            transformSelf.tag = "POIV";
+            ReUpdate();
+            try
+            {
+                boxCollider2D.enabled = true;
+            }
+            catch
+            {
+            }
+           
+            GameController.Instance.SyncTransforms();
+            GameController.Instance.delegate_func += FixUpdate;
+            GameController.Instance.iconRefresh += pOIObj.iconRefresh.ChangeImage;
+            pOIObj.iconRefresh.SetWillFresh(true);
+            
+        }
+    }
+
+    private void OnBecameInvisible()
+    {
+        if (transformSelf.tag != "POI" && !pOIObj.isClicked)
+        {
+            transformSelf.tag = "POI";
+            if(GameController.Instance != null)
+            {
+                GameController.Instance.delegate_func -= FixUpdate;
+                GameController.Instance.iconRefresh -= pOIObj.iconRefresh.ChangeImage;
+            }
+
+            try
+            {
+
+                boxCollider2D.enabled = false;
+            }
+            catch
+            {
+            }
+           
+            pOIObj.iconRefresh.SetWillFresh(false);
+        }
+    }
+
+    float MapRangeClamp(float value, float InFrom, float InEnd, float OutFrom, float OutEnd)
+    {
+        value = Mathf.Clamp(value, InFrom, InEnd);
+        var rangeA = Mathf.Abs(InEnd - InFrom);
+        var rangeAValue = Mathf.Abs(value - InFrom);
+        var alpha = rangeAValue / rangeA;
+        var outAValue = OutFrom + (OutEnd-OutFrom) * alpha;
+        return outAValue;
+    }
+
+    private void FixUpdate(Vector3 vector3)
+    {
+        currentSize = vector3;
+        transformSelf.localScale = vector3 * sizeDelta * sizeDeltaMulti;
+    }
+
+    public async void ReUpdate()
+    {
+        currentCameraSize = mainCamera.orthographicSize;
+        await Task.Run(() =>
+        {
+            var scale = MapRangeClamp(currentCameraSize,0,4096,0,7) * sizeDelta * sizeDeltaMulti;
+            currentSize = new Vector3(scale, scale, 1); 
+        });
+        transformSelf.localScale = currentSize;
+    }
+
+    void Reset()
+    {
+        float camSize = Camera.main.orthographicSize;
+	
+        var scale = MapRangeClamp(camSize,0,4096,0,7);
+        transform.GetComponent<Transform>().localScale = new Vector3(scale, scale, 1); 
+    }
+}

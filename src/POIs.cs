@@ -1,0 +1,4 @@
+public class POIs
+{
+    public POI[] list;
+}
