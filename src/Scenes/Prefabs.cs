@@ -1,0 +1,317 @@
+/*
+ * The prefabs and sprite atlases the scripts load by name (JResource.LoadRes), built in code.
+ * Handlers are wired as method groups on the prefab's own components (or through ArgCall), so each
+ * clone calls its own copy.
+ */
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.U2D;
+using UnityEngine.UI;
+
+public static class Prefabs
+{
+    public static void Register()
+    {
+        Registry.RegisterAsset("SpriteAtlas.spriteatlas", () => new SpriteAtlas("SpriteAtlas", new[] { "-1", "item_normal", "item_selected" }));
+        Registry.RegisterAsset("Content_Atlas.spriteatlas", () => new SpriteAtlas("Content_Atlas", new[] { "icon_find", "icon_not" }));
+        Registry.RegisterAsset("Tips.prefab", Tips);
+        Registry.RegisterAsset("DoubleTips.prefab", DoubleTips);
+        Registry.RegisterAsset("Loading.prefab", () => SceneKit.Canvas("Loading", 500).gameObject);
+        Registry.RegisterAsset("Login.prefab", Login);
+        Registry.RegisterAsset("Input.prefab", InputDialog);
+        Registry.RegisterAsset("TanslationTip.prefab", TranslationTip);
+        Registry.RegisterAsset("存档回溯UI.prefab", HistoryWindow);
+        Registry.RegisterAsset("历史存档.prefab", HistoryRow);
+        Registry.RegisterAsset("某个存档.prefab", HistoryGroup);
+        Registry.RegisterAsset("筛选项.prefab", FilterEntry);
+        Registry.RegisterAsset("选中物品.prefab", Chip);
+        Registry.RegisterAsset("POICanvasSP.prefab", PoiCanvas);
+        Registry.RegisterAsset("PointSP.prefab", Point);
+        Registry.RegisterAsset("PointSP 1.prefab", ClusterPoint);
+        Registry.RegisterAsset("ClickedPOI.prefab", ClickedPoi);
+        Registry.RegisterAsset("ClickedNull.prefab", ClickedNullEffect);
+        Registry.RegisterAsset("弹窗.prefab", Popup);
+        Registry.RegisterAsset("画布.prefab", DrawCanvasEntry);
+        Registry.RegisterAsset("AddNewDraw.prefab", () => SceneKit.Button("AddNewDraw", null, null, "新建画布").gameObject);
+        Registry.RegisterAsset("DrawCurve.prefab", Curve);
+        Registry.RegisterAsset("Point.prefab", () => SceneKit.Image("Point", null, "point").gameObject);
+    }
+
+    static GameObject Tips()
+    {
+        Canvas canvas = SceneKit.Canvas("Tips", 1000);
+        TipsController tips = canvas.gameObject.AddComponent<TipsController>();
+        canvas.gameObject.AddComponent<CanvasGroup>();
+        canvas.gameObject.AddComponent<DestroyDelayTime>();
+        tips.canvas = canvas;
+        tips.text = SceneKit.Text("Text", canvas.transform);
+        return canvas.gameObject;
+    }
+
+    static GameObject DoubleTips()
+    {
+        Canvas canvas = SceneKit.Canvas("DoubleTips", 1000);
+        GameObject go = canvas.gameObject;
+        DoubleTipsController tips = go.AddComponent<DoubleTipsController>();
+        tips.canvas = canvas;
+        tips.canvasScaler = go.GetComponent<CanvasScaler>();
+        tips.canvasGroup = SceneKit.Group(go, 0);
+        tips.text = SceneKit.Text("Text", go.transform);
+        tips.textTitle = SceneKit.Text("Title", go.transform, "提示", true).GetComponent<TranslationText>();
+        Button ok = SceneKit.Button("确认", go.transform, null, "确认");
+        ok.onClick.AddListener(ArgCall.Of(ok.gameObject, tips, "Complete", true));
+        tips.textComfirm = ok.GetComponentInChildren<TranslationText>();
+        Button cancel = SceneKit.Button("取消", go.transform, null, "取消");
+        cancel.onClick.AddListener(ArgCall.Of(cancel.gameObject, tips, "Complete", false));
+        tips.textCancel = cancel.GetComponentInChildren<TranslationText>();
+        return go;
+    }
+
+    static GameObject Login()
+    {
+        Canvas canvas = SceneKit.Canvas("Login", 900);
+        GameObject go = canvas.gameObject;
+        LoginController login = go.AddComponent<LoginController>();
+        login.canvasScaler = go.GetComponent<CanvasScaler>();
+        login.canvasGroup = SceneKit.Group(go, 0);
+        login.account = SceneKit.Input("账号", go.transform);
+        login.password = SceneKit.Input("密码", go.transform);
+        login.password.contentType = InputField.ContentType.Password;
+        SceneKit.Button("登录", go.transform, login.Login, "登录");
+        SceneKit.Button("注册", go.transform, login.Register, "注册");
+        Button close = SceneKit.Button("关闭", go.transform);
+        close.onClick.AddListener(ArgCall.Of(close.gameObject, login, "Complete", false));
+        return go;
+    }
+
+    static GameObject InputDialog()
+    {
+        Canvas canvas = SceneKit.Canvas("Input", 900);
+        GameObject go = canvas.gameObject;
+        InputController input = go.AddComponent<InputController>();
+        input.canvasGroup = SceneKit.Group(go, 0);
+        input.inputField = SceneKit.Input("InputField", go.transform);
+        input.placeholder = (Text)input.inputField.placeholder;
+        Button ok = SceneKit.Button("确认", go.transform, null, "确认");
+        ok.onClick.AddListener(ArgCall.Of(ok.gameObject, input, "Complete", true));
+        Button cancel = SceneKit.Button("取消", go.transform, null, "取消");
+        cancel.onClick.AddListener(ArgCall.Of(cancel.gameObject, input, "Complete", false));
+        return go;
+    }
+
+    static GameObject TranslationTip()
+    {
+        Canvas canvas = SceneKit.Canvas("TanslationTip", 900);
+        GameObject go = canvas.gameObject;
+        TranslationTipsController tip = go.AddComponent<TranslationTipsController>();
+        tip.canvasGroup = SceneKit.Group(go, 0);
+        tip.text = SceneKit.Text("Text", go.transform);
+        SceneKit.Button("关闭", go.transform, tip.Close, "关闭");
+        return go;
+    }
+
+    static GameObject HistoryWindow()
+    {
+        Canvas canvas = SceneKit.Canvas("存档回溯UI", 800);
+        GameObject go = canvas.gameObject;
+        SaveHistoryController history = go.AddComponent<SaveHistoryController>();
+        history.canvasGroup = SceneKit.Group(go, 0);
+        history.saveContent = (RectTransform)SceneKit.UI("Content", go.transform).transform;
+        history.toggle = SceneKit.Toggle("仅本存档", go.transform);
+        SceneKit.Button("关闭", go.transform, history.Close, "关闭");
+        return go;
+    }
+
+    static GameObject HistoryRow()
+    {
+        Button row = SceneKit.Button("历史存档", null);
+        SaveHistory history = row.gameObject.AddComponent<SaveHistory>();
+        row.onClick.AddListener(history.Revert);
+        history.time = SceneKit.Text("时间", row.transform);
+        history.count = SceneKit.Text("数量", row.transform);
+        return row.gameObject;
+    }
+
+    static GameObject HistoryGroup()
+    {
+        GameObject go = SceneKit.UI("某个存档", null);
+        SaveHistoryList list = go.AddComponent<SaveHistoryList>();
+        list.selfRect = (RectTransform)go.transform;
+        Button handle = SceneKit.Button("展开", go.transform, list.SwitchShow);
+        list.handle = (RectTransform)handle.transform;
+        list.saveName = SceneKit.Text("存档名", handle.transform);
+        list.content = (RectTransform)SceneKit.UI("Content", go.transform).transform;
+        return go;
+    }
+
+    /// <summary>One filter entry: icon, name, found count with its bar, and the reset button.</summary>
+    static GameObject FilterEntry()
+    {
+        Button button = SceneKit.Button("筛选项", null);
+        GameObject go = button.gameObject;
+        ItemSelect item = go.AddComponent<ItemSelect>();
+        button.onClick.AddListener(item.Click);
+        item.image = button.GetComponent<Image>();
+        item.icon = SceneKit.Image("Icon", go.transform);
+        item.title = SceneKit.Text("Title", go.transform);
+        item.indexText = SceneKit.Text("Index", go.transform);
+        item.scrollbar = SceneKit.UI("Scrollbar", go.transform).AddComponent<Scrollbar>();
+        item.text_line = SceneKit.Image("Line", go.transform);
+        Button revert = SceneKit.Button("重置", go.transform, item.RevertClick, "重置");
+        item.text_revert = SceneKit.Group(revert.gameObject, 0);
+        item.texts = new[] { item.title, item.indexText };
+        return go;
+    }
+
+    /// <summary>The chip of a selected item in the chip bar.</summary>
+    static GameObject Chip()
+    {
+        Button button = SceneKit.Button("选中物品", null);
+        GameObject go = button.gameObject;
+        ItemCancel chip = go.AddComponent<ItemCancel>();
+        button.onClick.AddListener(chip.Click);
+        chip.image = SceneKit.Image("Icon", go.transform);
+        chip.rectTransformChild = (RectTransform)SceneKit.UI("Child", go.transform).transform;
+        chip.rectTransformChild2 = (RectTransform)SceneKit.UI("Child2", go.transform).transform;
+        chip.rectTransformText = (RectTransform)SceneKit.UI("Texts", go.transform).transform;
+        chip.text1 = SceneKit.Text("Area", chip.rectTransformText, "", true).GetComponent<TranslationText>();
+        chip.text2 = SceneKit.Text("Name", chip.rectTransformText, "", true).GetComponent<TranslationText>();
+        return go;
+    }
+
+    /// <summary>The marker layer of one item.</summary>
+    static GameObject PoiCanvas()
+    {
+        GameObject go = SceneKit.Obj("POICanvasSP");
+        polymerization layer = go.AddComponent<polymerization>();
+        layer.childrenTransform = go.transform;
+        return go;
+    }
+
+    /// <summary>One map marker (the POI pool's object).</summary>
+    static GameObject Point()
+    {
+        GameObject go = SceneKit.Obj("PointSP");
+        go.tag = "POIV";
+        POIObj poi = go.AddComponent<POIObj>();
+        BoxCollider2D collider = go.AddComponent<BoxCollider2D>();
+        IconRefresh icons = go.AddComponent<IconRefresh>();
+        icons.pOIObj = poi;
+        icons.defaultSprite = SceneKit.Blank("poi_default");
+        icons.Outside = SceneKit.Obj("Outside", go.transform).AddComponent<SpriteRenderer>();
+        icons.Inside = SceneKit.Obj("Inside", go.transform).AddComponent<SpriteRenderer>();
+        icons.TempSide = SceneKit.Obj("TempSide", go.transform).AddComponent<SpriteRenderer>();
+        FixSize fix = go.AddComponent<FixSize>();
+        fix.boxCollider2D = collider;
+        fix.pOIObj = poi;
+        fix.transformSelf = go.transform;
+        go.AddComponent<SpriteClick>().pOIObj = poi;
+        poi.iconRefresh = icons;
+        poi.fixSize = fix;
+        poi.Outside = icons.Outside;
+        return go;
+    }
+
+    static GameObject ClusterPoint()
+    {
+        GameObject go = SceneKit.Obj("PointSP 1");
+        go.AddComponent<SpriteRenderer>().sprite = SceneKit.Blank("cluster");
+        go.AddComponent<xy>();
+        FixSize fix = go.AddComponent<FixSize>();
+        fix.boxCollider2D = go.AddComponent<BoxCollider2D>();
+        fix.transformSelf = go.transform;
+        return go;
+    }
+
+    static GameObject ClickedPoi()
+    {
+        GameObject go = SceneKit.Obj("ClickedPOI");
+        go.AddComponent<Animator>();
+        SpriteRenderer ring = SceneKit.Obj("Ring", go.transform).AddComponent<SpriteRenderer>();
+        ring.sprite = SceneKit.Blank("clicked_ring");
+        SceneKit.Obj("Center", go.transform).AddComponent<SpriteRenderer>().sprite = SceneKit.Blank("clicked_center");
+        go.AddComponent<FixClick>().spriteRenderer = ring;
+        return go;
+    }
+
+    static GameObject ClickedNullEffect()
+    {
+        GameObject go = SceneKit.Obj("ClickedNull");
+        ClickedNull effect = go.AddComponent<ClickedNull>();
+        effect.spriteRenderer = go.AddComponent<SpriteRenderer>();
+        effect.spriteRenderer.sprite = SceneKit.Blank("clicked_null");
+        return go;
+    }
+
+    /// <summary>The POI popup: title, id, content, picture, cool-down bar and the found buttons.</summary>
+    static GameObject Popup()
+    {
+        GameObject go = SceneKit.UI("弹窗", null);
+        go.AddComponent<Canvas>().renderMode = RenderMode.WorldSpace;
+        go.AddComponent<GraphicRaycaster>();
+        PopupShowHide popup = go.AddComponent<PopupShowHide>();
+        popup.canvasGroup = SceneKit.Group(go, 0);
+        popup.popupTransform = (RectTransform)SceneKit.UI("Popup", go.transform).transform;
+        Transform p = popup.popupTransform;
+        popup.titleText = SceneKit.Text("Title", p);
+        popup.idText = SceneKit.Text("Id", p);
+        popup.popupContent = (RectTransform)SceneKit.UI("Content", p).transform;
+        popup.popupTextTransform = (RectTransform)SceneKit.UI("Text", popup.popupContent).transform;
+        popup.contentText = popup.popupTextTransform.gameObject.AddComponent<Text>();
+        popup.image = SceneKit.Image("Image", popup.popupContent);
+        Button imageButton = popup.image.gameObject.AddComponent<Button>();
+        imageButton.onClick.AddListener(popup.ImageShowHideSwitch);
+        popup.popupTextBar = (RectTransform)SceneKit.UI("TextBar", p).transform;
+        popup.popupTextBarImage = popup.popupTextBar.gameObject.AddComponent<Image>();
+        popup.popupTextBarButton = popup.popupTextBar.gameObject.AddComponent<Button>();
+        popup.popupTextBarButton.onClick.AddListener(popup.scroll);
+        Button normal = SceneKit.Button("标记", p, popup.ButtonSelectSwitch, "标记");
+        popup.buttonNormal = SceneKit.Group(normal.gameObject);
+        popup.buttonNormalTransform = (RectTransform)normal.transform;
+        Button selected = SceneKit.Button("取消标记", p, popup.ButtonSelectSwitch, "取消标记");
+        popup.buttonSelected = SceneKit.Group(selected.gameObject, 0);
+        popup.buttonSelectedTransform = (RectTransform)selected.transform;
+        popup.scrollbar = SceneKit.UI("CoolDown", p).AddComponent<Scrollbar>();
+        popup.scrollbarCanvasGroup = SceneKit.Group(popup.scrollbar.gameObject);
+        popup.coolDownText = SceneKit.Text("Text", popup.scrollbar.transform);
+        popup.mediaButton = SceneKit.Button("视频", p, popup.PlayMedia, "视频").gameObject;
+        popup.onlyMediaImg = SceneKit.Blank("only_media");
+        SceneKit.Button("关闭", p, popup.CloseThis, "关闭");
+        return go;
+    }
+
+    /// <summary>One canvas of the drawing panel's list.</summary>
+    static GameObject DrawCanvasEntry()
+    {
+        Button button = SceneKit.Button("画布", null);
+        GameObject go = button.gameObject;
+        DrawCanvas canvas = go.AddComponent<DrawCanvas>();
+        return go;
+    }
+
+    static GameObject Curve()
+    {
+        GameObject go = SceneKit.Obj("DrawCurve");
+        DrawCurve curve = go.AddComponent<DrawCurve>();
+        curve.canvas = go.transform;
+        curve.canvasGroup = go.AddComponent<CanvasGroup>();
+        curve.lineTex2 = new Texture2D(4, 4) { name = "arrow" };
+        curve.frontTex = new Texture2D(4, 4) { name = "arrow_front" };
+        curve.backTex = new Texture2D(4, 4) { name = "arrow_back" };
+        curve.lineTexture = new Texture2D(4, 4) { name = "line" };
+        curve.dottedLineTexture = new Texture2D(4, 4) { name = "dotted_line" };
+        curve.anchorPoint = CurvePoint("AnchorPoint");
+        curve.controlPoint = CurvePoint("ControlPoint");
+        return go;
+    }
+
+    /// <summary>A curve handle (a prefab of its own that DrawCurve clones).</summary>
+    static GameObject CurvePoint(string name)
+    {
+        GameObject go = SceneKit.Obj(name);
+        go.AddComponent<SpriteRenderer>().sprite = SceneKit.Blank(name);
+        go.AddComponent<CircleCollider2D>();
+        go.AddComponent<CurvePointControl>();
+        return go;
+    }
+}

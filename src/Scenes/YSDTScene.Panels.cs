@@ -1,0 +1,232 @@
+/*
+ * The "YSDT" scene, continued: the area picker, the settings switches, the account button, the
+ * drawing panel, the auto-tracking panel, the save manager, the small overlays and the loading
+ * overlay (JumpScene).
+ */
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static partial class YSDTScene
+{
+    static ItemAreaController AreaPicker(Transform canvas)
+    {
+        ItemAreaController areas = SceneKit.UI("地区", canvas).AddComponent<ItemAreaController>();
+        return areas;
+    }
+
+    /// <summary>An on/off switch: a button with its ButtonTrigger look (image, slider) and a label.</summary>
+    static ButtonTrigger Switch(string name, Transform parent, bool isOpen, out Button button)
+    {
+        button = SceneKit.Button(name, parent, null, name);
+        ButtonTrigger trigger = button.gameObject.AddComponent<ButtonTrigger>();
+        trigger.isOpen = isOpen;
+        trigger.image = button.GetComponent<Image>();
+        trigger.image.color = isOpen ? trigger.enableColor : trigger.disbleColor;
+        trigger.slider = SceneKit.Slider("Slider", button.transform, isOpen ? 1 : 0);
+        return trigger;
+    }
+
+    static void Settings(Transform canvas, Transform map)
+    {
+        Transform panel = SceneKit.UI("设置", canvas).transform;
+        Button b;
+
+        ButtonTrigger t = Switch("显示标记", panel, false, out b);
+        POIVisible poi = b.gameObject.AddComponent<POIVisible>();
+        poi.isVisible = false;
+        poi.buttonTrigger = t;
+        b.onClick.AddListener(poi.Switch);
+
+        t = Switch("传送点", panel, true, out b);
+        TeleportSwitch teleport = b.gameObject.AddComponent<TeleportSwitch>();
+        teleport.buttonTrigger = t;
+        teleport.canvas = new[] { (RectTransform)SceneKit.UI("传送点", map).transform };
+        b.onClick.AddListener(teleport.Switch);
+
+        t = Switch("地下", panel, false, out b);
+        UndergroundSwitch under = b.gameObject.AddComponent<UndergroundSwitch>();
+        under.isOpen = false;
+        under.buttonTrigger = t;
+        under.canvas = new[] { (RectTransform)SceneKit.UI("地下", map).transform };
+        b.onClick.AddListener(under.Switch);
+
+        t = Switch("声音", panel, true, out b);
+        SoundSwitch sound = b.gameObject.AddComponent<SoundSwitch>();
+        sound.buttonTrigger = t;
+        b.onClick.AddListener(sound.Switch);
+
+        t = Switch("跟随", panel, true, out b);
+        AutoMapEx1 follow = b.gameObject.AddComponent<AutoMapEx1>();
+        follow.buttonTrigger = t;
+        b.onClick.AddListener(follow.Switch);
+
+        t = Switch("置顶", panel, false, out b);
+        WinTopSwitch top = b.gameObject.AddComponent<WinTopSwitch>();
+        top.buttonTrigger = t;
+        b.onClick.AddListener(top.Switch);
+
+        t = Switch("窗口模式", panel, false, out b);
+        WinSwitch win = b.gameObject.AddComponent<WinSwitch>();
+        win.buttonTrigger = t;
+        b.onClick.AddListener(win.Switch);
+
+        t = Switch("后台运行", panel, false, out b);
+        BackgroundSwitch background = b.gameObject.AddComponent<BackgroundSwitch>();
+        background.buttonTrigger = t;
+        b.onClick.AddListener(background.Switch);
+
+        t = Switch("鼠标提示", panel, true, out b);
+        MouseTipSwitch mouseTip = b.gameObject.AddComponent<MouseTipSwitch>();
+        mouseTip.buttonTrigger = t;
+        b.onClick.AddListener(mouseTip.Switch);
+
+        Dropdown dropdown = SceneKit.Dropdown("语言", panel);
+        TranslationSelect language = dropdown.gameObject.AddComponent<TranslationSelect>();
+        language.dropdown = dropdown;
+        language.ratioTranslated = SceneKit.Text("翻译进度", dropdown.transform);
+        dropdown.onValueChanged.AddListener(language.OnLanguageChanged);
+    }
+
+    static GitFunction Account(Transform canvas)
+    {
+        Button button = SceneKit.Button("账号", canvas);
+        GitFunction git = button.gameObject.AddComponent<GitFunction>();
+        LoginOrLogout login = button.gameObject.AddComponent<LoginOrLogout>();
+        button.onClick.AddListener(login.LogInOut);
+        git.UserName = login.text = SceneKit.Text("用户名", button.transform, "注册/登录");
+        git.UserAvatar = login.avatar = SceneKit.Image("头像", button.transform, "avatar");
+        login.DefaltAvatar = login.avatar.sprite;
+        git.UserLogout = login.logout = SceneKit.Text("登出", button.transform, "登出", true);
+        login.logout.gameObject.SetActive(false);
+        SceneKit.Button("存档", button.transform, git.SavePopup, "存档");
+        SceneKit.Button("官网", button.transform, git.MainHtml, "官网");
+        SceneKit.Button("反馈", button.transform, git.Feedback, "反馈");
+        SceneKit.Button("教程", button.transform, git.Course, "教程");
+        return git;
+    }
+
+    static void Drawing(Transform canvas, Transform map)
+    {
+        GameObject panel = SceneKit.UI("绘制", canvas);
+        DrawController draw = panel.AddComponent<DrawController>();
+        draw.canvasGroup = SceneKit.Group(panel, 0);
+        draw.canvasGrandParent = SceneKit.Obj("画布", map).transform;
+        draw.content = SceneKit.UI("Content", panel.transform).transform;
+        draw.EditOff = SceneKit.Blank("edit_off");
+        draw.EditOn = SceneKit.Blank("edit_on");
+        draw.EditCanvas = (RectTransform)SceneKit.UI("编辑", panel.transform).transform;
+        draw.Edit = SceneKit.Button("编辑模式", draw.EditCanvas, draw.EditMode).GetComponent<Image>();
+        draw.Edit.sprite = draw.EditOff;
+        SceneKit.Button("导入", panel.transform, draw.LoadFileName, "导入画布");
+        SceneKit.Button("关闭", panel.transform, () => draw.Close());
+        SceneKit.Button("绘制", canvas, draw.Open, "绘制");
+
+        DrawCurveManager curves = draw.EditCanvas.gameObject.AddComponent<DrawCurveManager>();
+        curves.AltImage = SceneKit.Button("Alt", draw.EditCanvas, curves.SwitchAltDown).GetComponent<Image>();
+        curves.AltText = SceneKit.Text("Text", curves.AltImage.transform, "新建线段", true).GetComponent<TranslationText>();
+        curves.CtrlImage = SceneKit.Button("Ctrl", draw.EditCanvas, curves.SwitchCtrlDown).GetComponent<Image>();
+        curves.CompleteLineGameobj = SceneKit.Button("完成", draw.EditCanvas, curves.Complete, "完成").gameObject;
+        curves.CompleteLineGameobj.SetActive(false);
+        SceneKit.Button("删除", draw.EditCanvas, curves.DeleteCurve, "删除");
+    }
+
+    static AutoMapSwitch AutoTracking(Transform canvas, Transform map)
+    {
+        Transform panel = SceneKit.UI("自动追踪", canvas).transform;
+        ButtonTrigger t = Switch("开关", panel, false, out Button b);
+        AutoMapSwitch auto = b.gameObject.AddComponent<AutoMapSwitch>();
+        auto.buttonTrigger = t;
+        b.onClick.AddListener(auto.Switch);
+        auto.UID = SceneKit.Text("UID", panel);
+        auto.autoMap = SceneKit.Obj("自动追踪", map).transform;
+        auto.selfPosition = SceneKit.Obj("位置", auto.autoMap, false);
+        auto.selfPosition.AddComponent<SpriteRenderer>().sprite = SceneKit.Blank("self");
+        auto.selfRotation = SceneKit.Obj("朝向", auto.selfPosition.transform);
+        auto.selfDirection = SceneKit.Obj("视角", auto.selfPosition.transform);
+        auto.STmarkers = SceneKit.Obj("静态点位", map).transform;
+
+        Dropdown versions = SceneKit.Dropdown("版本", panel);
+        AutoMapVersion version = versions.gameObject.AddComponent<AutoMapVersion>();
+        version.dropdown = versions;
+        versions.onValueChanged.AddListener(version.SwitchVersion);
+        SceneKit.Button("检查更新", panel, version.CheckUpdate, "检查更新");
+        SceneKit.Button("删除资源", panel, version.DeleteRes, "删除资源");
+        SceneKit.Button("删除缓存", panel, version.DeleteCache, "删除缓存");
+
+        Dropdown capture = SceneKit.Dropdown("截图模式", panel);
+        capture.options.Add(new Dropdown.OptionData("BitBlt"));
+        capture.options.Add(new Dropdown.OptionData("DirectX"));
+        AutoMapTypeSwitch type = capture.gameObject.AddComponent<AutoMapTypeSwitch>();
+        capture.onValueChanged.AddListener(type.OnAutoMapTypeChanged);
+        SceneKit.Trigger(capture.gameObject, EventTriggerType.PointerClick, type.OnClick);
+        return auto;
+    }
+
+    static void Saves(Transform canvas)
+    {
+        GameObject window = SceneKit.UI("存档", canvas);
+        SaveController saves = window.AddComponent<SaveController>();
+        saves.canvasGroup = SceneKit.Group(window, 0);
+        saves.userName = SceneKit.Text("用户名", window.transform);
+        saves.content = SceneKit.UI("Content", window.transform).transform;
+        saves.syncNow = SceneKit.UI("同步中", window.transform, false);
+        saves.fileItem = SaveFileItem(window.transform);
+        saves.fileItem.gameObject.SetActive(false);
+        SceneKit.Button("关闭", window.transform, () => saves.OpenClose(false), "关闭");
+    }
+
+    /// <summary>One row of the save list (the template SaveController clones).</summary>
+    static SaveFile SaveFileItem(Transform parent)
+    {
+        Button row = SceneKit.Button("存档项", parent);
+        SaveFile file = row.gameObject.AddComponent<SaveFile>();
+        row.onClick.AddListener(file.SelectFile);
+        file.background = row.GetComponent<Image>();
+        file.background2 = SceneKit.Image("背景2", row.transform);
+        file.description = SceneKit.Text("描述", row.transform);
+        file.date = SceneKit.Text("日期", row.transform);
+        file.line = SceneKit.Image("线", row.transform);
+        file.line2 = SceneKit.Image("线2", row.transform);
+        Button more = SceneKit.Button("删除或复制", row.transform, file.DeleteOrCopy);
+        file.deleteOrCopy = SceneKit.Text("Text", more.transform, "删除");
+        SceneKit.Button("重命名", row.transform, file.UpdateDescription);
+        file.alltext = new[] { file.description, file.date, file.deleteOrCopy };
+        return file;
+    }
+
+    static void Overlays(Transform canvas, GitFunction git)
+    {
+        GameObject update = SceneKit.UI("数据更新", canvas);
+        DataUpdate dataUpdate = update.AddComponent<DataUpdate>();
+        dataUpdate.trans = (RectTransform)update.transform;
+        Button click = SceneKit.Button("更新", update.transform, dataUpdate.Click);
+        dataUpdate.text = SceneKit.Text("Text", click.transform, "", true).GetComponent<TranslationText>();
+
+        Canvas tipsCanvas = SceneKit.Canvas("MouseTips", 200);
+        MouseTips tips = tipsCanvas.gameObject.AddComponent<MouseTips>();
+        tips.canvasGroup = SceneKit.Group(tipsCanvas.gameObject, 0);
+        tips.canvasGroup.blocksRaycasts = false;
+        tips.text = SceneKit.Text("Text", tipsCanvas.transform);
+
+        Canvas autoCanvas = SceneKit.Canvas("AutoLoading", 150);
+        AutoLoadingController auto = autoCanvas.gameObject.AddComponent<AutoLoadingController>();
+        auto.canvasGroup = SceneKit.Group(autoCanvas.gameObject, 0);
+        auto.slider = SceneKit.Slider("Slider", autoCanvas.transform);
+        git.Close = SceneKit.Text("正在关闭", autoCanvas.transform, "正在同步存档，即将关闭…", true).gameObject;
+        git.Close.SetActive(false);
+    }
+
+    static void JumpOverlay()
+    {
+        Canvas canvas = SceneKit.Canvas("JumpScene", 100);
+        JumpScene jump = canvas.gameObject.AddComponent<JumpScene>();
+        jump.canvasGroup = SceneKit.Group(canvas.gameObject);
+        GameObject background = SceneKit.Image("背景", canvas.transform, "loading_bg").gameObject;
+        jump.canvasGroup2 = SceneKit.Group(background);
+        GameObject bar = SceneKit.UI("进度", canvas.transform);
+        jump.canvasGroup3 = SceneKit.Group(bar);
+        jump.slider = SceneKit.Slider("Slider", bar.transform, 0.9f);
+        jump.text = SceneKit.Text("Text", bar.transform, "正在进入场景…", true).GetComponent<TranslationText>();
+    }
+}

@@ -1,0 +1,211 @@
+// Stand-in for the Unity player host: runs frames and turns a person's commands (or a test's calls) into
+// the input and UI events Unity would deliver.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Host
+{
+	static GameObject hovered;
+
+	/// <summary>Registers the project's scenes and loads scene 0.</summary>
+	public static void Start()
+	{
+		Engine.Init();
+		SceneRegistry.RegisterAll();
+		SceneManager.LoadNow(Registry.SceneNames[0]);
+	}
+
+	public static void Frame(float dt = 1f / 60f) => Engine.Step(dt);
+	public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
+	/// <summary>Runs frames of simulated time until the condition holds or the time is up.</summary>
+	public static bool RunUntil(Func<bool> condition, float seconds)
+	{
+		for (float t = 0; t < seconds; t += 1f / 60f)
+		{
+			if (condition()) return true;
+			Frame();
+			System.Threading.Thread.Sleep(2);
+		}
+		return condition();
+	}
+
+	/// <summary>An object by its path of names from a scene root, inactive ones included.</summary>
+	public static GameObject Find(string path)
+	{
+		string[] parts = path.Trim('/').Split('/');
+		foreach (GameObject root in Object.FindObjectsOfType<Transform>(true).Where(t => t.parent == null).Select(t => t.gameObject))
+		{
+			if (root.name != parts[0]) continue;
+			Transform t = parts.Length == 1 ? root.transform : root.transform.Find(string.Join("/", parts.Skip(1)));
+			if (t != null) return t.gameObject;
+		}
+		throw new ArgumentException("no object at " + path);
+	}
+
+	/// <summary>Whether an active object stands at the path.</summary>
+	public static bool Exists(string path)
+	{
+		try { return Find(path).activeInHierarchy; } catch (ArgumentException) { return false; }
+	}
+
+	public static Vector2 ScreenPoint(GameObject go)
+	{
+		if (go.transform is RectTransform rt)
+		{
+			Canvas canvas = go.GetComponentInParent<Canvas>()?.rootCanvas;
+			Vector3[] c = new Vector3[4];
+			rt.GetWorldCorners(c);
+			Vector3 mid = (c[0] + c[2]) / 2;
+			if (canvas == null || canvas.renderMode == RenderMode.ScreenSpaceOverlay || canvas.worldCamera == null) return RectTransformUtility.WorldToScreenPoint(null, mid);
+			return canvas.worldCamera.WorldToScreenPoint(mid);
+		}
+		return Camera.main != null ? (Vector2)Camera.main.WorldToScreenPoint(go.transform.position) : Vector2.zero;
+	}
+
+	static PointerEventData Pointer(GameObject go, PointerEventData.InputButton button) =>
+		new PointerEventData(EventSystem.current) { position = ScreenPoint(go), pressPosition = ScreenPoint(go), button = button, pointerPress = go, pointerEnter = go };
+
+	/// <summary>Pointer down, up and click on a UI object, or OnMouseDown/Up/UpAsButton on a world object with a collider.</summary>
+	public static void Click(string path, bool right = false)
+	{
+		GameObject go = Find(path);
+		KeyCode mouse = right ? KeyCode.Mouse1 : KeyCode.Mouse0;
+		Input.mousePosition = ScreenPoint(go);
+		Input.Press(mouse);
+		Input.Release(mouse);
+		if (go.GetComponent<Collider2D>() != null && !(go.transform is RectTransform))
+		{
+			if (!right) { go.SendMessage("OnMouseDown"); go.SendMessage("OnMouseUp"); go.SendMessage("OnMouseUpAsButton"); }
+			return;
+		}
+		var data = Pointer(go, right ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left);
+		ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+		ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
+		ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
+	}
+
+	/// <summary>Moves the pointer onto an object: exit for the old one, enter (and OnMouseEnter/Over) for the new.</summary>
+	public static void Hover(string path)
+	{
+		GameObject go = path == null ? null : Find(path);
+		if (hovered != null && hovered != go)
+		{
+			ExecuteEvents.ExecuteHierarchy(hovered, Pointer(hovered, 0), ExecuteEvents.pointerExitHandler);
+			hovered.SendMessage("OnMouseExit");
+		}
+		if (go == null) { hovered = null; return; }
+		Input.mousePosition = ScreenPoint(go);
+		if (hovered != go)
+		{
+			ExecuteEvents.ExecuteHierarchy(go, Pointer(go, 0), ExecuteEvents.pointerEnterHandler);
+			go.SendMessage("OnMouseEnter");
+		}
+		go.SendMessage("OnMouseOver");
+		hovered = go;
+	}
+
+	public static void Type(string path, string text)
+	{
+		InputField field = Find(path).GetComponent<InputField>();
+		field.ActivateInputField();
+		field.text = text;
+		field.DeactivateInputField();
+	}
+
+	public static void Set(string path, string value)
+	{
+		GameObject go = Find(path);
+		if (go.GetComponent<Slider>() is Slider s) s.value = float.Parse(value, CultureInfo.InvariantCulture);
+		else if (go.GetComponent<Toggle>() is Toggle t) t.isOn = bool.Parse(value);
+		else if (go.GetComponent<Dropdown>() is Dropdown d) d.value = int.Parse(value);
+		else if (go.GetComponent<Scrollbar>() is Scrollbar b) b.value = float.Parse(value, CultureInfo.InvariantCulture);
+		else throw new ArgumentException(path + " has no Slider, Toggle, Dropdown or Scrollbar");
+	}
+
+	public static void Drag(string from, string to)
+	{
+		GameObject a = Find(from), b = Find(to);
+		var data = Pointer(a, 0);
+		Input.mousePosition = data.position;
+		Input.Press(KeyCode.Mouse0);
+		ExecuteEvents.ExecuteHierarchy(a, data, ExecuteEvents.pointerDownHandler);
+		Frames(2);
+		data.dragging = true;
+		ExecuteEvents.ExecuteHierarchy(a, data, ExecuteEvents.beginDragHandler);
+		Vector2 end = ScreenPoint(b);
+		data.delta = end - data.position;
+		data.position = end;
+		Input.mousePosition = end;
+		ExecuteEvents.ExecuteHierarchy(a, data, ExecuteEvents.dragHandler);
+		Frames(2);
+		ExecuteEvents.ExecuteHierarchy(a, data, ExecuteEvents.endDragHandler);
+		ExecuteEvents.ExecuteHierarchy(a, data, ExecuteEvents.pointerUpHandler);
+		Input.Release(KeyCode.Mouse0);
+	}
+
+	public static void Key(KeyCode key) { Input.Press(key); Input.Release(key); }
+
+	/// <summary>The hierarchy under a path (or every root) with active flags, components and UI values.</summary>
+	public static string Tree(string path = null)
+	{
+		var sb = new StringBuilder();
+		IEnumerable<GameObject> roots = path == null
+			? Object.FindObjectsOfType<Transform>(true).Where(t => t.parent == null).Select(t => t.gameObject)
+			: new[] { Find(path) };
+		foreach (GameObject root in roots) Write(sb, root, 0);
+		return sb.ToString();
+	}
+
+	static void Write(StringBuilder sb, GameObject go, int depth)
+	{
+		sb.Append(new string(' ', depth * 2)).Append(go.name);
+		if (!go.activeSelf) sb.Append(" (inactive)");
+		var parts = go.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name).ToList();
+		if (parts.Count > 0) sb.Append(" [").Append(string.Join(", ", parts)).Append(']');
+		if (go.GetComponent<Text>() is Text text && text.text.Length > 0) sb.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
+		if (go.GetComponent<TMP_Text>() is TMP_Text tmp && !string.IsNullOrEmpty(tmp.text)) sb.Append(" \"").Append(tmp.text.Replace("\n", "\\n")).Append('"');
+		if (go.GetComponent<Toggle>() is Toggle t) sb.Append(" isOn=").Append(t.isOn);
+		if (go.GetComponent<Slider>() is Slider s) sb.Append(" value=").Append(s.value.ToString(CultureInfo.InvariantCulture));
+		if (go.GetComponent<Dropdown>() is Dropdown d) sb.Append(" value=").Append(d.value).Append(" options=").Append(string.Join("|", d.options.Select(o => o.text)));
+		if (go.GetComponent<InputField>() is InputField f) sb.Append(" text=\"").Append(f.text).Append('"');
+		if (go.GetComponent<CanvasGroup>() is CanvasGroup g) sb.Append(" alpha=").Append(g.alpha.ToString("0.##", CultureInfo.InvariantCulture));
+		sb.Append('\n');
+		foreach (Transform child in go.transform) Write(sb, child.gameObject, depth + 1);
+	}
+
+	/// <summary>Runs one console command; returns what it prints, and how long to wait before the next.</summary>
+	public static string Run(string line, out float wait)
+	{
+		wait = 0;
+		string[] a = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+		if (a.Length == 0) return null;
+		string arg = a.Length > 1 ? a[1] : null, rest = a.Length > 2 ? a[2] : null;
+		switch (a[0])
+		{
+			case "tree": return Tree(line.Trim().Length > 4 ? line.Trim().Substring(5) : null);
+			case "click": Click(line.Trim().Substring(6)); return "ok";
+			case "rclick": Click(line.Trim().Substring(7), true); return "ok";
+			case "hover": Hover(line.Trim().Substring(6)); return "ok";
+			case "type": Type(arg, rest ?? ""); return "ok";
+			case "set": Set(arg, rest); return "ok";
+			case "key": Key(Enum.Parse<KeyCode>(arg)); return "ok";
+			case "hold": Input.Press(Enum.Parse<KeyCode>(arg)); return "ok";
+			case "release": Input.Release(Enum.Parse<KeyCode>(arg)); return "ok";
+			case "scroll": Input.Scroll(float.Parse(arg, CultureInfo.InvariantCulture)); return "ok";
+			case "mouse": Input.mousePosition = new Vector3(float.Parse(arg, CultureInfo.InvariantCulture), float.Parse(rest, CultureInfo.InvariantCulture)); return "ok";
+			case "drag": Drag(arg, rest); return "ok";
+			case "until": return RunUntil(() => Exists(arg), rest == null ? 60f : float.Parse(rest, CultureInfo.InvariantCulture)) ? "ok" : "timeout";
+			case "wait": wait = float.Parse(arg, CultureInfo.InvariantCulture); return null;
+			case "quit": Application.Quit(); return Engine.quitRequested ? "quit" : "quit refused";
+			default: return "unknown command: " + a[0];
+		}
+	}
+}

@@ -1,0 +1,60 @@
+// The start-up job: Init, Loading (download of the map data by md5), YSDT with its filter entries,
+// and the offline start.
+using System;
+using System.IO;
+using System.Linq;
+using Servers;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class StartUpTests : IDisposable
+{
+	readonly LocalServer server = new LocalServer(Path.Combine(AppContext.BaseDirectory, "data"));
+	readonly string web;
+	const string Entries = "Canvas/筛选/Content";
+
+	public StartUpTests() { web = "http://127.0.0.1:" + server.Start(0); }
+	public void Dispose() => server.Stop();
+
+	static string DataDir(string path) => Path.Combine(path, "Resources/POI_JSON_API");
+
+	[Fact]
+	public void StartDownloadsTheDataAndOpensTheMapWithTheAreaFilterEntries()
+	{
+		string path = PlayerRun.NewDataPath();
+		PlayerRun run = PlayerRun.Start(path, web, "until " + Entries + " 90", "wait 3", "tree");
+		Assert.DoesNotContain("Exception", run.Log);
+		Assert.Equal(new[] { "area.json", "icon.json", "item.json", "poi.json", "type.json" },
+			Directory.GetFiles(DataDir(path)).Select(Path.GetFileName).OrderBy(n => n));
+		Assert.Contains("正在生成点位：", run.Output);
+		Assert.Matches("JumpScene.*alpha=0", run.Output);
+	}
+
+	[Fact]
+	public void SecondStartDownloadsOnlyTheFilesWhoseMd5Changed()
+	{
+		string path = PlayerRun.NewDataPath();
+		PlayerRun.Start(path, web, "until " + Entries + " 90");
+		var before = Directory.GetFiles(DataDir(path)).ToDictionary(f => f, File.GetLastWriteTimeUtc);
+		string area = File.ReadAllText(Path.Combine(DataDir(path), "area.json"));
+		server.SetFile("area.json", area.Replace("]", " ]"));
+		PlayerRun run = PlayerRun.Start(path, web, "until " + Entries + " 90");
+		Assert.DoesNotContain("Exception", run.Log);
+		var changed = before.Where(f => File.GetLastWriteTimeUtc(f.Key) != f.Value).Select(f => Path.GetFileName(f.Key));
+		Assert.Equal(new[] { "area.json" }, changed);
+		Assert.EndsWith(" ]", File.ReadAllText(Path.Combine(DataDir(path), "area.json")));
+	}
+
+	[Fact]
+	public void WithTheServerDownTheStartShowsTheOfflineTipAndUsesTheLocalData()
+	{
+		string path = PlayerRun.NewDataPath();
+		PlayerRun.Start(path, web, "until " + Entries + " 90");
+		server.Stop();
+		PlayerRun run = PlayerRun.Start(path, web, "until " + Entries + " 90", "tree");
+		Assert.DoesNotContain("Exception", run.Log);
+		Assert.Contains("网络连接异常，进入脱机模式", run.Output);
+		Assert.Contains("ok", run.Output.Split('\n')[0]);
+	}
+}
