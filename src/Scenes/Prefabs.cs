@@ -286,6 +286,9 @@ public static class Prefabs
         Button button = SceneKit.Button("画布", null);
         GameObject go = button.gameObject;
         DrawCanvas canvas = go.AddComponent<DrawCanvas>();
+        canvas.selectButton = button;
+        canvas.curveName = SceneKit.Text("Name", go.transform);
+        canvas.deleteButton = SceneKit.Button("删除", go.transform, null, "删除");
         return go;
     }
 

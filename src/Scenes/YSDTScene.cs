@@ -94,10 +94,13 @@ public static partial class YSDTScene
 
         RectTransform panel = (RectTransform)SceneKit.UI("筛选", canvas).transform;
         Transform hide = SceneKit.UI("隐藏", panel, false).transform;
-        panel.gameObject.AddComponent<FixContentSize>();
-
         TypeChoose types = SceneKit.UI("类型", panel).AddComponent<TypeChoose>();
         RectTransform itemContent = (RectTransform)SceneKit.UI("物品", panel).transform;
+        FixContentSize fixSize = panel.gameObject.AddComponent<FixContentSize>();
+        fixSize.content = itemContent;
+        fixSize.size2 = 600;
+        fixSize.size3 = 300;
+        itemContent.sizeDelta = new Vector2(300, 600);
         types.Content = itemContent;
         types.areaController = areas;
         types.hideTransform = hide;
@@ -118,7 +121,7 @@ public static partial class YSDTScene
         bxButton.gameObject.AddComponent<Animator>();
         bxButton.onClick.AddListener(bx.Switch);
         bx.text = SceneKit.Text("Text", bxButton.transform, "宝箱", true);
-        bx.fixContentSize = panel.GetComponent<FixContentSize>();
+        bx.fixContentSize = fixSize;
         bx.areaController = areas;
         bx.hideTransform = hide;
         bx.Content = (RectTransform)SceneKit.UI("Content", bxButton.transform).transform;

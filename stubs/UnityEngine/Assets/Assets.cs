@@ -30,6 +30,9 @@ namespace UnityEngine
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         public void SetFloat(string name, float value) { floats[name] = value; }
         public float GetFloat(string name) => floats.TryGetValue(name, out float f) ? f : 0f;
+        readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
+        public void SetColor(string name, Color value) { colors[name] = value; }
+        public Color GetColor(string name) => colors.TryGetValue(name, out Color c) ? c : Color.white;
     }
 
     public sealed class AudioClip : Object

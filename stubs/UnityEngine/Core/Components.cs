@@ -23,6 +23,9 @@ namespace UnityEngine
 		public int cullingMask = -1;
 		public Color backgroundColor;
 		public CameraClearFlags clearFlags = CameraClearFlags.SolidColor;
+		public RenderTexture targetTexture;
+		/// <summary>Nothing is drawn here.</summary>
+		public void Render() { }
 
 		public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera"));
 		public static Camera current => main;
@@ -177,6 +180,16 @@ namespace UnityEngine
 		public bool cull;
 		public int absoluteDepth;
 		public void SetAlpha(float a) { }
+	}
+
+	public static class Physics2D
+	{
+		public static void SyncTransforms() { }
+	}
+
+	public static class QualitySettings
+	{
+		public static int vSyncCount { get; set; }
 	}
 
 	public struct LayerMask

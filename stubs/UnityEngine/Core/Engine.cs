@@ -88,7 +88,8 @@ namespace UnityEngine
 		internal static void Message(Component c, string name, params object[] args)
 		{
 			MethodInfo m = Messages.Find(c.GetType(), name);
-			if (m != null) Call(c, m, m.GetParameters().Length == 0 ? null : args);
+			if (m != null && Call(c, m, m.GetParameters().Length == 0 ? null : args) is System.Collections.IEnumerator routine && c is MonoBehaviour mb)
+				mb.StartCoroutine(routine);
 		}
 		internal static object Call(object target, MethodInfo m, object[] args)
 		{

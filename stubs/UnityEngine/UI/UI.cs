@@ -67,7 +67,10 @@ namespace UnityEngine.UI
 		public CanvasRenderer canvasRenderer => GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>();
 		public int depth => transform.GetSiblingIndex();
 		public virtual void SetAllDirty() { }
-		public virtual void SetVerticesDirty() { }
+		[NonSerialized] UnityAction dirtyVertices;
+		public void RegisterDirtyVerticesCallback(UnityAction action) => dirtyVertices += action;
+		public void UnregisterDirtyVerticesCallback(UnityAction action) => dirtyVertices -= action;
+		public virtual void SetVerticesDirty() => dirtyVertices?.Invoke();
 		public virtual void SetLayoutDirty() { }
 		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { }
 		public float pixelsPerUnit => 1f;
@@ -100,7 +103,7 @@ namespace UnityEngine.UI
 	public class Text : MaskableGraphic
 	{
 		[SerializeField] string m_Text = "";
-		public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
+		public virtual string text { get => m_Text; set { if (m_Text == (value ?? "")) return; m_Text = value ?? ""; SetVerticesDirty(); } }
 		public Font font;
 		public int fontSize = 14;
 		public FontStyle fontStyle;

@@ -1,0 +1,9 @@
+/*
+ * Window style choice held by WinSetting.
+ */
+public enum enumWinStyle
+{
+    WinTop,
+    WinAlpha,
+    WinTopAlpha
+}
