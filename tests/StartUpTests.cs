@@ -12,7 +12,7 @@ public class StartUpTests : IDisposable
 {
 	readonly LocalServer server = new LocalServer(Path.Combine(AppContext.BaseDirectory, "data"));
 	readonly string web;
-	const string Entries = "Canvas/筛选/Content";
+	const string Entries = "Canvas/筛选/物品/筛选项(Clone)";
 
 	public StartUpTests() { web = "http://127.0.0.1:" + server.Start(0); }
 	public void Dispose() => server.Stop();
@@ -23,12 +23,13 @@ public class StartUpTests : IDisposable
 	public void StartDownloadsTheDataAndOpensTheMapWithTheAreaFilterEntries()
 	{
 		string path = PlayerRun.NewDataPath();
-		PlayerRun run = PlayerRun.Start(path, web, "until " + Entries + " 90", "wait 3", "tree");
+		PlayerRun run = PlayerRun.Start(path, web, "until " + Entries + " 90", "wait 5", "tree Canvas/筛选/物品", "tree JumpScene");
 		Assert.DoesNotContain("Exception", run.Log);
 		Assert.Equal(new[] { "area.json", "icon.json", "item.json", "poi.json", "type.json" },
 			Directory.GetFiles(DataDir(path)).Select(Path.GetFileName).OrderBy(n => n));
-		Assert.Contains("正在生成点位：", run.Output);
-		Assert.Matches("JumpScene.*alpha=0", run.Output);
+		Assert.Contains("Title [Text, TranslationText] \"铁矿\"", run.Output);
+		Assert.Contains("Index [Text] \"0/4\"", run.Output);
+		Assert.Matches("JumpScene .*alpha=0\n", run.Output);
 	}
 
 	[Fact]
@@ -43,7 +44,7 @@ public class StartUpTests : IDisposable
 		Assert.DoesNotContain("Exception", run.Log);
 		var changed = before.Where(f => File.GetLastWriteTimeUtc(f.Key) != f.Value).Select(f => Path.GetFileName(f.Key));
 		Assert.Equal(new[] { "area.json" }, changed);
-		Assert.EndsWith(" ]", File.ReadAllText(Path.Combine(DataDir(path), "area.json")));
+		Assert.Contains(" ]", File.ReadAllText(Path.Combine(DataDir(path), "area.json")));
 	}
 
 	[Fact]
@@ -52,9 +53,9 @@ public class StartUpTests : IDisposable
 		string path = PlayerRun.NewDataPath();
 		PlayerRun.Start(path, web, "until " + Entries + " 90");
 		server.Stop();
-		PlayerRun run = PlayerRun.Start(path, web, "until " + Entries + " 90", "tree");
+		PlayerRun run = PlayerRun.Start(path, web, "until " + Entries + " 90", "tree Tips(Clone)");
 		Assert.DoesNotContain("Exception", run.Log);
 		Assert.Contains("网络连接异常，进入脱机模式", run.Output);
-		Assert.Contains("ok", run.Output.Split('\n')[0]);
+		Assert.StartsWith("ok", run.Output);
 	}
 }

@@ -206,6 +206,7 @@ public static class Prefabs
         fix.pOIObj = poi;
         fix.transformSelf = go.transform;
         go.AddComponent<SpriteClick>().pOIObj = poi;
+        go.AddComponent<UnityEngine.Rendering.SortingGroup>();
         poi.iconRefresh = icons;
         poi.fixSize = fix;
         poi.Outside = icons.Outside;

@@ -3,6 +3,8 @@
  * drawing panel, the auto-tracking panel, the save manager, the small overlays and the loading
  * overlay (JumpScene).
  */
+using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -12,6 +14,21 @@ public static partial class YSDTScene
     static ItemAreaController AreaPicker(Transform canvas)
     {
         ItemAreaController areas = SceneKit.UI("地区", canvas).AddComponent<ItemAreaController>();
+        areas.area = Area.MD;
+        areas.map = Map.地图;
+        areas.childArea = (RectTransform)SceneKit.UI("列表", areas.transform).transform;
+        var maps = new Dictionary<Area, Map> { { Area.YXG, Map.渊下宫 }, { Area.SJLXJ, Map.三界路飨祭 }, { Area.DXKQ, Map.地下矿区 }, { Area.LXSJ, Map.琉形蜃境 } };
+        var world = new ItemAreaController.AreaList();
+        areas.listArea.Add(world);
+        foreach (Area area in Enum.GetValues(typeof(Area)))
+        {
+            if (maps.ContainsKey(area))
+                areas.listArea.Add(new ItemAreaController.AreaList { areaMapList = { { area, maps[area] } } });
+            else
+                world.areaMapList.Add(area, Map.地图);
+            string name = area.ToString();
+            SceneKit.Button(name, areas.childArea, () => areas.Click(name), name);
+        }
         return areas;
     }
 
@@ -120,7 +137,7 @@ public static partial class YSDTScene
         draw.Edit.sprite = draw.EditOff;
         SceneKit.Button("导入", panel.transform, draw.LoadFileName, "导入画布");
         SceneKit.Button("关闭", panel.transform, () => draw.Close());
-        SceneKit.Button("绘制", canvas, draw.Open, "绘制");
+        SceneKit.Button("打开绘制", canvas, draw.Open, "绘制");
 
         DrawCurveManager curves = draw.EditCanvas.gameObject.AddComponent<DrawCurveManager>();
         curves.AltImage = SceneKit.Button("Alt", draw.EditCanvas, curves.SwitchAltDown).GetComponent<Image>();

@@ -74,21 +74,22 @@ public static class Host
 	static PointerEventData Pointer(GameObject go, PointerEventData.InputButton button) =>
 		new PointerEventData(EventSystem.current) { position = ScreenPoint(go), pressPosition = ScreenPoint(go), button = button, pointerPress = go, pointerEnter = go };
 
-	/// <summary>Pointer down, up and click on a UI object, or OnMouseDown/Up/UpAsButton on a world object with a collider.</summary>
+	/// <summary>Pointer down, up and click on a UI object, or OnMouseDown/Up/UpAsButton on a world object with a collider,
+	/// with the mouse button down for one frame in between.</summary>
 	public static void Click(string path, bool right = false)
 	{
 		GameObject go = Find(path);
 		KeyCode mouse = right ? KeyCode.Mouse1 : KeyCode.Mouse0;
+		bool world = go.GetComponent<Collider2D>() != null && !(go.transform is RectTransform);
+		var data = Pointer(go, right ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left);
 		Input.mousePosition = ScreenPoint(go);
 		Input.Press(mouse);
+		Frame();
+		if (world) { if (!right) go.SendMessage("OnMouseDown"); }
+		else ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
 		Input.Release(mouse);
-		if (go.GetComponent<Collider2D>() != null && !(go.transform is RectTransform))
-		{
-			if (!right) { go.SendMessage("OnMouseDown"); go.SendMessage("OnMouseUp"); go.SendMessage("OnMouseUpAsButton"); }
-			return;
-		}
-		var data = Pointer(go, right ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left);
-		ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+		Frame();
+		if (world) { if (!right) { go.SendMessage("OnMouseUp"); go.SendMessage("OnMouseUpAsButton"); } return; }
 		ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
 		ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
 	}

@@ -18,6 +18,8 @@ namespace UnityEngine
 		internal static int sceneHandle = 1;
 		internal static readonly Dictionary<int, string> sceneNames = new Dictionary<int, string>();
 		static int suspend;
+		/// <summary>True while a scene, prefab or clone is being put together: the serializer fills its fields. A runtime AddComponent gets only the field initializers.</summary>
+		internal static bool Deserializing => suspend > 0 || buildingAsset;
 		static readonly List<(float at, Action action)> timers = new List<(float, Action)>();
 		static readonly MainThreadContext context = new MainThreadContext();
 		public static bool quitRequested { get; internal set; }

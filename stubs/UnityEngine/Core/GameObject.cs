@@ -59,7 +59,7 @@ namespace UnityEngine
 				old.destroyed = true;
 			}
 			else components.Add(c);
-			Serialization.InitFields(c);
+			if (Engine.Deserializing) Serialization.InitFields(c);
 			return c;
 		}
 
