@@ -23,7 +23,8 @@ public class StartUpTests : IDisposable
 	public void StartDownloadsTheDataAndOpensTheMapWithTheAreaFilterEntries()
 	{
 		string path = PlayerRun.NewDataPath();
-		PlayerRun run = PlayerRun.Start(path, web, "until " + Entries + " 90", "wait 5", "tree Canvas/筛选/物品", "tree JumpScene");
+		var commands = new[] { "until " + Entries + " 90" }.Concat(Enumerable.Repeat(new[] { "wait 1", "tree JumpScene" }, 20).SelectMany(c => c));
+		PlayerRun run = PlayerRun.Start(path, web, commands.Append("tree Canvas/筛选/物品").ToArray());
 		Assert.DoesNotContain("Exception", run.Log);
 		Assert.Equal(new[] { "area.json", "icon.json", "item.json", "poi.json", "type.json" },
 			Directory.GetFiles(DataDir(path)).Select(Path.GetFileName).OrderBy(n => n));
