@@ -124,15 +124,8 @@ namespace UnityEngine
 
 	public class Animator : Behaviour
 	{
-		/// <summary>No animation clips here: triggers are recorded, the last one is kept for whoever asks.</summary>
-		[NonSerialized] public string lastTrigger;
-		public float speed = 1f;
-		public void SetTrigger(string name) => lastTrigger = name;
-		public void ResetTrigger(string name) { if (lastTrigger == name) lastTrigger = null; }
-		public void SetBool(string name, bool value) { }
-		public void SetFloat(string name, float value) { }
-		public void SetInteger(string name, int value) { }
-		public void Play(string stateName) => lastTrigger = stateName;
+		/// <summary>No animation clips here: nothing plays.</summary>
+		public void SetTrigger(string name) { }
 	}
 
 	public class AudioSource : Behaviour
@@ -140,13 +133,9 @@ namespace UnityEngine
 		public AudioClip clip;
 		public bool mute, loop, playOnAwake;
 		public float volume = 1f;
-		/// <summary>No sound device here: what would have been heard is counted.</summary>
-		[NonSerialized] public int playedCount;
-		public void PlayOneShot(AudioClip clip) { if (!mute) playedCount++; }
-		public void PlayOneShot(AudioClip clip, float volumeScale) => PlayOneShot(clip);
-		public void Play() { if (!mute) playedCount++; }
-		public void Stop() { }
-		public bool isPlaying => false;
+		/// <summary>No sound device here: nothing is heard.</summary>
+		public void PlayOneShot(AudioClip clip) { }
+		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
 	public class AudioListener : Behaviour { public static float volume { get; set; } = 1f; }
 

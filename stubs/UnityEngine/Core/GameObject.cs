@@ -115,19 +115,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static GameObject Find(string name)
-		{
-			foreach (GameObject root in Engine.SceneRoots())
-			{
-				if (!root.activeInHierarchy) continue;
-				if (name.Contains('/')) { Transform t = root.name == name.Split('/')[0] ? root.transform.Find(name.Substring(name.IndexOf('/') + 1)) : null; if (t != null && t.gameObject.activeInHierarchy) return t.gameObject; continue; }
-				GameObject hit = root.GetComponentsInChildren<Transform>().FirstOrDefault(t => t.name == name)?.gameObject;
-				if (hit != null) return hit;
-			}
-			return null;
-		}
-		public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-		public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
 		public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.AllSceneObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
 	}
 

@@ -42,14 +42,6 @@ namespace UnityEngine
 			return o;
 		}
 
-		/// <summary>Builds a prefab asset in code: the builder's objects belong to no scene and get no messages.</summary>
-		public static GameObject BuildPrefab(Func<GameObject> build)
-		{
-			bool was = Engine.buildingAsset;
-			Engine.buildingAsset = true;
-			try { return build(); }
-			finally { Engine.buildingAsset = was; }
-		}
 	}
 }
 

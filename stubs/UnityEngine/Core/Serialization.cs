@@ -24,7 +24,7 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(Fields))
 				{
 					if (f.IsNotSerialized || f.IsInitOnly || f.IsLiteral) continue;
-					if (IsEngineType(t) || (!f.Name.Contains("<") && (f.IsPublic || f.IsDefined(typeof(SerializeField)) || (odin && f.IsDefined(typeof(SerializeField))))))
+					if (IsEngineType(t) || (!f.Name.Contains("<") && (f.IsPublic || f.IsDefined(typeof(SerializeField)))))
 						if (IsEngineType(t) || odin || Serializable(f.FieldType)) yield return f;
 				}
 		}

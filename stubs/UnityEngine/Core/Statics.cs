@@ -57,7 +57,6 @@ namespace UnityEngine
 				else if (held.Remove(key)) up.Add(key);
 			}
 		}
-		internal static bool Idle => queued.Count == 0;
 
 		public static bool GetKey(KeyCode key) => held.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => down.Contains(key);
@@ -124,16 +123,7 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		/// <summary>Every line the program logs, also kept for the host and tests.</summary>
-		public static readonly List<string> lines = new List<string>();
-		public static event Action<string> logged;
-		static void Write(string kind, object message)
-		{
-			string line = kind + message;
-			lock (lines) lines.Add(line);
-			Console.Error.WriteLine(line);
-			logged?.Invoke(line);
-		}
+		static void Write(string kind, object message) => Console.Error.WriteLine(kind + message);
 		public static void Log(object message) => Write("", message);
 		public static void Log(object message, Object context) => Write("", message);
 		public static void LogWarning(object message) => Write("Warning: ", message);
