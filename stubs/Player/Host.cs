@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Text;
 using TMPro;
 using UnityEngine;
@@ -155,6 +156,23 @@ public static class Host
 
 	public static void Key(KeyCode key) { Input.Press(key); Input.Release(key); }
 
+	struct WindowRect { public int left, top, right, bottom; }
+	[DllImport("user32.dll")] static extern bool GetWindowRect(IntPtr hWnd, out WindowRect rect);
+	[DllImport("user32.dll")] static extern int GetWindowLong(IntPtr hWnd, int index);
+	[DllImport("user32.dll")] static extern IntPtr GetForegroundWindow();
+	[DllImport("user32.dll")] static extern bool SetForegroundWindow(IntPtr hWnd);
+
+	/// <summary>The program's own window (window 1 of the window manager stand-in) and the frame settings.</summary>
+	public static string Window()
+	{
+		GetWindowRect(1, out WindowRect r);
+		return $"window {r.left} {r.top} {r.right} {r.bottom} style=0x{GetWindowLong(1, -16):X8} exstyle=0x{GetWindowLong(1, -20):X} foreground={GetForegroundWindow()}"
+			+ $" runInBackground={Application.runInBackground} targetFrameRate={Application.targetFrameRate} vSyncCount={QualitySettings.vSyncCount}";
+	}
+
+	/// <summary>Gives the program's window the foreground, as a click on it or Alt+Tab does.</summary>
+	public static void Focus() => SetForegroundWindow(1);
+
 	/// <summary>The hierarchy under a path (or every root) with active flags, components and UI values.</summary>
 	public static string Tree(string path = null)
 	{
@@ -178,6 +196,7 @@ public static class Host
 		if (go.GetComponent<Slider>() is Slider s) sb.Append(" value=").Append(s.value.ToString(CultureInfo.InvariantCulture));
 		if (go.GetComponent<Dropdown>() is Dropdown d) sb.Append(" value=").Append(d.value).Append(" options=").Append(string.Join("|", d.options.Select(o => o.text)));
 		if (go.GetComponent<InputField>() is InputField f) sb.Append(" text=\"").Append(f.text).Append('"');
+		if (go.GetComponent<AudioSource>() is AudioSource audio) sb.Append(" mute=").Append(audio.mute);
 		if (go.GetComponent<CanvasGroup>() is CanvasGroup g) sb.Append(" alpha=").Append(g.alpha.ToString("0.##", CultureInfo.InvariantCulture));
 		sb.Append('\n');
 		foreach (Transform child in go.transform) Write(sb, child.gameObject, depth + 1);
@@ -205,6 +224,8 @@ public static class Host
 			case "mouse": Input.mousePosition = new Vector3(float.Parse(arg, CultureInfo.InvariantCulture), float.Parse(rest, CultureInfo.InvariantCulture)); return "ok";
 			case "drag": Drag(arg, rest); return "ok";
 			case "until": return RunUntil(() => Exists(arg), rest == null ? 60f : float.Parse(rest, CultureInfo.InvariantCulture)) ? "ok" : "timeout";
+			case "window": return Window();
+			case "focus": Focus(); return "ok";
 			case "wait": wait = float.Parse(arg, CultureInfo.InvariantCulture); return null;
 			case "quit": Application.Quit(); return Engine.quitRequested ? "quit" : "quit refused";
 			default: return "unknown command: " + a[0];

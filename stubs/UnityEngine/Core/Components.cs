@@ -219,7 +219,7 @@ namespace UnityEngine
 		}
 		static void Hook(Assembly a)
 		{
-			if (a.GetName().Name != "Assembly-CSharp" || !done.Add(a)) return;
+			if (a.GetName().Name is not ("Assembly-CSharp" or "UnityEngine" or "Player") || !done.Add(a)) return;
 			NativeLibrary.SetDllImportResolver(a, (name, asm, path) =>
 			{
 				string file = Map(name);
@@ -234,6 +234,20 @@ namespace UnityEngine
 			if (lib == null) return null;
 			string dir = Environment.GetEnvironmentVariable("UNITY_NATIVE_DIR");
 			return Path.Combine(string.IsNullOrEmpty(dir) ? AppContext.BaseDirectory : dir, lib);
+		}
+	}
+
+	/// <summary>Sends OnApplicationFocus when the program's window gains or loses the foreground in the window manager stand-in.</summary>
+	internal static class Focus
+	{
+		static bool focused = true;
+		[DllImport("user32.dll")] static extern IntPtr GetActiveWindow();
+		public static void Update()
+		{
+			bool now = GetActiveWindow() != IntPtr.Zero;
+			if (now == focused) return;
+			focused = now;
+			Engine.Message("OnApplicationFocus", now);
 		}
 	}
 }

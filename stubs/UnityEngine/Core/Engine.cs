@@ -40,6 +40,7 @@ namespace UnityEngine
 		{
 			Time.Advance(deltaTime);
 			Input.BeginFrame();
+			Focus.Update();
 			context.Drain();
 			foreach (Behaviour b in LiveBehaviours().Where(b => !b.started && b.isActiveAndEnabled).ToList())
 				if (!b.started && b.isActiveAndEnabled) { b.started = true; Message(b, "Start"); }
