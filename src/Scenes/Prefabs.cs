@@ -55,14 +55,14 @@ public static class Prefabs
         DoubleTipsController tips = go.AddComponent<DoubleTipsController>();
         tips.canvas = canvas;
         tips.canvasScaler = go.GetComponent<CanvasScaler>();
-        tips.canvasGroup = SceneKit.Group(go, 0);
+        tips.canvasGroup = SceneKit.Group(go);
         tips.text = SceneKit.Text("Text", go.transform);
         tips.textTitle = SceneKit.Text("Title", go.transform, "提示", true).GetComponent<TranslationText>();
         Button ok = SceneKit.Button("确认", go.transform, null, "确认");
-        ok.onClick.AddListener(ArgCall.Of(ok.gameObject, tips, "Complete", true));
+        ok.onClick.AddListener(ArgCall.Of(ok.gameObject, tips, "Close", true));
         tips.textComfirm = ok.GetComponentInChildren<TranslationText>();
         Button cancel = SceneKit.Button("取消", go.transform, null, "取消");
-        cancel.onClick.AddListener(ArgCall.Of(cancel.gameObject, tips, "Complete", false));
+        cancel.onClick.AddListener(ArgCall.Of(cancel.gameObject, tips, "Close", false));
         tips.textCancel = cancel.GetComponentInChildren<TranslationText>();
         return go;
     }

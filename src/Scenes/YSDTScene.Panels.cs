@@ -44,6 +44,29 @@ public static partial class YSDTScene
         return trigger;
     }
 
+    /// <summary>A switch that ButtonSwitch saves under key.</summary>
+    static ButtonSwitch KeySwitch(string name, Transform parent, string key, bool isOpen)
+    {
+        ButtonTrigger trigger = Switch(name, parent, isOpen, out Button button);
+        ButtonSwitch buttonSwitch = button.gameObject.AddComponent<ButtonSwitch>();
+        buttonSwitch.isOpen = isOpen;
+        buttonSwitch.buttonTrigger = trigger;
+        buttonSwitch.saveKey = key;
+        return buttonSwitch;
+    }
+
+    /// <summary>A whole-number slider from min to max for one of WinSetting's frame rates.</summary>
+    static void FrameSlider(string name, Transform parent, int min, int max, int value, UnityEngine.Events.UnityAction<float> onChanged)
+    {
+        Slider slider = SceneKit.Slider(name, parent);
+        slider.wholeNumbers = true;
+        slider.maxValue = max;
+        slider.minValue = min;
+        slider.value = value;
+        slider.onValueChanged.AddListener(onChanged);
+        SceneKit.Text("Text", slider.transform, name, true);
+    }
+
     static void Settings(Transform canvas, Transform map)
     {
         Transform panel = SceneKit.UI("设置", canvas).transform;
@@ -97,6 +120,21 @@ public static partial class YSDTScene
         MouseTipSwitch mouseTip = b.gameObject.AddComponent<MouseTipSwitch>();
         mouseTip.buttonTrigger = t;
         b.onClick.AddListener(mouseTip.Switch);
+
+        ButtonSwitch refresh = KeySwitch("自动刷新", panel, "AutoRefresh", false);
+        AutoRefresh autoRefresh = refresh.gameObject.AddComponent<AutoRefresh>();
+        autoRefresh.buttonSwitch = refresh;
+        refresh.GetComponent<Button>().onClick.AddListener(autoRefresh.SwitchRefresh);
+        ButtonSwitch underDK = KeySwitch("地下洞口", panel, "AutoUnderDK", true);
+        underDK.GetComponent<Button>().onClick.AddListener(underDK.Switch);
+        ButtonSwitch underLayer = KeySwitch("地下分层", panel, "AutoUnderLayer", false);
+        underLayer.GetComponent<Button>().onClick.AddListener(underLayer.Switch);
+
+        WinSetting winSetting = SceneKit.Obj("WinSetting").AddComponent<WinSetting>();
+        FrameSlider("帧率上限", panel, 30, 240, winSetting.maxFPS, v => winSetting.SetMaxFPS((int)v));
+        FrameSlider("后台帧率", panel, 1, 60, winSetting.minFPS, v => winSetting.SetMinFPS((int)v));
+        Toggle vSync = SceneKit.Toggle("垂直同步", panel, winSetting.isVsync, winSetting.SetVSync);
+        SceneKit.Text("Text", vSync.transform, "垂直同步", true);
 
         Dropdown dropdown = SceneKit.Dropdown("语言", panel);
         TranslationSelect language = dropdown.gameObject.AddComponent<TranslationSelect>();
