@@ -9,7 +9,7 @@ public sealed class PlayerRun
 {
 	public string Output = "", Log = "";
 
-	static string Root
+	public static string Root
 	{
 		get
 		{
