@@ -174,6 +174,8 @@ public static class Host
 		if (parts.Count > 0) sb.Append(" [").Append(string.Join(", ", parts)).Append(']');
 		if (go.GetComponent<Text>() is Text text && text.text.Length > 0) sb.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
 		if (go.GetComponent<TMP_Text>() is TMP_Text tmp && !string.IsNullOrEmpty(tmp.text)) sb.Append(" \"").Append(tmp.text.Replace("\n", "\\n")).Append('"');
+		if (go.GetComponent<Text>() is Text ft && ft.font != null) sb.Append(" font=").Append(ft.font.name);
+		if (go.GetComponent<TMP_Text>() is TMP_Text fm && fm.font != null) sb.Append(" font=").Append(fm.font.name);
 		if (go.GetComponent<Toggle>() is Toggle t) sb.Append(" isOn=").Append(t.isOn);
 		if (go.GetComponent<Slider>() is Slider s) sb.Append(" value=").Append(s.value.ToString(CultureInfo.InvariantCulture));
 		if (go.GetComponent<Dropdown>() is Dropdown d) sb.Append(" value=").Append(d.value).Append(" options=").Append(string.Join("|", d.options.Select(o => o.text)));

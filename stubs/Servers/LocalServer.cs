@@ -26,6 +26,7 @@ namespace Servers
         readonly object gate = new object();
         Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
         string time;
+        DateTime scanned;
         JArray accounts = new JArray();
         readonly Dictionary<string, string> accessTokens = new Dictionary<string, string>();
         readonly Dictionary<string, string> refreshTokens = new Dictionary<string, string>();
@@ -39,13 +40,8 @@ namespace Servers
         /// <summary>Loads the data folder and listens; port 0 picks a free port. Returns the port.</summary>
         public int Start(int port = 0)
         {
-            string dir = Path.Combine(DataDir, "public_new");
-            files = Directory.Exists(dir)
-                ? Directory.GetFiles(dir).ToDictionary(Path.GetFileName, File.ReadAllBytes)
-                : new Dictionary<string, byte[]>();
-            time = Directory.Exists(dir) && files.Count > 0
-                ? Directory.GetFiles(dir).Max(File.GetLastWriteTimeUtc).ToString("yyyy-MM-dd HH:mm:ss")
-                : "0";
+            time = "0";
+            Scan();
             string acc = Path.Combine(DataDir, "accounts.json");
             accounts = File.Exists(acc) ? JArray.Parse(File.ReadAllText(acc)) : new JArray();
             if (port == 0)
@@ -75,6 +71,28 @@ namespace Servers
                 files[name] = Encoding.UTF8.GetBytes(content);
                 time = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss.fff");
             }
+        }
+
+        /// <summary>Reads the files of public_new/ written since the last look (all of them at start); the newest
+        /// write time is the update time. Called at start and at each request for the update time, so a file
+        /// changed on disk while the server runs is served anew.</summary>
+        void Scan()
+        {
+            string dir = Path.Combine(DataDir, "public_new");
+            if (!Directory.Exists(dir))
+                return;
+            DateTime since = scanned;
+            foreach (string file in Directory.GetFiles(dir))
+            {
+                DateTime written = File.GetLastWriteTimeUtc(file);
+                if (written <= since)
+                    continue;
+                files[Path.GetFileName(file)] = File.ReadAllBytes(file);
+                if (written > scanned)
+                    scanned = written;
+            }
+            if (scanned > since)
+                time = scanned.ToString("yyyy-MM-dd HH:mm:ss.fff");
         }
 
         void Loop()
@@ -127,6 +145,11 @@ namespace Servers
 
         Reply Route(string host, string path, Dictionary<string, string> query, string method, string body)
         {
+            // errors.json in the data folder, {"<host>/<path>": <status>}, makes a path answer that HTTP status;
+            // read at each request, so it can be written and removed while the server runs.
+            string errors = Path.Combine(DataDir, "errors.json");
+            if (File.Exists(errors) && JObject.Parse(File.ReadAllText(errors))[host + "/" + path] is JToken status)
+                return Json(new JObject { ["message"] = "error " + status }, (int)status);
             switch (host)
             {
                 case "map.example":
@@ -150,7 +173,10 @@ namespace Servers
         Reply HotUpdate(string path)
         {
             if (path == "update_time_new.json")
+            {
+                Scan();
                 return Json(new JObject { ["time"] = time });
+            }
             if (path == "file_md5_new.json")
                 return Json(JObject.FromObject(files.ToDictionary(f => f.Key, f => Md5(f.Value))));
             if (path.StartsWith("public_new/") && files.TryGetValue(path.Substring("public_new/".Length), out byte[] data))
