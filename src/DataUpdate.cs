@@ -102,7 +102,7 @@ public class DataUpdate : MonoBehaviour
                     text.ReSetText();
                     Close();
                 }
-                else if (unityWebRequest.result == UnityWebRequest.Result.DataProcessingError)
+                else if (unityWebRequest.result == UnityWebRequest.Result.DataProcessingError || unityWebRequest.result == UnityWebRequest.Result.ProtocolError)
                 {
                     text.key = "点位更新失败，错误：\n{0}";
                     text.args = unityWebRequest.downloadHandler.text;

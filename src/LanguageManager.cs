@@ -115,7 +115,7 @@ public class LanguageManager : MonoBehaviour
                             {
                                 // Recording the hash lets later switches to this language skip the
                                 // download while the remote hash stays the same.
-                                DownloadJson.Instance.localLangJson.Add(language.langCode + ".json", language.md5Hash);
+                                DownloadJson.Instance.localLangJson[language.langCode + ".json"] = language.md5Hash;
                                 DownloadJson.Instance.SaveJson();
                                 LangExDic = ParseJson<Dictionary<string, string>>(PlayerPref.GetString("Language"));
                                 if (ReSetLanguage != null)

@@ -3,6 +3,7 @@
  * Handlers are wired as method groups on the prefab's own components (or through ArgCall), so each
  * clone calls its own copy.
  */
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.U2D;
@@ -106,6 +107,11 @@ public static class Prefabs
         TranslationTipsController tip = go.AddComponent<TranslationTipsController>();
         tip.canvasGroup = SceneKit.Group(go, 0);
         tip.text = SceneKit.Text("Text", go.transform);
+        tip.text.gameObject.AddComponent<FontSetting>();
+        TextMeshProUGUI title = SceneKit.UI("Title", go.transform).AddComponent<TextMeshProUGUI>();
+        title.text = "翻译说明";
+        title.gameObject.AddComponent<TranslationTextMeshPro>().key = title.text;
+        title.gameObject.AddComponent<FontSettingMeshPro>();
         SceneKit.Button("关闭", go.transform, tip.Close, "关闭");
         return go;
     }

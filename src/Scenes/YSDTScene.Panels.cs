@@ -103,6 +103,10 @@ public static partial class YSDTScene
         language.dropdown = dropdown;
         language.ratioTranslated = SceneKit.Text("翻译进度", dropdown.transform);
         dropdown.onValueChanged.AddListener(language.OnLanguageChanged);
+        dropdown.captionText.gameObject.AddComponent<FontSetting>();
+        language.ratioTranslated.gameObject.AddComponent<FontSetting>();
+        b = SceneKit.Button("翻译说明", panel, null, "翻译说明");
+        b.onClick.AddListener(b.gameObject.AddComponent<OpenLanguageSetting>().Open);
     }
 
     static GitFunction Account(Transform canvas)
