@@ -26,7 +26,7 @@ public class StartUpTests : IDisposable
 		var commands = new[] { "until " + Entries + " 90" }.Concat(Enumerable.Repeat(new[] { "wait 1", "tree JumpScene" }, 20).SelectMany(c => c));
 		PlayerRun run = PlayerRun.Start(path, web, commands.Append("tree Canvas/筛选/物品").ToArray());
 		Assert.DoesNotContain("Exception", run.Log);
-		Assert.Equal(new[] { "area.json", "icon.json", "item.json", "poi.json", "type.json" },
+		Assert.Equal(new[] { "area.json", "icon.json", "item.json", "poi.json", "type.json", "type.json.7z" },
 			Directory.GetFiles(DataDir(path)).Select(Path.GetFileName).OrderBy(n => n));
 		Assert.Contains("Title [Text, TranslationText] \"铁矿\"", run.Output);
 		Assert.Contains("Index [Text] \"0/4\"", run.Output);
@@ -44,7 +44,7 @@ public class StartUpTests : IDisposable
 		PlayerRun run = PlayerRun.Start(path, web, "until " + Entries + " 90");
 		Assert.DoesNotContain("Exception", run.Log);
 		var changed = before.Where(f => File.GetLastWriteTimeUtc(f.Key) != f.Value).Select(f => Path.GetFileName(f.Key));
-		Assert.Equal(new[] { "area.json" }, changed);
+		Assert.Equal(new[] { "area.json", "type.json" }, changed.OrderBy(n => n)); // type.json is extracted from its archive at each start
 		Assert.Contains(" ]", File.ReadAllText(Path.Combine(DataDir(path), "area.json")));
 	}
 
