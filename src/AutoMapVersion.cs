@@ -76,7 +76,7 @@ public class AutoMapVersion : MonoBehaviour, IPointerClickHandler
                         FileInfo[] files = root.GetFiles("*", SearchOption.AllDirectories);
                         for (int i = 0; i < files.Length; i++)
                         {
-                            if (!cvAutoTrack.Instance.loadedVersion.Contains(files[i].DirectoryName.Split('\\').Last()) && files[i].Name != "version.json")
+                            if (!cvAutoTrack.Instance.loadedVersion.Contains(files[i].DirectoryName.Split('\\', '/').Last()) && files[i].Name != "version.json")
                             {
                                 File.Delete(files[i].FullName);
                             }
@@ -168,20 +168,20 @@ public class AutoMapVersion : MonoBehaviour, IPointerClickHandler
                    FileInfo[] files = root.GetFiles("CVAUTOTRACK.dll", SearchOption.AllDirectories);
                    for (int i = 0; i < files.Length; i++)
                    {
-                       if (!vcerlist.Contains(files[i].DirectoryName.Split('\\').Last()))
+                       if (!vcerlist.Contains(files[i].DirectoryName.Split('\\', '/').Last()))
                        {
-                           dropdown.options.Add(new Dropdown.OptionData(files[i].DirectoryName.Split('\\').Last() + " " + CommonTools.SetTranslation("（✓）")));
-                           versionList.Add(files[i].DirectoryName.Split('\\').Last());
+                           dropdown.options.Add(new Dropdown.OptionData(files[i].DirectoryName.Split('\\', '/').Last() + " " + CommonTools.SetTranslation("（✓）")));
+                           versionList.Add(files[i].DirectoryName.Split('\\', '/').Last());
 
                            if (versionList.Last() == cvAutoTrack.Instance.localVersion)
                            {
                                dropdown.SetValueWithoutNotify(dropdown.options.Count - 1);
-                               dropdown.captionText.text = files[i].DirectoryName.Split('\\').Last();
+                               dropdown.captionText.text = files[i].DirectoryName.Split('\\', '/').Last();
                            }
                        }
                        else
                        {
-                           dropdown.options[vcerlist.IndexOf(files[i].DirectoryName.Split('\\').Last())].text = files[i].DirectoryName.Split('\\').Last() + " " + CommonTools.SetTranslation("（✓）");
+                           dropdown.options[vcerlist.IndexOf(files[i].DirectoryName.Split('\\', '/').Last())].text = files[i].DirectoryName.Split('\\', '/').Last() + " " + CommonTools.SetTranslation("（✓）");
                        }
                    }
                }

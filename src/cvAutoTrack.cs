@@ -2,11 +2,12 @@
  * Manager of the auto-tracking library (CVAUTOTRACK.dll). Each version lives in
  * persistentDataPath/DLL/<version>/ (CVAUTOTRACK.dll and version.json, the version's entry of the
  * server list); the chosen one is kept in PlayerPrefs. ChangeVersion downloads a missing version
- * (with a DownloadTipController popup that can cancel it) and loads it; init_dll/UnloadDLL load and
- * free the library and raise initComplete/unloadComplete. The tracking calls come from
- * AutoMapSwitch's thread, so they and the unloading take turns.
+ * (with a DownloadTipController popup that shows the progress and can cancel it) and loads it;
+ * init_dll/UnloadDLL load and free the library and raise initComplete/unloadComplete. The tracking
+ * calls come from AutoMapSwitch's thread, so they and the unloading take turns.
  */
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -24,6 +25,7 @@ namespace cvAutoTrackCSharpImpl
             public bool isDownloading;
             public string version;
             public string message;
+            public float progress;
             public DownloadTipController tips;
             public int id;
 
@@ -43,7 +45,17 @@ namespace cvAutoTrackCSharpImpl
                     };
                 }
                 tips.text.text = version;
-                tips.text2.text = CommonTools.SetTranslation(this.message);
+                tips.tips.ReSetText(this.message);
+                SetProgress(progress);
+            }
+
+            public void SetProgress(float progress)
+            {
+                this.progress = progress;
+                if (tips != null)
+                {
+                    tips.text2.text = (progress * 100).ToString("0") + "%";
+                }
             }
         }
 
@@ -193,28 +205,42 @@ namespace cvAutoTrackCSharpImpl
             int id = ++downLoad.id;
             downLoad.isDownloading = true;
             downLoad.version = version;
+            downLoad.progress = 0;
             downLoad.CreateTips("正在下载自动追踪模块");
-            MyUnityWebRequest.Instance.DownloadFile(Server + version + "/CVAUTOTRACK.dll", path + ".download", res =>
+            MyUnityWebRequest.Instance.StartCoroutine(Download(version, json, id));
+        }
+
+        // a cancel (another id) aborts the request
+        private IEnumerator Download(string version, JObject json, int id)
+        {
+            string path = DllPath(version);
+            UnityWebRequest request = UnityWebRequest.Get(Server + version + "/CVAUTOTRACK.dll");
+            request.SendWebRequest();
+            while (!request.isDone && id == downLoad.id)
             {
-                if (id != downLoad.id)
-                {
-                    File.Delete(path + ".download");
-                    return;
-                }
-                downLoad.isDownloading = false;
-                if (res.result != UnityWebRequest.Result.Success)
-                {
-                    downLoad.CreateTips("自动追踪模块下载失败");
-                    return;
-                }
-                File.Move(path + ".download", path, true);
-                File.WriteAllText(Path.Combine(Path.GetDirectoryName(path), "version.json"), json.ToString());
-                if (downLoad.tips != null)
-                {
-                    downLoad.tips.Close();
-                }
-                ChangeVersion(version);
-            });
+                downLoad.SetProgress(request.downloadProgress);
+                yield return null;
+            }
+            if (id != downLoad.id)
+            {
+                request.Abort();
+                yield break;
+            }
+            downLoad.isDownloading = false;
+            if (request.result != UnityWebRequest.Result.Success)
+            {
+                downLoad.CreateTips("自动追踪模块下载失败");
+                yield break;
+            }
+            downLoad.SetProgress(1);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllBytes(path, request.downloadHandler.data);
+            File.WriteAllText(Path.Combine(Path.GetDirectoryName(path), "version.json"), json.ToString());
+            if (downLoad.tips != null)
+            {
+                downLoad.tips.Close();
+            }
+            ChangeVersion(version);
         }
     }
 }

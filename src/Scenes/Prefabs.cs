@@ -16,6 +16,7 @@ public static class Prefabs
         Registry.RegisterAsset("Content_Atlas.spriteatlas", () => new SpriteAtlas("Content_Atlas", new[] { "icon_find", "icon_not" }));
         Registry.RegisterAsset("Tips.prefab", Tips);
         Registry.RegisterAsset("DoubleTips.prefab", DoubleTips);
+        Registry.RegisterAsset("DownloadTips.prefab", DownloadTips);
         Registry.RegisterAsset("Loading.prefab", () => SceneKit.Canvas("Loading", 500).gameObject);
         Registry.RegisterAsset("Login.prefab", Login);
         Registry.RegisterAsset("Input.prefab", InputDialog);
@@ -64,6 +65,22 @@ public static class Prefabs
         Button cancel = SceneKit.Button("取消", go.transform, null, "取消");
         cancel.onClick.AddListener(ArgCall.Of(cancel.gameObject, tips, "Close", false));
         tips.textCancel = cancel.GetComponentInChildren<TranslationText>();
+        return go;
+    }
+
+    /// <summary>The tracker library download popup: version, message, progress and the cancel button.</summary>
+    static GameObject DownloadTips()
+    {
+        Canvas canvas = SceneKit.Canvas("DownloadTips", 1000);
+        GameObject go = canvas.gameObject;
+        DownloadTipController tips = go.AddComponent<DownloadTipController>();
+        tips.canvas = canvas;
+        tips.canvasScaler = go.GetComponent<CanvasScaler>();
+        tips.canvasGroup = SceneKit.Group(go);
+        tips.text = SceneKit.Text("版本", go.transform);
+        tips.tips = SceneKit.Text("提示", go.transform, "", true).GetComponent<TranslationText>();
+        tips.text2 = SceneKit.Text("进度", go.transform);
+        SceneKit.Button("取消下载", go.transform, tips.CancelDownload, "取消下载");
         return go;
     }
 

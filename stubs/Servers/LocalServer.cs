@@ -93,6 +93,7 @@ namespace Servers
             public int Status = 200;
             public byte[] Body = new byte[0];
             public string Type = "application/json; charset=utf-8";
+            public int Pause; // ms between the 20 parts of a slowly sent body
         }
 
         void Handle(HttpListenerContext ctx)
@@ -119,7 +120,12 @@ namespace Servers
                 ctx.Response.ContentType = reply.Type;
                 ctx.Response.Headers["Date"] = DateTime.UtcNow.ToString("r");
                 ctx.Response.ContentLength64 = reply.Body.Length;
-                ctx.Response.OutputStream.Write(reply.Body, 0, reply.Body.Length);
+                for (int at = 0, part = reply.Pause > 0 ? reply.Body.Length / 20 + 1 : reply.Body.Length; at < reply.Body.Length; at += part)
+                {
+                    ctx.Response.OutputStream.Write(reply.Body, at, Math.Min(part, reply.Body.Length - at));
+                    ctx.Response.OutputStream.Flush();
+                    Thread.Sleep(reply.Pause);
+                }
                 ctx.Response.Close();
             }
             catch { }
@@ -140,10 +146,18 @@ namespace Servers
                 case "gitee.com":
                     return Gitee(path, query, method, body);
                 case "download.api.tracker.example":
-                    string file = Path.Combine(DataDir, "tracker", path == "cvAutoTrack/list" ? "list.json" : path);
-                    return File.Exists(file) ? new Reply { Body = File.ReadAllBytes(file), Type = path.EndsWith(".json") || path == "cvAutoTrack/list" ? "application/json" : "application/octet-stream" } : NotFound();
+                    string file = Path.Combine(DataDir, "tracker", path == "cvAutoTrack/list" ? "list.json" : ListedVersion(path) ? "CVAUTOTRACK.dll" : path);
+                    return File.Exists(file) ? new Reply { Body = File.ReadAllBytes(file), Type = path.EndsWith(".json") || path == "cvAutoTrack/list" ? "application/json" : "application/octet-stream", Pause = file.EndsWith(".dll") ? 100 : 0 } : NotFound();
             }
             return NotFound();
+        }
+
+        // cvAutoTrack/<version>/CVAUTOTRACK.dll of a version in tracker/list.json: the built stand-in library
+        bool ListedVersion(string path)
+        {
+            string[] p = path.Split('/');
+            return p.Length == 3 && p[0] == "cvAutoTrack" && p[2] == "CVAUTOTRACK.dll"
+                && JArray.Parse(File.ReadAllText(Path.Combine(DataDir, "tracker", "list.json"))).Any(v => (string)v["version"] == p[1]);
         }
 
         // ---- map.example/HotUpdate ----

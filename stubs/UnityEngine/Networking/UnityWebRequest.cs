@@ -19,6 +19,7 @@ namespace UnityEngine.Networking
         Dictionary<string, string> responseHeaders;
         CancellationTokenSource cts;
         volatile bool done, aborted;
+        long length, received; // body bytes announced and read so far
 
         public string url { get; set; }
         public string method { get; set; } = "GET";
@@ -29,7 +30,7 @@ namespace UnityEngine.Networking
         public string error { get; private set; }
         public long responseCode { get; private set; }
         public bool isDone => done;
-        public float downloadProgress => done ? 1f : 0f;
+        public float downloadProgress => done ? 1f : length > 0 ? (float)received / length : 0f;
 
         public UnityWebRequest() { }
         public UnityWebRequest(string url) { this.url = url; }
@@ -90,7 +91,12 @@ namespace UnityEngine.Networking
                     req.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
                 }
                 using var resp = await client.SendAsync(req, HttpCompletionOption.ResponseHeadersRead, cts.Token);
-                byte[] body = await resp.Content.ReadAsByteArrayAsync(cts.Token);
+                length = resp.Content.Headers.ContentLength ?? 0;
+                var stream = await resp.Content.ReadAsStreamAsync(cts.Token);
+                var buffer = new System.IO.MemoryStream();
+                byte[] chunk = new byte[8192];
+                for (int n; (n = await stream.ReadAsync(chunk, cts.Token)) > 0; received = buffer.Length) buffer.Write(chunk, 0, n);
+                byte[] body = buffer.ToArray();
                 responseCode = (long)resp.StatusCode;
                 responseHeaders = resp.Headers.Concat(resp.Content.Headers).ToDictionary(h => h.Key, h => string.Join(", ", h.Value), StringComparer.OrdinalIgnoreCase);
                 string handlerError = downloadHandler?.Complete(body);
