@@ -15,7 +15,7 @@ public static partial class YSDTScene
     {
         ItemAreaController areas = SceneKit.UI("地区", canvas).AddComponent<ItemAreaController>();
         areas.area = Area.MD;
-        areas.map = Map.地图;
+        areas.map = Map.提瓦特大陆;
         areas.childArea = (RectTransform)SceneKit.UI("列表", areas.transform).transform;
         var maps = new Dictionary<Area, Map> { { Area.YXG, Map.渊下宫 }, { Area.SJLXJ, Map.三界路飨祭 }, { Area.DXKQ, Map.地下矿区 }, { Area.LXSJ, Map.琉形蜃境 } };
         var world = new ItemAreaController.AreaList();
@@ -25,7 +25,7 @@ public static partial class YSDTScene
             if (maps.ContainsKey(area))
                 areas.listArea.Add(new ItemAreaController.AreaList { areaMapList = { { area, maps[area] } } });
             else
-                world.areaMapList.Add(area, Map.地图);
+                world.areaMapList.Add(area, Map.提瓦特大陆);
             string name = area.ToString();
             SceneKit.Button(name, areas.childArea, () => areas.Click(name), name);
         }
@@ -194,12 +194,17 @@ public static partial class YSDTScene
         auto.buttonTrigger = t;
         b.onClick.AddListener(auto.Switch);
         auto.UID = SceneKit.Text("UID", panel);
+        auto.UID.gameObject.SetActive(false);
         auto.autoMap = SceneKit.Obj("自动追踪", map).transform;
         auto.selfPosition = SceneKit.Obj("位置", auto.autoMap, false);
         auto.selfPosition.AddComponent<SpriteRenderer>().sprite = SceneKit.Blank("self");
         auto.selfRotation = SceneKit.Obj("朝向", auto.selfPosition.transform);
         auto.selfDirection = SceneKit.Obj("视角", auto.selfPosition.transform);
         auto.STmarkers = SceneKit.Obj("静态点位", map).transform;
+        SceneKit.Button("截图", panel, auto.Capture, "截图");
+        SceneKit.Button("日志文件夹", panel, auto.OpenLogDictionary, "日志文件夹");
+        SceneKit.Button("截图文件夹", panel, auto.OpenCaptureDictionary, "截图文件夹");
+        PlayerPointer(auto);
 
         Dropdown versions = SceneKit.Dropdown("版本", panel);
         AutoMapVersion version = versions.gameObject.AddComponent<AutoMapVersion>();
@@ -216,6 +221,24 @@ public static partial class YSDTScene
         capture.onValueChanged.AddListener(type.OnAutoMapTypeChanged);
         SceneKit.Trigger(capture.gameObject, EventTriggerType.PointerClick, type.OnClick);
         return auto;
+    }
+
+    /// <summary>The arrow at the screen's edge that points to the tracked player while off screen; a click flies there.</summary>
+    static void PlayerPointer(AutoMapSwitch auto)
+    {
+        Canvas canvas = SceneKit.Canvas("玩家指示", 10);
+        canvas.renderMode = RenderMode.ScreenSpaceCamera;
+        canvas.worldCamera = Camera.main;
+        userRotation pointer = canvas.gameObject.AddComponent<userRotation>();
+        pointer.canvasGroup = SceneKit.Group(canvas.gameObject, 0);
+        pointer.canvas = (RectTransform)canvas.transform;
+        pointer.maincamera = Camera.main;
+        pointer.mainCamera = Camera.main.transform;
+        pointer.currentLoc = auto.selfPosition.transform;
+        pointer.currentRot = auto.selfDirection.transform;
+        pointer.LocPosition = (RectTransform)SceneKit.Button("位置", canvas.transform, pointer.Move).transform;
+        pointer.LocRotation = (RectTransform)SceneKit.Image("指向", pointer.LocPosition, "pointer").transform;
+        pointer.image = (RectTransform)SceneKit.Image("朝向", pointer.LocPosition, "self").transform;
     }
 
     static void Saves(Transform canvas)

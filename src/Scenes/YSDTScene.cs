@@ -1,13 +1,14 @@
 /*
  * The "YSDT" scene: the map. Top-level objects (the paths that tree/click use):
  *   EventSystem, Main Camera, GameController,
- *   Map        world: one layer per Map (Map/<map>), area points (Map/地区/<area>), 传送点 and 地下
+ *   Map        world: one layer per Map (Map/<map>; 地图 in front at start, the main areas lie on
+ *              提瓦特大陆), area points (Map/地区/<area>), 传送点 and 地下
  *              layers, 自动追踪 (the tracked position), 静态点位
  *   MapCanvas  the map switch transition
  *   Canvas     缩放 (zoom slider), 点击地图 (empty-map clicks), 筛选 (filter panel: 类型, 物品, 宝箱,
  *              隐藏), 选中 (chip bar), 地区 (area picker), 设置 (switches, 语言), 账号, 绘制,
  *              自动追踪, 存档, 数据更新, 左侧感应
- *   MouseTips, AutoLoading, JumpScene (the loading overlay)
+ *   玩家指示 (the arrow to the tracked player), MouseTips, AutoLoading, JumpScene (the loading overlay)
  * The panels are built in YSDTScene.Panels.cs.
  */
 using System;
@@ -41,6 +42,7 @@ public static partial class YSDTScene
         Transform chips = Filters(canvas.transform, areas);
         Maps(map, areas, autoMap, chips);
         Settings(canvas.transform, map);
+        autoMap.backgroundSwitch = canvas.GetComponentInChildren<BackgroundSwitch>(true);
         GitFunction git = Account(canvas.transform);
         Drawing(canvas.transform, map);
         Saves(canvas.transform);

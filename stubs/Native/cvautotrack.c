@@ -1,12 +1,20 @@
 /* Stand-in for the tracker library (CVAUTOTRACK.dll). Instead of reading the game's screen it reads,
  * at each call, the flat JSON file named by env UNITY_TRACKER_FILE, e.g.
  *   {"x": 100.5, "y": -20, "map": 0, "direction": 90, "rotation": 45, "uid": 100000001}
- * A getter fails (returns 0) before init, when the file is missing or when its field is absent. */
+ * A getter fails (returns 0) before init, when the file is missing or when its field is absent.
+ * In the working directory, init writes the cache that AutoMapVersion.DeleteCache deletes
+ * (cvAutoTrack_Cache.xml), and the calls that change the library's state are noted in autoTrack.log. */
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 
-static int inited, dx11;
+static int inited;
+
+static void note(const char *line)
+{
+	FILE *f = fopen("autoTrack.log", "a");
+	if (f) { fprintf(f, "%s\n", line); fclose(f); }
+}
 
 static int field(const char *key, double *v)
 {
@@ -26,10 +34,17 @@ static int field(const char *key, double *v)
 	return end != p;
 }
 
-int init(void) { return inited = 1; }
-int uninit(void) { inited = 0; return 1; }
-int SetUseBitbltCaptureMode(void) { dx11 = 0; return 1; }
-int SetUseDx11CaptureMode(void) { dx11 = 1; return 1; }
+int init(void)
+{
+	FILE *f;
+	if (inited) return 1;
+	if ((f = fopen("cvAutoTrack_Cache.xml", "w"))) { fputs("<cache/>\n", f); fclose(f); }
+	note("init");
+	return inited = 1;
+}
+int uninit(void) { note("uninit"); inited = 0; return 1; }
+int SetUseBitbltCaptureMode(void) { note("capture mode: BitBlt"); return 1; }
+int SetUseDx11CaptureMode(void) { note("capture mode: DX11"); return 1; }
 
 int GetPositionOfMap(double *x, double *y, int *map)
 {
@@ -62,5 +77,6 @@ int DebugCapture(void)
 	if (!field("x", &x) || !(f = fopen("Capture.png", "wb"))) return 0;
 	fwrite(png, 1, sizeof png - 1, f);
 	fclose(f);
+	note("capture saved: Capture.png");
 	return 1;
 }

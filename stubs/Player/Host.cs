@@ -198,6 +198,14 @@ public static class Host
 		if (go.GetComponent<InputField>() is InputField f) sb.Append(" text=\"").Append(f.text).Append('"');
 		if (go.GetComponent<AudioSource>() is AudioSource audio) sb.Append(" mute=").Append(audio.mute);
 		if (go.GetComponent<CanvasGroup>() is CanvasGroup g) sb.Append(" alpha=").Append(g.alpha.ToString("0.##", CultureInfo.InvariantCulture));
+		// World objects (outside screen-space canvases): position; a turned object: the angle of its x axis.
+		if (go.GetComponentInParent<Canvas>() is not Canvas c || c.renderMode == RenderMode.WorldSpace)
+		{
+			Vector3 p = go.transform.position;
+			sb.Append(FormattableString.Invariant($" pos=({p.x:0.#}, {p.y:0.#}, {p.z:0.#})"));
+		}
+		float angle = Mathf.Atan2(go.transform.right.y, go.transform.right.x) * Mathf.Rad2Deg;
+		if (Mathf.Abs(angle) >= 0.5f) sb.Append(" rot=").Append(angle.ToString("0", CultureInfo.InvariantCulture));
 		sb.Append('\n');
 		foreach (Transform child in go.transform) Write(sb, child.gameObject, depth + 1);
 	}

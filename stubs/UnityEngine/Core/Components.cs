@@ -1,5 +1,5 @@
 // Stand-in for Unity's built-in components: Camera (orthographic projection), renderers with visibility
-// messages, 2D colliders, Animator, AudioSource, Canvas and CanvasGroup.
+// messages, 2D colliders, Animator, AudioSource, Canvas (a camera canvas placed before its camera) and CanvasGroup.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -154,6 +154,21 @@ namespace UnityEngine
 		public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
 		public Canvas rootCanvas => transform.parent?.GetComponentInParent<Canvas>()?.rootCanvas ?? this;
 		public static void ForceUpdateCanvases() { }
+
+		/// <summary>Places each root canvas in ScreenSpaceCamera mode as Unity does: planeDistance in front of its camera,
+		/// one canvas unit a screen pixel, its rectangle the screen's size.</summary>
+		internal static void FollowCameras()
+		{
+			foreach (Canvas c in Object.FindObjectsOfType<Canvas>())
+			{
+				if (c.renderMode != RenderMode.ScreenSpaceCamera || c.worldCamera == null || !c.isRootCanvas) continue;
+				RectTransform rt = (RectTransform)c.transform;
+				rt.anchorMin = rt.anchorMax = Vector2.zero;
+				rt.sizeDelta = new Vector2(Screen.width, Screen.height);
+				rt.position = c.worldCamera.transform.position + c.worldCamera.transform.forward * c.planeDistance;
+				rt.localScale = Vector3.one * (2f * c.worldCamera.orthographicSize / Screen.height);
+			}
+		}
 	}
 
 	public class CanvasGroup : Behaviour

@@ -55,6 +55,7 @@ namespace UnityEngine
 			foreach (var t in timers.Where(t => t.at <= Time.time).ToList()) { timers.Remove(t); Safe(t.action); }
 			Coroutines.Tick(false);
 			context.Drain();
+			Canvas.FollowCameras();
 			Message("LateUpdate");
 			Visibility.Update();
 			Coroutines.Tick(true);
