@@ -232,7 +232,6 @@ namespace cvAutoTrackCSharpImpl
                 downLoad.CreateTips("自动追踪模块下载失败");
                 yield break;
             }
-            downLoad.SetProgress(1);
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllBytes(path, request.downloadHandler.data);
             File.WriteAllText(Path.Combine(Path.GetDirectoryName(path), "version.json"), json.ToString());
