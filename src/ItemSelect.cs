@@ -135,7 +135,7 @@ public class ItemSelect : MonoBehaviour, IPointerDownHandler
             {
                 string name = iconURL.Split('/').Last();
                 icon.sprite = atlas.GetSprite("-1");
-                MyUnityWebRequest.Instance.DownloadFile(iconURL,Application.persistentDataPath + "/Resources/POI_ICON_API/temp/" + name,res =>
+                MyUnityWebRequest.Instance.DownloadFile(iconURL,Application.persistentDataPath + "/Resources/POI_ICON_API/" + name,res =>
                 {
                     if (res.result == UnityEngine.Networking.UnityWebRequest.Result.Success)
                     {

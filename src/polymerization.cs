@@ -213,6 +213,7 @@ public class polymerization : MonoBehaviour
                     poi.isQDExtra = false;
                     poi.SetAlpha();
                 }
+                if (poiGO == null) continue;
 
                 float tempX = 0;
                 float tempY = 0;

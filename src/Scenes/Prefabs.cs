@@ -192,13 +192,14 @@ public static class Prefabs
     static GameObject Point()
     {
         GameObject go = SceneKit.Obj("PointSP");
-        go.tag = "POIV";
+        go.tag = "POI";
         POIObj poi = go.AddComponent<POIObj>();
         BoxCollider2D collider = go.AddComponent<BoxCollider2D>();
         IconRefresh icons = go.AddComponent<IconRefresh>();
         icons.pOIObj = poi;
         icons.defaultSprite = SceneKit.Blank("poi_default");
-        icons.Outside = SceneKit.Obj("Outside", go.transform).AddComponent<SpriteRenderer>();
+        icons.Outside = go.AddComponent<SpriteRenderer>();
+        icons.Outside.sprite = icons.defaultSprite;
         icons.Inside = SceneKit.Obj("Inside", go.transform).AddComponent<SpriteRenderer>();
         icons.TempSide = SceneKit.Obj("TempSide", go.transform).AddComponent<SpriteRenderer>();
         FixSize fix = go.AddComponent<FixSize>();

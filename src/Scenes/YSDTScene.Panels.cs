@@ -66,7 +66,22 @@ public static partial class YSDTScene
         under.isOpen = false;
         under.buttonTrigger = t;
         under.canvas = new[] { (RectTransform)SceneKit.UI("地下", map).transform };
+        under.canvas[0].localPosition = new Vector3(0, 0, 1000);
         b.onClick.AddListener(under.Switch);
+        UndergroundLayers(panel, under.canvas[0]);
+
+        t = Switch("自动洞口", panel, true, out b);
+        ButtonSwitch caves = b.gameObject.AddComponent<ButtonSwitch>();
+        caves.buttonTrigger = t;
+        caves.saveKey = "AutoUnderDK";
+        b.onClick.AddListener(caves.Switch);
+
+        t = Switch("自动分层", panel, false, out b);
+        ButtonSwitch layerSwitch = b.gameObject.AddComponent<ButtonSwitch>();
+        layerSwitch.isOpen = false;
+        layerSwitch.buttonTrigger = t;
+        layerSwitch.saveKey = "AutoUnderLayer";
+        b.onClick.AddListener(layerSwitch.Switch);
 
         t = Switch("声音", panel, true, out b);
         SoundSwitch sound = b.gameObject.AddComponent<SoundSwitch>();
@@ -103,6 +118,26 @@ public static partial class YSDTScene
         language.dropdown = dropdown;
         language.ratioTranslated = SceneKit.Text("翻译进度", dropdown.transform);
         dropdown.onValueChanged.AddListener(language.OnLanguageChanged);
+    }
+
+    /// <summary>The underground layers (canvases under the underground map) and their toggles, one on top at a time.</summary>
+    static void UndergroundLayers(Transform panel, Transform underground)
+    {
+        GameObject group = SceneKit.UI("地下层", panel);
+        group.AddComponent<ToggleGroup>().allowSwitchOff = true;
+        group.AddComponent<UndergroundSwitchParent>();
+        foreach (string name in new[] { "层1", "层2" })
+        {
+            Canvas layer = SceneKit.UI(name, underground).AddComponent<Canvas>();
+            layer.renderMode = RenderMode.WorldSpace;
+            layer.sortingOrder = -9999;
+            Toggle toggle = SceneKit.Toggle(name, group.transform);
+            toggle.group = group.GetComponent<ToggleGroup>();
+            UndergroundSwitchChild child = toggle.gameObject.AddComponent<UndergroundSwitchChild>();
+            child.layer = layer;
+            child.hideIndex = -95;
+            toggle.onValueChanged.AddListener(child.Top);
+        }
     }
 
     static GitFunction Account(Transform canvas)

@@ -7,7 +7,7 @@
  *   Canvas     缩放 (zoom slider), 点击地图 (empty-map clicks), 筛选 (filter panel: 类型, 物品, 宝箱,
  *              隐藏), 选中 (chip bar), 地区 (area picker), 设置 (switches, 语言), 账号, 绘制,
  *              自动追踪, 存档, 数据更新, 左侧感应
- *   MouseTips, AutoLoading, JumpScene (the loading overlay)
+ *   QDController (the island forms), MouseTips, AutoLoading, JumpScene (the loading overlay)
  * The panels are built in YSDTScene.Panels.cs.
  */
 using System;
@@ -40,6 +40,7 @@ public static partial class YSDTScene
         AutoMapSwitch autoMap = AutoTracking(canvas.transform, map);
         Transform chips = Filters(canvas.transform, areas);
         Maps(map, areas, autoMap, chips);
+        Islands();
         Settings(canvas.transform, map);
         GitFunction git = Account(canvas.transform);
         Drawing(canvas.transform, map);
@@ -143,6 +144,14 @@ public static partial class YSDTScene
         all.cancelcontent = chipContent;
         bx.selectAll = all;
 
+        Slider scale = SceneKit.Slider("列表缩放", panel, 1);
+        ItemTrans trans = scale.gameObject.AddComponent<ItemTrans>();
+        trans.targetScale = scale;
+        trans.ContentList = new List<RectTransform> { itemContent, bx.Content };
+        scale.onValueChanged.AddListener(v => trans.ChangeScale());
+        SceneKit.Button("放大", scale.transform, () => trans.ChangeScaleByClick(true));
+        SceneKit.Button("缩小", scale.transform, () => trans.ChangeScaleByClick(false));
+
         Button showHide = SceneKit.Button("收起", panel);
         ItemShowHide itemShowHide = showHide.gameObject.AddComponent<ItemShowHide>();
         showHide.onClick.AddListener(itemShowHide.Click);
@@ -186,5 +195,17 @@ public static partial class YSDTScene
             point.position = points.TryGetValue(area, out Vector3 p) ? p : Vector3.zero;
             select.AreaTransform[area] = point;
         }
+    }
+
+    /// <summary>The island forms: each island with its form keys ("a-b", a and b from 1 to 3) and its current form.</summary>
+    static void Islands()
+    {
+        QDController qd = SceneKit.Obj("QDController").AddComponent<QDController>();
+        var forms = new Dictionary<string, List<GameObject>>();
+        for (int a = 1; a <= 3; a++)
+            for (int b = 1; b <= 3; b++)
+                forms.Add(a + "-" + b, new List<GameObject>());
+        qd.Name_ID_State_OBJ.Add("岛屿一", forms);
+        qd.Name_State.Add("岛屿一", "1-1");
     }
 }

@@ -38,17 +38,24 @@ public static class Host
 		return condition();
 	}
 
-	/// <summary>An object by its path of names from a scene root, inactive ones included.</summary>
+	/// <summary>An object by its path of names from a scene root, inactive ones included; "name#n" is the n-th (from 0) of that name.</summary>
 	public static GameObject Find(string path)
 	{
 		string[] parts = path.Trim('/').Split('/');
-		foreach (GameObject root in Object.FindObjectsOfType<Transform>(true).Where(t => t.parent == null).Select(t => t.gameObject))
+		foreach (Transform root in Named(Object.FindObjectsOfType<Transform>(true).Where(t => t.parent == null), parts[0]))
 		{
-			if (root.name != parts[0]) continue;
-			Transform t = parts.Length == 1 ? root.transform : root.transform.Find(string.Join("/", parts.Skip(1)));
+			Transform t = root;
+			foreach (string part in parts.Skip(1)) t = t == null ? null : Named(t.Cast<Transform>(), part).FirstOrDefault();
 			if (t != null) return t.gameObject;
 		}
 		throw new ArgumentException("no object at " + path);
+	}
+
+	static IEnumerable<Transform> Named(IEnumerable<Transform> ts, string part)
+	{
+		int i = part.LastIndexOf('#');
+		if (i > 0 && int.TryParse(part.Substring(i + 1), out int n)) return ts.Where(t => t.name == part.Substring(0, i)).Skip(n).Take(1);
+		return ts.Where(t => t.name == part);
 	}
 
 	/// <summary>Whether an active object stands at the path.</summary>
@@ -179,9 +186,21 @@ public static class Host
 		if (go.GetComponent<Dropdown>() is Dropdown d) sb.Append(" value=").Append(d.value).Append(" options=").Append(string.Join("|", d.options.Select(o => o.text)));
 		if (go.GetComponent<InputField>() is InputField f) sb.Append(" text=\"").Append(f.text).Append('"');
 		if (go.GetComponent<CanvasGroup>() is CanvasGroup g) sb.Append(" alpha=").Append(g.alpha.ToString("0.##", CultureInfo.InvariantCulture));
+		if (go.GetComponent<Image>() is Image image && image.sprite != null) sb.Append(" sprite=").Append(SpriteName(image.sprite));
+		if (go.GetComponent<SpriteRenderer>() is SpriteRenderer r) sb.Append(" sprite=").Append(SpriteName(r.sprite)).Append(" a=").Append(r.color.a.ToString("0.##", CultureInfo.InvariantCulture));
+		// World objects (outside screen-space canvases): position, and a canvas's sorting order.
+		if (go.GetComponentInParent<Canvas>() is not Canvas c || c.renderMode == RenderMode.WorldSpace)
+		{
+			Vector3 p = go.transform.position;
+			sb.Append(FormattableString.Invariant($" pos=({p.x:0.#}, {p.y:0.#}, {p.z:0.#})"));
+			if (go.GetComponent<Canvas>() is Canvas own) sb.Append(" order=").Append(own.sortingOrder);
+		}
 		sb.Append('\n');
 		foreach (Transform child in go.transform) Write(sb, child.gameObject, depth + 1);
 	}
+
+	/// <summary>A sprite's name; an unnamed one (made from a loaded image) by its instance id.</summary>
+	static string SpriteName(Sprite s) => s == null ? "none" : s.name.Length > 0 ? s.name : "#" + s.GetInstanceID();
 
 	/// <summary>Runs one console command; returns what it prints, and how long to wait before the next.</summary>
 	public static string Run(string line, out float wait)

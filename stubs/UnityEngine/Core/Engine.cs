@@ -41,8 +41,13 @@ namespace UnityEngine
 			Time.Advance(deltaTime);
 			Input.BeginFrame();
 			context.Drain();
-			foreach (Behaviour b in LiveBehaviours().Where(b => !b.started && b.isActiveAndEnabled).ToList())
-				if (!b.started && b.isActiveAndEnabled) { b.started = true; Message(b, "Start"); }
+			// Behaviours created by a Start start in the same frame too, before any Update.
+			for (bool any = true; any;)
+			{
+				any = false;
+				foreach (Behaviour b in LiveBehaviours().Where(b => !b.started && b.isActiveAndEnabled).ToList())
+					if (!b.started && b.isActiveAndEnabled) { any = true; b.started = true; Message(b, "Start"); }
+			}
 			Message("Update");
 			foreach (var inv in invokes.Where(i => i.at <= Time.time).ToList())
 			{

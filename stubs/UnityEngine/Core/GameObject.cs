@@ -26,7 +26,8 @@ namespace UnityEngine
 			foreach (Type t in components) AddComponent(t);
 		}
 
-		public Transform transform => (Transform)components[0];
+		// Like Unity, a destroyed object's members throw (its fake null still compares equal to null).
+		public Transform transform => destroyed ? throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it.") : (Transform)components[0];
 		public GameObject gameObject => this;
 		public bool activeSelf => active;
 		public bool activeInHierarchy => !destroyed && active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
@@ -116,6 +117,11 @@ namespace UnityEngine
 		}
 
 		public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.AllSceneObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
+	}
+
+	public class MissingReferenceException : Exception
+	{
+		public MissingReferenceException(string message) : base(message) { }
 	}
 
 	public class Component : Object
