@@ -70,18 +70,8 @@ public static partial class YSDTScene
         b.onClick.AddListener(under.Switch);
         UndergroundLayers(panel, under.canvas[0]);
 
-        t = Switch("自动洞口", panel, true, out b);
-        ButtonSwitch caves = b.gameObject.AddComponent<ButtonSwitch>();
-        caves.buttonTrigger = t;
-        caves.saveKey = "AutoUnderDK";
-        b.onClick.AddListener(caves.Switch);
-
-        t = Switch("自动分层", panel, false, out b);
-        ButtonSwitch layerSwitch = b.gameObject.AddComponent<ButtonSwitch>();
-        layerSwitch.isOpen = false;
-        layerSwitch.buttonTrigger = t;
-        layerSwitch.saveKey = "AutoUnderLayer";
-        b.onClick.AddListener(layerSwitch.Switch);
+        SavedSwitch("自动洞口", panel, true, "AutoUnderDK");
+        SavedSwitch("自动分层", panel, false, "AutoUnderLayer");
 
         t = Switch("声音", panel, true, out b);
         SoundSwitch sound = b.gameObject.AddComponent<SoundSwitch>();
@@ -118,6 +108,17 @@ public static partial class YSDTScene
         language.dropdown = dropdown;
         language.ratioTranslated = SceneKit.Text("翻译进度", dropdown.transform);
         dropdown.onValueChanged.AddListener(language.OnLanguageChanged);
+    }
+
+    /// <summary>A ButtonSwitch: an on/off setting saved under key.</summary>
+    static void SavedSwitch(string name, Transform panel, bool isOpen, string key)
+    {
+        ButtonTrigger t = Switch(name, panel, isOpen, out Button b);
+        ButtonSwitch saved = b.gameObject.AddComponent<ButtonSwitch>();
+        saved.isOpen = isOpen;
+        saved.buttonTrigger = t;
+        saved.saveKey = key;
+        b.onClick.AddListener(saved.Switch);
     }
 
     /// <summary>The underground layers (canvases under the underground map) and their toggles, one on top at a time.</summary>

@@ -26,7 +26,7 @@ namespace UnityEngine
 			foreach (Type t in components) AddComponent(t);
 		}
 
-		// Like Unity, a destroyed object's members throw (its fake null still compares equal to null).
+		// Like Unity, reaching a destroyed object's transform throws (its fake null still compares equal to null).
 		public Transform transform => destroyed ? throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it.") : (Transform)components[0];
 		public GameObject gameObject => this;
 		public bool activeSelf => active;
