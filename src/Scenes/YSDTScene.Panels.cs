@@ -89,7 +89,9 @@ public static partial class YSDTScene
         under.isOpen = false;
         under.buttonTrigger = t;
         under.canvas = new[] { (RectTransform)SceneKit.UI("地下", map).transform };
+        under.canvas[0].localPosition = new Vector3(0, 0, 1000);
         b.onClick.AddListener(under.Switch);
+        UndergroundLayers(panel, under.canvas[0]);
 
         t = Switch("声音", panel, true, out b);
         SoundSwitch sound = b.gameObject.AddComponent<SoundSwitch>();
@@ -145,6 +147,26 @@ public static partial class YSDTScene
         language.ratioTranslated.gameObject.AddComponent<FontSetting>();
         b = SceneKit.Button("翻译说明", panel, null, "翻译说明");
         b.onClick.AddListener(b.gameObject.AddComponent<OpenLanguageSetting>().Open);
+    }
+
+    /// <summary>The underground layers (canvases under the underground map) and their toggles, one on top at a time.</summary>
+    static void UndergroundLayers(Transform panel, Transform underground)
+    {
+        GameObject group = SceneKit.UI("地下层", panel);
+        group.AddComponent<ToggleGroup>().allowSwitchOff = true;
+        group.AddComponent<UndergroundSwitchParent>();
+        foreach (string name in new[] { "层1", "层2" })
+        {
+            Canvas layer = SceneKit.UI(name, underground).AddComponent<Canvas>();
+            layer.renderMode = RenderMode.WorldSpace;
+            layer.sortingOrder = -9999;
+            Toggle toggle = SceneKit.Toggle(name, group.transform);
+            toggle.group = group.GetComponent<ToggleGroup>();
+            UndergroundSwitchChild child = toggle.gameObject.AddComponent<UndergroundSwitchChild>();
+            child.layer = layer;
+            child.hideIndex = -95;
+            toggle.onValueChanged.AddListener(child.Top);
+        }
     }
 
     static GitFunction Account(Transform canvas)
