@@ -16,6 +16,12 @@ public class ArgCall : MonoBehaviour
         target.GetType().GetMethod(method, new[] { typeof(bool) }).Invoke(target, new object[] { arg });
     }
 
+    /// <summary>The same call as an EventTrigger entry.</summary>
+    public void Call(UnityEngine.EventSystems.BaseEventData data)
+    {
+        Call();
+    }
+
     /// <summary>Adds the call to go (the button that raises it) and returns the handler to wire.</summary>
     public static UnityEngine.Events.UnityAction Of(GameObject go, MonoBehaviour target, string method, bool arg)
     {

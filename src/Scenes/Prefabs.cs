@@ -192,7 +192,8 @@ public static class Prefabs
     static GameObject Point()
     {
         GameObject go = SceneKit.Obj("PointSP");
-        go.tag = "POIV";
+        go.tag = "POI";
+        go.AddComponent<SpriteRenderer>();
         POIObj poi = go.AddComponent<POIObj>();
         BoxCollider2D collider = go.AddComponent<BoxCollider2D>();
         IconRefresh icons = go.AddComponent<IconRefresh>();
@@ -278,6 +279,8 @@ public static class Prefabs
         popup.mediaButton = SceneKit.Button("视频", p, popup.PlayMedia, "视频").gameObject;
         popup.onlyMediaImg = SceneKit.Blank("only_media");
         SceneKit.Button("关闭", p, popup.CloseThis, "关闭");
+        SceneKit.Trigger(go, EventTriggerType.PointerEnter, ((ArgCall)ArgCall.Of(go, popup, "SetCanDo", true).Target).Call);
+        SceneKit.Trigger(go, EventTriggerType.PointerExit, ((ArgCall)ArgCall.Of(go, popup, "SetCanDo", false).Target).Call);
         return go;
     }
 

@@ -11,11 +11,14 @@ using UnityEngine.UI;
 
 public static partial class YSDTScene
 {
+    /// <summary>The area names the code shows (ItemSelect's area switch), in the order of Area.</summary>
+    static readonly string[] AreaNames = { "蒙德", "璃月", "退潮群岛", "涨潮群岛", "稻妻", "稻妻2", "鹤观", "渊下宫", "三界路飨祭", "层岩巨渊", "地下矿区", "金苹果群岛", "龙脊雪山", "雨林", "沙漠", "千壑沙地", "苍漠囿土", "琉形蜃境" };
+
     static ItemAreaController AreaPicker(Transform canvas)
     {
         ItemAreaController areas = SceneKit.UI("地区", canvas).AddComponent<ItemAreaController>();
         areas.area = Area.MD;
-        areas.map = Map.地图;
+        areas.map = Map.提瓦特大陆;
         areas.childArea = (RectTransform)SceneKit.UI("列表", areas.transform).transform;
         var maps = new Dictionary<Area, Map> { { Area.YXG, Map.渊下宫 }, { Area.SJLXJ, Map.三界路飨祭 }, { Area.DXKQ, Map.地下矿区 }, { Area.LXSJ, Map.琉形蜃境 } };
         var world = new ItemAreaController.AreaList();
@@ -25,9 +28,9 @@ public static partial class YSDTScene
             if (maps.ContainsKey(area))
                 areas.listArea.Add(new ItemAreaController.AreaList { areaMapList = { { area, maps[area] } } });
             else
-                world.areaMapList.Add(area, Map.地图);
+                world.areaMapList.Add(area, Map.提瓦特大陆);
             string name = area.ToString();
-            SceneKit.Button(name, areas.childArea, () => areas.Click(name), name);
+            SceneKit.Button(name, areas.childArea, () => areas.Click(name), AreaNames[(int)area]);
         }
         return areas;
     }

@@ -12,6 +12,7 @@
  */
 using System;
 using System.Collections.Generic;
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -60,7 +61,10 @@ public static partial class YSDTScene
         cameraController controller = go.AddComponent<cameraController>();
         controller.slider = zoom;
         controller.MapSize = new Vector4(-6000, 6000, -6000, 6000);
+        controller.m_moveMode = cameraController.MoveMode.cam;
         zoom.onValueChanged.AddListener(v => controller.ChangeFOV(zoom));
+        SceneKit.Button("放大", zoom.transform, () => controller.ChangeFOVbyButton(false), "+");
+        SceneKit.Button("缩小", zoom.transform, () => controller.ChangeFOVbyButton(true), "-");
     }
 
     static ItemController Category(string name, Transform parent, ItemModule module, ItemAreaController areas, Transform content, Transform hide, GameObject chips, RectTransform areaOther)
@@ -177,14 +181,52 @@ public static partial class YSDTScene
             select.MapTexture[m] = new Texture2D(4, 4) { name = m + "_OS" };
             select.MapTexture2[m] = new Texture2D(4, 4) { name = m + "_OutLine" };
         }
-        var points = new Dictionary<Area, Vector3> { { Area.LY, new Vector3(300, -200, 0) }, { Area.DQ, new Vector3(-300, 200, 0) } };
+        var points = new Dictionary<Area, Vector3> { { Area.MD, new Vector3(-5, -16, 0) }, { Area.LY, new Vector3(318, -198, 0) }, { Area.DQ, new Vector3(-352, 192, 0) }, { Area.YXG, new Vector3(21, -33, 0) } };
         Transform areaRoot = SceneKit.Obj("地区", map).transform;
+        ShowByZoom labels = areaRoot.gameObject.AddComponent<ShowByZoom>();
+        labels.isAlpha = true;
+        labels.alphaIndex = 512;
+        ShowByZoom statics = autoMap.STmarkers.gameObject.AddComponent<ShowByZoom>();
+        statics.min = 0;
+        statics.max = 2048;
         select.AreaTransform = new AreaTransformDictionary();
         foreach (Area area in Enum.GetValues(typeof(Area)))
         {
             Transform point = SceneKit.Obj(area.ToString(), areaRoot).transform;
             point.position = points.TryGetValue(area, out Vector3 p) ? p : Vector3.zero;
             select.AreaTransform[area] = point;
+            Label(AreaNames[(int)area], point);
+            if (points.ContainsKey(area))
+                StaticPoint(area.ToString(), autoMap.STmarkers, p);
         }
+    }
+
+    /// <summary>A map label: faded within its parent's ShowByZoom range and sized by zoom.</summary>
+    static void Label(string text, Transform parent)
+    {
+        GameObject go = SceneKit.Obj("名称", parent);
+        go.AddComponent<MeshRenderer>();
+        go.AddComponent<TextMeshPro>().text = text;
+        go.AddComponent<TranslationTextMeshPro>().key = text;
+        go.AddComponent<ShowByZoomTMP>();
+        go.AddComponent<ChangesizeText>();
+    }
+
+    /// <summary>A static marker: shown within its parent's ShowByZoom range and sized by zoom.</summary>
+    static void StaticPoint(string name, Transform parent, Vector3 position)
+    {
+        GameObject go = SceneKit.Obj(name, parent);
+        go.transform.position = position;
+        go.AddComponent<SpriteRenderer>();
+        go.AddComponent<BoxCollider2D>();
+        POIObj poi = go.AddComponent<POIObj>();
+        poi.isStatic = true;
+        IconRefresh icons = poi.iconRefresh = go.AddComponent<IconRefresh>();
+        icons.pOIObj = poi;
+        icons.Outside = poi.Outside = SceneKit.Obj("Outside", go.transform).AddComponent<SpriteRenderer>();
+        icons.Outside.sprite = SceneKit.Blank("static");
+        icons.Inside = SceneKit.Obj("Inside", go.transform).AddComponent<SpriteRenderer>();
+        go.AddComponent<ShowByZoomSprite>();
+        go.AddComponent<Changesize>();
     }
 }

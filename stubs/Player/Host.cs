@@ -179,6 +179,12 @@ public static class Host
 		if (go.GetComponent<Dropdown>() is Dropdown d) sb.Append(" value=").Append(d.value).Append(" options=").Append(string.Join("|", d.options.Select(o => o.text)));
 		if (go.GetComponent<InputField>() is InputField f) sb.Append(" text=\"").Append(f.text).Append('"');
 		if (go.GetComponent<CanvasGroup>() is CanvasGroup g) sb.Append(" alpha=").Append(g.alpha.ToString("0.##", CultureInfo.InvariantCulture));
+		if (go.GetComponent<TMP_Text>() is TMP_Text ta && ta.alpha != 1) sb.Append(" alpha=").Append(ta.alpha.ToString("0.##", CultureInfo.InvariantCulture));
+		if (go.GetComponent<SpriteRenderer>() is SpriteRenderer sr && sr.color.a != 1) sb.Append(" alpha=").Append(sr.color.a.ToString("0.##", CultureInfo.InvariantCulture));
+		Camera cam = go.GetComponent<Camera>();
+		if (cam != null) sb.Append(" size=").Append(cam.orthographicSize.ToString("0.#", CultureInfo.InvariantCulture)).Append(" pos=").Append(go.transform.position.ToString("F0"));
+		if (!(go.transform is RectTransform) && go.transform.localScale != Vector3.one) sb.Append(" scale=").Append(go.transform.localScale);
+		if (cam == null && go.transform.localPosition.z != 0) sb.Append(" z=").Append(go.transform.localPosition.z.ToString(CultureInfo.InvariantCulture));
 		sb.Append('\n');
 		foreach (Transform child in go.transform) Write(sb, child.gameObject, depth + 1);
 	}
@@ -204,7 +210,9 @@ public static class Host
 			case "scroll": Input.Scroll(float.Parse(arg, CultureInfo.InvariantCulture)); return "ok";
 			case "mouse": Input.mousePosition = new Vector3(float.Parse(arg, CultureInfo.InvariantCulture), float.Parse(rest, CultureInfo.InvariantCulture)); return "ok";
 			case "drag": Drag(arg, rest); return "ok";
-			case "until": return RunUntil(() => Exists(arg), rest == null ? 60f : float.Parse(rest, CultureInfo.InvariantCulture)) ? "ok" : "timeout";
+			case "until":
+				string[] r = (rest ?? "60").Split(' ', 2);
+				return RunUntil(() => Exists(arg) && (r.Length == 1 || Tree(arg).Contains(r[1])), float.Parse(r[0], CultureInfo.InvariantCulture)) ? "ok" : "timeout";
 			case "wait": wait = float.Parse(arg, CultureInfo.InvariantCulture); return null;
 			case "quit": Application.Quit(); return Engine.quitRequested ? "quit" : "quit refused";
 			default: return "unknown command: " + a[0];

@@ -88,6 +88,8 @@ namespace UnityEngine
 		public SpriteDrawMode drawMode;
 	}
 
+	public class MeshRenderer : Renderer { }
+
 	public class LineRenderer : Renderer
 	{
 		public int positionCount;
