@@ -206,7 +206,7 @@ public static partial class YSDTScene
     {
         GameObject go = SceneKit.Obj("名称", parent);
         go.AddComponent<MeshRenderer>();
-        go.AddComponent<TextMeshPro>().text = text;
+        go.AddComponent<TextMeshPro>();
         go.AddComponent<TranslationTextMeshPro>().key = text;
         go.AddComponent<ShowByZoomTMP>();
         go.AddComponent<ChangesizeText>();
