@@ -209,12 +209,16 @@ public static class Host
 		if (go.GetComponent<CanvasGroup>() is CanvasGroup g) sb.Append(" alpha=").Append(g.alpha.ToString("0.##", CultureInfo.InvariantCulture));
 		if (go.GetComponent<Image>() is Image image && image.sprite != null) sb.Append(" sprite=").Append(SpriteName(image.sprite));
 		if (go.GetComponent<SpriteRenderer>() is SpriteRenderer r) sb.Append(" sprite=").Append(SpriteName(r.sprite)).Append(" a=").Append(r.color.a.ToString("0.##", CultureInfo.InvariantCulture));
-		// World objects (outside screen-space canvases): position, and a canvas's sorting order; a turned object: the angle of its x axis.
+		if (go.GetComponent<TMP_Text>() is TMP_Text ta && ta.alpha != 1) sb.Append(" alpha=").Append(ta.alpha.ToString("0.##", CultureInfo.InvariantCulture));
+		if (go.GetComponent<Camera>() is Camera cam) sb.Append(" size=").Append(cam.orthographicSize.ToString("0.#", CultureInfo.InvariantCulture));
+		// World objects (outside screen-space canvases): position, a canvas's sorting order and a scale other than 1;
+		// a turned object: the angle of its x axis.
 		if (go.GetComponentInParent<Canvas>() is not Canvas c || c.renderMode == RenderMode.WorldSpace)
 		{
 			Vector3 p = go.transform.position;
 			sb.Append(FormattableString.Invariant($" pos=({p.x:0.#}, {p.y:0.#}, {p.z:0.#})"));
 			if (go.GetComponent<Canvas>() is Canvas own) sb.Append(" order=").Append(own.sortingOrder);
+			if (!(go.transform is RectTransform) && go.transform.localScale != Vector3.one) sb.Append(" scale=").Append(go.transform.localScale);
 		}
 		float angle = Mathf.Atan2(go.transform.right.y, go.transform.right.x) * Mathf.Rad2Deg;
 		if (Mathf.Abs(angle) >= 0.5f) sb.Append(" rot=").Append(angle.ToString("0", CultureInfo.InvariantCulture));
@@ -246,7 +250,9 @@ public static class Host
 			case "scroll": Input.Scroll(float.Parse(arg, CultureInfo.InvariantCulture)); return "ok";
 			case "mouse": Input.mousePosition = new Vector3(float.Parse(arg, CultureInfo.InvariantCulture), float.Parse(rest, CultureInfo.InvariantCulture)); return "ok";
 			case "drag": Drag(arg, rest); return "ok";
-			case "until": return RunUntil(() => Exists(arg), rest == null ? 60f : float.Parse(rest, CultureInfo.InvariantCulture)) ? "ok" : "timeout";
+			case "until":
+				string[] r = (rest ?? "60").Split(' ', 2);
+				return RunUntil(() => Exists(arg) && (r.Length == 1 || Tree(arg).Contains(r[1])), float.Parse(r[0], CultureInfo.InvariantCulture)) ? "ok" : "timeout";
 			case "window": return Window();
 			case "focus": Focus(); return "ok";
 			case "wait": wait = float.Parse(arg, CultureInfo.InvariantCulture); return null;
