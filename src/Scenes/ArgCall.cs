@@ -1,6 +1,6 @@
 /*
  * A UI handler with an argument, as a scene or prefab file stores one (a persistent call such as
- * Complete(true) on a Button). Call is added as a method group, so a clone of a prefab calls its own
+ * Close(true) on a Button). Call is added as a method group, so a clone of a prefab calls its own
  * copy, and target is remapped to the clone's component.
  */
 using UnityEngine;

@@ -55,14 +55,14 @@ public static class Prefabs
         DoubleTipsController tips = go.AddComponent<DoubleTipsController>();
         tips.canvas = canvas;
         tips.canvasScaler = go.GetComponent<CanvasScaler>();
-        tips.canvasGroup = SceneKit.Group(go, 0);
+        tips.canvasGroup = SceneKit.Group(go);
         tips.text = SceneKit.Text("Text", go.transform);
         tips.textTitle = SceneKit.Text("Title", go.transform, "提示", true).GetComponent<TranslationText>();
         Button ok = SceneKit.Button("确认", go.transform, null, "确认");
-        ok.onClick.AddListener(ArgCall.Of(ok.gameObject, tips, "Complete", true));
+        ok.onClick.AddListener(ArgCall.Of(ok.gameObject, tips, "Close", true));
         tips.textComfirm = ok.GetComponentInChildren<TranslationText>();
         Button cancel = SceneKit.Button("取消", go.transform, null, "取消");
-        cancel.onClick.AddListener(ArgCall.Of(cancel.gameObject, tips, "Complete", false));
+        cancel.onClick.AddListener(ArgCall.Of(cancel.gameObject, tips, "Close", false));
         tips.textCancel = cancel.GetComponentInChildren<TranslationText>();
         return go;
     }
@@ -73,14 +73,16 @@ public static class Prefabs
         GameObject go = canvas.gameObject;
         LoginController login = go.AddComponent<LoginController>();
         login.canvasScaler = go.GetComponent<CanvasScaler>();
-        login.canvasGroup = SceneKit.Group(go, 0);
+        login.canvasGroup = SceneKit.Group(go);
         login.account = SceneKit.Input("账号", go.transform);
         login.password = SceneKit.Input("密码", go.transform);
         login.password.contentType = InputField.ContentType.Password;
         SceneKit.Button("登录", go.transform, login.Login, "登录");
         SceneKit.Button("注册", go.transform, login.Register, "注册");
+        SceneKit.Button("登录问题", go.transform, login.LoginQuest, "登录问题");
+        go.AddComponent<TabInputField>().inputList.AddRange(new[] { login.account.gameObject, login.password.gameObject });
         Button close = SceneKit.Button("关闭", go.transform);
-        close.onClick.AddListener(ArgCall.Of(close.gameObject, login, "Complete", false));
+        close.onClick.AddListener(ArgCall.Of(close.gameObject, login, "OpenClose", false));
         return go;
     }
 
@@ -89,13 +91,13 @@ public static class Prefabs
         Canvas canvas = SceneKit.Canvas("Input", 900);
         GameObject go = canvas.gameObject;
         InputController input = go.AddComponent<InputController>();
-        input.canvasGroup = SceneKit.Group(go, 0);
+        input.canvasGroup = SceneKit.Group(go);
         input.inputField = SceneKit.Input("InputField", go.transform);
         input.placeholder = (Text)input.inputField.placeholder;
         Button ok = SceneKit.Button("确认", go.transform, null, "确认");
-        ok.onClick.AddListener(ArgCall.Of(ok.gameObject, input, "Complete", true));
+        ok.onClick.AddListener(ArgCall.Of(ok.gameObject, input, "Close", true));
         Button cancel = SceneKit.Button("取消", go.transform, null, "取消");
-        cancel.onClick.AddListener(ArgCall.Of(cancel.gameObject, input, "Complete", false));
+        cancel.onClick.AddListener(ArgCall.Of(cancel.gameObject, input, "Close", false));
         return go;
     }
 

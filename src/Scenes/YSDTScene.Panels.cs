@@ -117,10 +117,22 @@ public static partial class YSDTScene
         git.UserLogout = login.logout = SceneKit.Text("登出", button.transform, "登出", true);
         login.logout.gameObject.SetActive(false);
         SceneKit.Button("存档", button.transform, git.SavePopup, "存档");
-        SceneKit.Button("官网", button.transform, git.MainHtml, "官网");
-        SceneKit.Button("反馈", button.transform, git.Feedback, "反馈");
-        SceneKit.Button("教程", button.transform, git.Course, "教程");
+        LinkButton("官网", button.transform, git.MainHtml);
+        LinkButton("反馈", button.transform, git.Feedback);
+        LinkButton("教程", button.transform, git.Course);
+        LinkButton("注册", button.transform, git.Register);
+        LinkButton("账号设置", button.transform, () => git.OpenWeb("https://gitee.com/profile/account_information"));
+        LinkButton("悬浮窗", button.transform, git.nullFunction);
+        LinkButton("窗口模式说明", canvas.Find("设置/窗口模式"), git.MaskMode);
+        LinkButton("自动追踪说明", canvas.Find("自动追踪"), git.AutoMode);
         return git;
+    }
+
+    /// <summary>An icon button whose name fades in while the pointer is on it (showText).</summary>
+    static void LinkButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
+    {
+        Button button = SceneKit.Button(name, parent, onClick, name);
+        button.gameObject.AddComponent<showText>().text = SceneKit.Group(button.transform.Find("Text").gameObject, 0);
     }
 
     static void Drawing(Transform canvas, Transform map)
