@@ -10,6 +10,6 @@ public class ClickedNull : MonoBehaviour
     {
         AudioManager.Instance.audioSource.PlayOneShot(audioClipClick, 0.3f);
         transform.position = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-        spriteRenderer.DOFade(0, 3).SetEase(Ease.InBounce).onComplete = () => { DestroyImmediate(this); };
+        spriteRenderer.DOFade(0, 3).SetEase(Ease.InBounce).onComplete = () => { DestroyImmediate(gameObject); };
     }
 }

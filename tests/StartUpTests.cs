@@ -28,7 +28,7 @@ public class StartUpTests : IDisposable
 		Assert.DoesNotContain("Exception", run.Log);
 		Assert.Equal(new[] { "area.json", "icon.json", "item.json", "poi.json", "type.json" },
 			Directory.GetFiles(DataDir(path)).Select(Path.GetFileName).OrderBy(n => n));
-		Assert.Contains("Title [Text, TranslationText] \"铁矿\"", run.Output);
+		Assert.Contains("Title [Text, ContentSizeFitter, TranslationText] \"铁矿\"", run.Output);
 		Assert.Contains("Index [Text] \"0/4\"", run.Output);
 		Assert.Matches("JumpScene .*alpha=0\n", run.Output);
 	}

@@ -44,7 +44,9 @@ public static class Prefabs
         canvas.gameObject.AddComponent<CanvasGroup>();
         canvas.gameObject.AddComponent<DestroyDelayTime>();
         tips.canvas = canvas;
-        tips.text = SceneKit.Text("Text", canvas.transform);
+        tips.text = SceneKit.UI("Text", canvas.transform).AddComponent<TextEx>();
+        tips.text.resizeTextForBestFit = true;
+        tips.text.gameObject.AddComponent<NonBreakingSpaceTextComponent>();
         return canvas.gameObject;
     }
 
@@ -155,7 +157,7 @@ public static class Prefabs
         button.onClick.AddListener(item.Click);
         item.image = button.GetComponent<Image>();
         item.icon = SceneKit.Image("Icon", go.transform);
-        item.title = SceneKit.Text("Title", go.transform);
+        item.title = ScrollingName(go.transform);
         item.indexText = SceneKit.Text("Index", go.transform);
         item.scrollbar = SceneKit.UI("Scrollbar", go.transform).AddComponent<Scrollbar>();
         item.text_line = SceneKit.Image("Line", go.transform);
@@ -163,6 +165,23 @@ public static class Prefabs
         item.text_revert = SceneKit.Group(revert.gameObject, 0);
         item.texts = new[] { item.title, item.indexText };
         return go;
+    }
+
+    /// <summary>A name in a narrow box: the text takes its preferred width and TextScroll scrolls it while it overflows.</summary>
+    static Text ScrollingName(Transform parent)
+    {
+        ScrollRect box = SceneKit.UI("Name", parent).AddComponent<ScrollRect>();
+        box.viewport = (RectTransform)box.transform;
+        box.viewport.sizeDelta = new Vector2(60, 24);
+        Text name = SceneKit.Stretch("Title", box.transform).AddComponent<Text>();
+        name.fontSize = 20;
+        name.gameObject.AddComponent<ContentSizeFitter>().horizontalFit = ContentSizeFitter.FitMode.PreferredSize;
+        box.content = name.rectTransform;
+        TextScroll scroll = box.gameObject.AddComponent<TextScroll>();
+        scroll.rect = box;
+        scroll.textRect = name.rectTransform;
+        scroll.selfRect = box.viewport;
+        return name;
     }
 
     /// <summary>The chip of a selected item in the chip bar.</summary>
@@ -251,7 +270,7 @@ public static class Prefabs
     {
         GameObject go = SceneKit.UI("弹窗", null);
         go.AddComponent<Canvas>().renderMode = RenderMode.WorldSpace;
-        go.AddComponent<GraphicRaycaster>();
+        go.AddComponent<YHGraphicRaycaster>();
         PopupShowHide popup = go.AddComponent<PopupShowHide>();
         popup.canvasGroup = SceneKit.Group(go, 0);
         popup.popupTransform = (RectTransform)SceneKit.UI("Popup", go.transform).transform;
@@ -261,7 +280,9 @@ public static class Prefabs
         popup.popupContent = (RectTransform)SceneKit.UI("Content", p).transform;
         popup.popupTextTransform = (RectTransform)SceneKit.UI("Text", popup.popupContent).transform;
         popup.contentText = popup.popupTextTransform.gameObject.AddComponent<Text>();
-        popup.image = SceneKit.Image("Image", popup.popupContent);
+        GameObject image = SceneKit.UI("Image", popup.popupContent);
+        image.AddComponent<CanvasRenderer>();
+        popup.image = image.AddComponent<YHImage>();
         Button imageButton = popup.image.gameObject.AddComponent<Button>();
         imageButton.onClick.AddListener(popup.ImageShowHideSwitch);
         popup.popupTextBar = (RectTransform)SceneKit.UI("TextBar", p).transform;

@@ -40,6 +40,13 @@ public static class SceneKit
     public static Canvas Canvas(string name, int sortingOrder = 0, Transform parent = null)
     {
         GameObject go = Stretch(name, parent);
+        if (parent == null)
+        {
+            // A root canvas's rect is the screen: Unity keeps its anchors at the corner and its size in sizeDelta.
+            RectTransform rt = (RectTransform)go.transform;
+            rt.anchorMin = rt.anchorMax = Vector2.zero;
+            rt.sizeDelta = new Vector2(Screen.width, Screen.height);
+        }
         Canvas canvas = go.AddComponent<Canvas>();
         canvas.renderMode = RenderMode.ScreenSpaceOverlay;
         canvas.sortingOrder = sortingOrder;
@@ -128,6 +135,10 @@ public static class SceneKit
         entry.callback.AddListener(action);
         trigger.triggers.Add(entry);
     }
+
+    /// <summary>A private serialized field, as the scene file sets it.</summary>
+    public static void Field(Object target, string name, object value) =>
+        target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
 
     /// <summary>Missing art: a blank sprite with a name.</summary>
     public static Sprite Blank(string name)

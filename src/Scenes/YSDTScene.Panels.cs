@@ -67,6 +67,13 @@ public static partial class YSDTScene
         under.buttonTrigger = t;
         under.canvas = new[] { (RectTransform)SceneKit.UI("地下", map).transform };
         b.onClick.AddListener(under.Switch);
+        Image underArea = SceneKit.Image("地下区域", under.canvas[0]);
+        OverlayClick overlay = underArea.gameObject.AddComponent<OverlayClick>();
+        overlay.material = new Material(Shader.Find("Map/Overlay")) { name = "OverlayMaterial" };
+        overlay.color = new Color(1, 0.8f, 0.3f, 1);
+        SceneKit.Trigger(underArea.gameObject, EventTriggerType.PointerEnter, e => overlay.Hover(true));
+        SceneKit.Trigger(underArea.gameObject, EventTriggerType.PointerExit, e => overlay.Hover(false));
+        SceneKit.Trigger(underArea.gameObject, EventTriggerType.PointerClick, e => overlay.Click());
 
         t = Switch("声音", panel, true, out b);
         SoundSwitch sound = b.gameObject.AddComponent<SoundSwitch>();
@@ -237,6 +244,7 @@ public static partial class YSDTScene
         tips.canvasGroup = SceneKit.Group(tipsCanvas.gameObject, 0);
         tips.canvasGroup.blocksRaycasts = false;
         tips.text = SceneKit.Text("Text", tipsCanvas.transform);
+        tips.text.gameObject.AddComponent<DUIRayIgnore>();
 
         Canvas autoCanvas = SceneKit.Canvas("AutoLoading", 150);
         AutoLoadingController auto = autoCanvas.gameObject.AddComponent<AutoLoadingController>();
@@ -249,6 +257,9 @@ public static partial class YSDTScene
     static void JumpOverlay()
     {
         Canvas canvas = SceneKit.Canvas("JumpScene", 100);
+        canvas.renderMode = RenderMode.ScreenSpaceCamera;
+        canvas.worldCamera = Camera.main;
+        canvas.gameObject.AddComponent<CanvasToOverLay>();
         JumpScene jump = canvas.gameObject.AddComponent<JumpScene>();
         jump.canvasGroup = SceneKit.Group(canvas.gameObject);
         GameObject background = SceneKit.Image("背景", canvas.transform, "loading_bg").gameObject;

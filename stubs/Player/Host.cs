@@ -175,6 +175,8 @@ public static class Host
 		if (go.GetComponent<Text>() is Text text && text.text.Length > 0) sb.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
 		if (go.GetComponent<TMP_Text>() is TMP_Text tmp && !string.IsNullOrEmpty(tmp.text)) sb.Append(" \"").Append(tmp.text.Replace("\n", "\\n")).Append('"');
 		if (go.GetComponent<Toggle>() is Toggle t) sb.Append(" isOn=").Append(t.isOn);
+		if (go.GetComponent<ScrollRect>() is ScrollRect r) sb.Append(" scroll=").Append(r.horizontalNormalizedPosition.ToString("0.##", CultureInfo.InvariantCulture)).Append(',').Append(r.verticalNormalizedPosition.ToString("0.##", CultureInfo.InvariantCulture));
+		if (go.GetComponent<InputField>() is InputField focus && focus.isFocused) sb.Append(" focused");
 		if (go.GetComponent<Slider>() is Slider s) sb.Append(" value=").Append(s.value.ToString(CultureInfo.InvariantCulture));
 		if (go.GetComponent<Dropdown>() is Dropdown d) sb.Append(" value=").Append(d.value).Append(" options=").Append(string.Join("|", d.options.Select(o => o.text)));
 		if (go.GetComponent<InputField>() is InputField f) sb.Append(" text=\"").Append(f.text).Append('"');

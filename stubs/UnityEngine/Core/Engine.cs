@@ -18,6 +18,7 @@ namespace UnityEngine
 		internal static int sceneHandle = 1;
 		internal static readonly Dictionary<int, string> sceneNames = new Dictionary<int, string>();
 		static int suspend;
+		static float fixedTime;
 		/// <summary>True while a scene, prefab or clone is being put together: the serializer fills its fields. A runtime AddComponent gets only the field initializers.</summary>
 		internal static bool Deserializing => suspend > 0 || buildingAsset;
 		static readonly List<(float at, Action action)> timers = new List<(float, Action)>();
@@ -43,6 +44,7 @@ namespace UnityEngine
 			context.Drain();
 			foreach (Behaviour b in LiveBehaviours().Where(b => !b.started && b.isActiveAndEnabled).ToList())
 				if (!b.started && b.isActiveAndEnabled) { b.started = true; Message(b, "Start"); }
+			for (fixedTime += Time.deltaTime; fixedTime >= Time.fixedDeltaTime; fixedTime -= Time.fixedDeltaTime) Message("FixedUpdate");
 			Message("Update");
 			foreach (var inv in invokes.Where(i => i.at <= Time.time).ToList())
 			{

@@ -332,6 +332,7 @@ namespace UnityEngine.UI
 		public void ActivateInputField() { focused = true; Select(); }
 		public void DeactivateInputField() { if (!focused) return; focused = false; onEndEdit.Invoke(m_Text); }
 		public virtual void OnPointerClick(PointerEventData eventData) { if (IsInteractable()) ActivateInputField(); }
+		public override void OnSelect(BaseEventData eventData) => ActivateInputField();
 		public virtual void OnSubmit(BaseEventData eventData) { onSubmit.Invoke(m_Text); DeactivateInputField(); }
 		public override void OnDeselect(BaseEventData eventData) => DeactivateInputField();
 	}
@@ -353,7 +354,15 @@ namespace UnityEngine.UI
 		public enum BlockingObjects { None, TwoD, ThreeD, All }
 		public bool ignoreReversedGraphics = true;
 		public BlockingObjects blockingObjects;
-		public override Camera eventCamera { get { Canvas c = GetComponent<Canvas>(); return c == null || c.renderMode == RenderMode.ScreenSpaceOverlay ? null : c.worldCamera; } }
+		public override Camera eventCamera
+		{
+			get
+			{
+				Canvas c = GetComponent<Canvas>();
+				if (c == null || c.renderMode == RenderMode.ScreenSpaceOverlay || (c.renderMode == RenderMode.ScreenSpaceCamera && c.worldCamera == null)) return null;
+				return c.worldCamera != null ? c.worldCamera : Camera.main;
+			}
+		}
 		public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
 		{
 			Canvas canvas = GetComponent<Canvas>();
@@ -374,7 +383,18 @@ namespace UnityEngine.UI
 	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 	public class GridLayoutGroup : LayoutGroup { public Vector2 cellSize = new Vector2(100, 100), spacing; public int constraintCount; }
-	public class ContentSizeFitter : UIBehaviour { public enum FitMode { Unconstrained, MinSize, PreferredSize } public FitMode horizontalFit, verticalFit; }
+	public class ContentSizeFitter : UIBehaviour
+	{
+		public enum FitMode { Unconstrained, MinSize, PreferredSize }
+		public FitMode horizontalFit, verticalFit;
+		/// <summary>Unity fits the rect in its layout pass before drawing; here at the end of each frame, to its Text's preferred size.</summary>
+		void LateUpdate()
+		{
+			if (!(GetComponent<Text>() is Text text) || !(transform is RectTransform rt)) return;
+			if (horizontalFit == FitMode.PreferredSize) rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, text.preferredWidth);
+			if (verticalFit == FitMode.PreferredSize) rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, text.preferredHeight);
+		}
+	}
 	public class LayoutElement : UIBehaviour { public bool ignoreLayout; public float minWidth = -1, minHeight = -1, preferredWidth = -1, preferredHeight = -1, flexibleWidth = -1, flexibleHeight = -1; }
 	public class Mask : UIBehaviour { public bool showMaskGraphic = true; }
 	public class RectMask2D : UIBehaviour { }
