@@ -46,7 +46,9 @@ public static class Prefabs
         canvas.gameObject.AddComponent<CanvasGroup>();
         canvas.gameObject.AddComponent<DestroyDelayTime>();
         tips.canvas = canvas;
-        tips.text = SceneKit.Text("Text", canvas.transform);
+        tips.text = SceneKit.UI("Text", canvas.transform).AddComponent<TextEx>();
+        tips.text.resizeTextForBestFit = true;
+        tips.text.gameObject.AddComponent<NonBreakingSpaceTextComponent>();
         return canvas.gameObject;
     }
 
@@ -91,14 +93,16 @@ public static class Prefabs
         GameObject go = canvas.gameObject;
         LoginController login = go.AddComponent<LoginController>();
         login.canvasScaler = go.GetComponent<CanvasScaler>();
-        login.canvasGroup = SceneKit.Group(go, 0);
+        login.canvasGroup = SceneKit.Group(go);
         login.account = SceneKit.Input("账号", go.transform);
         login.password = SceneKit.Input("密码", go.transform);
         login.password.contentType = InputField.ContentType.Password;
         SceneKit.Button("登录", go.transform, login.Login, "登录");
         SceneKit.Button("注册", go.transform, login.Register, "注册");
+        SceneKit.Button("登录问题", go.transform, login.LoginQuest, "登录问题");
+        go.AddComponent<TabInputField>().inputList.AddRange(new[] { login.account.gameObject, login.password.gameObject });
         Button close = SceneKit.Button("关闭", go.transform);
-        close.onClick.AddListener(ArgCall.Of(close.gameObject, login, "Complete", false));
+        close.onClick.AddListener(ArgCall.Of(close.gameObject, login, "OpenClose", false));
         return go;
     }
 
@@ -107,13 +111,13 @@ public static class Prefabs
         Canvas canvas = SceneKit.Canvas("Input", 900);
         GameObject go = canvas.gameObject;
         InputController input = go.AddComponent<InputController>();
-        input.canvasGroup = SceneKit.Group(go, 0);
+        input.canvasGroup = SceneKit.Group(go);
         input.inputField = SceneKit.Input("InputField", go.transform);
         input.placeholder = (Text)input.inputField.placeholder;
         Button ok = SceneKit.Button("确认", go.transform, null, "确认");
-        ok.onClick.AddListener(ArgCall.Of(ok.gameObject, input, "Complete", true));
+        ok.onClick.AddListener(ArgCall.Of(ok.gameObject, input, "Close", true));
         Button cancel = SceneKit.Button("取消", go.transform, null, "取消");
-        cancel.onClick.AddListener(ArgCall.Of(cancel.gameObject, input, "Complete", false));
+        cancel.onClick.AddListener(ArgCall.Of(cancel.gameObject, input, "Close", false));
         return go;
     }
 
@@ -176,7 +180,7 @@ public static class Prefabs
         button.onClick.AddListener(item.Click);
         item.image = button.GetComponent<Image>();
         item.icon = SceneKit.Image("Icon", go.transform);
-        item.title = SceneKit.Text("Title", go.transform);
+        item.title = ScrollingName(go.transform);
         item.indexText = SceneKit.Text("Index", go.transform);
         item.scrollbar = SceneKit.UI("Scrollbar", go.transform).AddComponent<Scrollbar>();
         item.text_line = SceneKit.Image("Line", go.transform);
@@ -184,6 +188,23 @@ public static class Prefabs
         item.text_revert = SceneKit.Group(revert.gameObject, 0);
         item.texts = new[] { item.title, item.indexText };
         return go;
+    }
+
+    /// <summary>A name in a narrow box: the text takes its preferred width and TextScroll scrolls it while it overflows.</summary>
+    static Text ScrollingName(Transform parent)
+    {
+        ScrollRect box = SceneKit.UI("Name", parent).AddComponent<ScrollRect>();
+        box.viewport = (RectTransform)box.transform;
+        box.viewport.sizeDelta = new Vector2(60, 24);
+        Text name = SceneKit.Stretch("Title", box.transform).AddComponent<Text>();
+        name.fontSize = 20;
+        name.gameObject.AddComponent<ContentSizeFitter>().horizontalFit = ContentSizeFitter.FitMode.PreferredSize;
+        box.content = name.rectTransform;
+        TextScroll scroll = box.gameObject.AddComponent<TextScroll>();
+        scroll.rect = box;
+        scroll.textRect = name.rectTransform;
+        scroll.selfRect = box.viewport;
+        return name;
     }
 
     /// <summary>The chip of a selected item in the chip bar.</summary>
@@ -273,7 +294,7 @@ public static class Prefabs
     {
         GameObject go = SceneKit.UI("弹窗", null);
         go.AddComponent<Canvas>().renderMode = RenderMode.WorldSpace;
-        go.AddComponent<GraphicRaycaster>();
+        go.AddComponent<YHGraphicRaycaster>();
         PopupShowHide popup = go.AddComponent<PopupShowHide>();
         popup.canvasGroup = SceneKit.Group(go, 0);
         popup.popupTransform = (RectTransform)SceneKit.UI("Popup", go.transform).transform;
@@ -283,7 +304,9 @@ public static class Prefabs
         popup.popupContent = (RectTransform)SceneKit.UI("Content", p).transform;
         popup.popupTextTransform = (RectTransform)SceneKit.UI("Text", popup.popupContent).transform;
         popup.contentText = popup.popupTextTransform.gameObject.AddComponent<Text>();
-        popup.image = SceneKit.Image("Image", popup.popupContent);
+        GameObject image = SceneKit.UI("Image", popup.popupContent);
+        image.AddComponent<CanvasRenderer>();
+        popup.image = image.AddComponent<YHImage>();
         Button imageButton = popup.image.gameObject.AddComponent<Button>();
         imageButton.onClick.AddListener(popup.ImageShowHideSwitch);
         popup.popupTextBar = (RectTransform)SceneKit.UI("TextBar", p).transform;

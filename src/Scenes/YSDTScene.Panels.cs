@@ -95,6 +95,13 @@ public static partial class YSDTScene
         under.canvas[0].localPosition = new Vector3(0, 0, 1000);
         b.onClick.AddListener(under.Switch);
         UndergroundLayers(panel, under.canvas[0]);
+        Image underArea = SceneKit.Image("地下区域", under.canvas[0]);
+        OverlayClick overlay = underArea.gameObject.AddComponent<OverlayClick>();
+        overlay.material = new Material(Shader.Find("Map/Overlay")) { name = "OverlayMaterial" };
+        overlay.color = new Color(1, 0.8f, 0.3f, 1);
+        SceneKit.Trigger(underArea.gameObject, EventTriggerType.PointerEnter, e => overlay.Hover(true));
+        SceneKit.Trigger(underArea.gameObject, EventTriggerType.PointerExit, e => overlay.Hover(false));
+        SceneKit.Trigger(underArea.gameObject, EventTriggerType.PointerClick, e => overlay.Click());
 
         t = Switch("声音", panel, true, out b);
         SoundSwitch sound = b.gameObject.AddComponent<SoundSwitch>();
@@ -184,10 +191,22 @@ public static partial class YSDTScene
         git.UserLogout = login.logout = SceneKit.Text("登出", button.transform, "登出", true);
         login.logout.gameObject.SetActive(false);
         SceneKit.Button("存档", button.transform, git.SavePopup, "存档");
-        SceneKit.Button("官网", button.transform, git.MainHtml, "官网");
-        SceneKit.Button("反馈", button.transform, git.Feedback, "反馈");
-        SceneKit.Button("教程", button.transform, git.Course, "教程");
+        LinkButton("官网", button.transform, git.MainHtml);
+        LinkButton("反馈", button.transform, git.Feedback);
+        LinkButton("教程", button.transform, git.Course);
+        LinkButton("注册", button.transform, git.Register);
+        LinkButton("账号设置", button.transform, () => git.OpenWeb("https://gitee.com/profile/account_information"));
+        LinkButton("悬浮窗", button.transform, git.nullFunction);
+        LinkButton("窗口模式说明", canvas.Find("设置/窗口模式"), git.MaskMode);
+        LinkButton("自动追踪说明", canvas.Find("自动追踪"), git.AutoMode);
         return git;
+    }
+
+    /// <summary>An icon button whose name fades in while the pointer is on it (showText).</summary>
+    static void LinkButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
+    {
+        Button button = SceneKit.Button(name, parent, onClick, name);
+        button.gameObject.AddComponent<showText>().text = SceneKit.Group(button.transform.Find("Text").gameObject, 0);
     }
 
     static void Drawing(Transform canvas, Transform map)
@@ -315,6 +334,7 @@ public static partial class YSDTScene
         tips.canvasGroup = SceneKit.Group(tipsCanvas.gameObject, 0);
         tips.canvasGroup.blocksRaycasts = false;
         tips.text = SceneKit.Text("Text", tipsCanvas.transform);
+        tips.text.gameObject.AddComponent<DUIRayIgnore>();
 
         Canvas autoCanvas = SceneKit.Canvas("AutoLoading", 150);
         AutoLoadingController auto = autoCanvas.gameObject.AddComponent<AutoLoadingController>();
@@ -327,6 +347,9 @@ public static partial class YSDTScene
     static void JumpOverlay()
     {
         Canvas canvas = SceneKit.Canvas("JumpScene", 100);
+        canvas.renderMode = RenderMode.ScreenSpaceCamera;
+        canvas.worldCamera = Camera.main;
+        canvas.gameObject.AddComponent<CanvasToOverLay>();
         JumpScene jump = canvas.gameObject.AddComponent<JumpScene>();
         jump.canvasGroup = SceneKit.Group(canvas.gameObject);
         GameObject background = SceneKit.Image("背景", canvas.transform, "loading_bg").gameObject;
