@@ -202,7 +202,7 @@ public static class Host
 		if (go.GetComponent<Text>() is Text ft && ft.font != null) sb.Append(" font=").Append(ft.font.name);
 		if (go.GetComponent<TMP_Text>() is TMP_Text fm && fm.font != null) sb.Append(" font=").Append(fm.font.name);
 		if (go.GetComponent<Toggle>() is Toggle t) sb.Append(" isOn=").Append(t.isOn);
-		if (go.GetComponent<ScrollRect>() is ScrollRect r) sb.Append(" scroll=").Append(r.horizontalNormalizedPosition.ToString("0.##", CultureInfo.InvariantCulture)).Append(',').Append(r.verticalNormalizedPosition.ToString("0.##", CultureInfo.InvariantCulture));
+		if (go.GetComponent<ScrollRect>() is ScrollRect sr) sb.Append(" scroll=").Append(sr.horizontalNormalizedPosition.ToString("0.##", CultureInfo.InvariantCulture)).Append(',').Append(sr.verticalNormalizedPosition.ToString("0.##", CultureInfo.InvariantCulture));
 		if (go.GetComponent<InputField>() is InputField focus && focus.isFocused) sb.Append(" focused");
 		if (go.GetComponent<Slider>() is Slider s) sb.Append(" value=").Append(s.value.ToString(CultureInfo.InvariantCulture));
 		if (go.GetComponent<Dropdown>() is Dropdown d) sb.Append(" value=").Append(d.value).Append(" options=").Append(string.Join("|", d.options.Select(o => o.text)));
