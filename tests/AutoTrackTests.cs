@@ -68,7 +68,7 @@ public class AutoTrackTests : IDisposable
 			"click " + Panel + "删除缓存", delete, "tree Tips(Clone)", "wait 4.5", "key End",
 			"click " + Panel + "删除缓存", delete, "tree Tips(Clone)", "wait 4.5", "click " + Panel + "删除资源", delete, "wait 0.5", "tree " + Panel + "版本");
 		Assert.DoesNotContain("Exception", run.Log);
-		string[] tips = Regex.Matches(run.Output, "  Text \\[Text\\] \"(.*)\"").Select(m => m.Groups[1].Value).ToArray();
+		string[] tips = Regex.Matches(run.Output, "  Text \\[TextEx, NonBreakingSpaceTextComponent\\] \"(.*)\"").Select(m => m.Groups[1].Value).ToArray();
 		Assert.Equal(new[] { "清理失败，请尝试重启客户端后再次清理！", "清理完毕！" }, tips);
 		Assert.False(File.Exists(cache));
 		Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(path, "DLL")));
@@ -88,10 +88,10 @@ public class AutoTrackTests : IDisposable
 		Assert.Contains("DownloadTips(Clone) [", run.Output);
 		Assert.True(File.Exists(Dll(path, "7.2.0")));
 		Assert.Contains("UID [Text] \"100000001\"", run.Output);
-		Assert.Contains("  位置 [SpriteRenderer] pos=(3472, -4192, -400)\n    朝向 pos=(3472, -4192, -400) rot=45\n    视角 pos=(3472, -4192, -400) rot=90\n", run.Output);
+		Assert.Contains("  位置 [SpriteRenderer] sprite=self a=1 pos=(3472, -4192, -400) scale=(1.50, 1.50, 1.00)\n    朝向 pos=(3472, -4192, -400) rot=45\n    视角 pos=(3472, -4192, -400) rot=90\n", run.Output);
 		string[] camera = Regex.Matches(run.Output, "Main Camera \\[Camera, cameraController\\] (.*)").Select(m => m.Groups[1].Value).ToArray();
-		Assert.Equal(new[] { "pos=(0, 0, -400)", "pos=(3472, -4192, -400)" }, camera);
-		string[] pointer = Regex.Matches(run.Output, "userRotation, CanvasGroup\\] alpha=(.*)\n.*\n    指向 \\[Image\\] rot=(.*)").Select(m => m.Groups[1].Value + " " + m.Groups[2].Value).ToArray();
+		Assert.Equal(new[] { "size=2048 pos=(-5, -16, -400)", "size=2048 pos=(3472, -4192, -400)" }, camera);
+		string[] pointer = Regex.Matches(run.Output, "userRotation, CanvasGroup\\] alpha=(.*)\n.*\n    指向 \\[Image\\] sprite=pointer rot=(.*)").Select(m => m.Groups[1].Value + " " + m.Groups[2].Value).ToArray();
 		// Off screen: the pointer at the bottom edge, (839, -440) px = (3181, -1669) in the map at size 2048, aims at the player.
 		Assert.Equal("1 -83", pointer[0]);
 		Assert.StartsWith("0 ", pointer[1]);
@@ -111,8 +111,8 @@ public class AutoTrackTests : IDisposable
 			"key End", "wait 0.5", "tree " + Panel + "开关", "tree Map/自动追踪");
 		Assert.DoesNotContain("Exception", run.Log);
 		string[] marker = Regex.Matches(run.Output, "  位置 (.*)\n").Select(m => m.Groups[1].Value).ToArray();
-		Assert.Equal(new[] { "(inactive) [SpriteRenderer] pos=(0, 0, 0)", "[SpriteRenderer] pos=(-3568.6, 3057.2, -400)", "(inactive) [SpriteRenderer] pos=(-3568.6, 3057.2, -400)" }, marker);
-		Assert.Contains("Main Camera [Camera, cameraController] pos=(-3568.6, 3057.2, -400)", run.Output);
+		Assert.Equal(new[] { "(inactive) [SpriteRenderer] sprite=self a=1 pos=(0, 0, 0)", "[SpriteRenderer] sprite=self a=1 pos=(-3568.6, 3057.2, -400)", "(inactive) [SpriteRenderer] sprite=self a=1 pos=(-3568.6, 3057.2, -400)" }, marker);
+		Assert.Contains("Main Camera [Camera, cameraController] size=2048 pos=(-3568.6, 3057.2, -400)", run.Output);
 		Assert.Contains("\"自动追踪截图保存成功\"", run.Output);
 		Assert.Contains("Slider [Slider] value=0", run.Output);
 		Assert.Equal(new[] { "capture mode: BitBlt", "init", "capture mode: DX11", "capture saved: Capture.png", "uninit" }, File.ReadAllLines(log));

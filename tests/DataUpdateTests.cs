@@ -64,7 +64,7 @@ public class DataUpdateTests : IDisposable
 		Assert.Contains("Text [Text, TranslationText] \"数据下载完成，点击更新\"", run.Output);
 		Assert.Matches("JumpScene .*alpha=0\\.\\d+\n(.*\n)*JumpScene .*alpha=0\n", run.Output);
 		Assert.Equal(new[] { 3, 3 }, Regex.Split(run.Output, "POICanvasSP").Skip(1).Take(2).Select(s => Regex.Matches(s.Split("\nok")[0], "  PointSP").Count));
-		Assert.Contains("Title [Text, TranslationText] \"风车菊\"", run.Output);
+		Assert.Contains("Title [Text, ContentSizeFitter, TranslationText] \"风车菊\"", run.Output);
 	}
 
 	[Fact]
@@ -107,10 +107,10 @@ public class DataUpdateTests : IDisposable
 	public void TheArchiveIsDownloadedAndExtractedAtEachStart()
 	{
 		string path = PlayerRun.NewDataPath(), type = Path.Combine(path, "Resources/POI_JSON_API/type.json");
-		PlayerRun first = PlayerRun.Start(path, web, "until " + Entries + " 90", "tree " + Entries + "/Title");
+		PlayerRun first = PlayerRun.Start(path, web, "until " + Entries + " 90", "tree " + Entries + "/Name/Title");
 		string extracted = File.ReadAllText(type);
 		File.WriteAllText(type, extracted.Replace("\"矿物\"", "\"x\"").Replace("\"植物\"", "\"矿物\""));
-		PlayerRun second = PlayerRun.Start(path, web, "until " + Entries + " 90", "tree " + Entries + "/Title");
+		PlayerRun second = PlayerRun.Start(path, web, "until " + Entries + " 90", "tree " + Entries + "/Name/Title");
 		Assert.DoesNotContain("Exception", first.Log + second.Log);
 		Assert.Contains("\"铁矿\"", first.Output);
 		Assert.Contains("\"铁矿\"", second.Output);

@@ -40,9 +40,9 @@ public class MapNavigationTests : IDisposable
 		Assert.Equal(new[] { "(3.50, 3.50, 1.00)", "(2.47, 2.47, 1.00)", "(1.24, 1.24, 1.00)", "(7.00, 7.00, 1.00)" },
 			Lines(run, "PointSP(Clone)").Where((l, i) => i % 3 == 0).Select(l => l.Substring(l.IndexOf("scale=") + 6)));
 		Assert.Equal(new[] { "\"蒙德\" scale=(4.93, 4.93, 1.00)", "\"蒙德\" scale=(3.29, 3.29, 1.00)", "\"蒙德\" scale=(1.89, 1.89, 1.00)", "\"蒙德\" scale=(15.37, 15.37, 1.00)" },
-			Lines(run, "名称").Select(l => l.Substring(l.IndexOf('"'))));
-		Assert.Contains("Changesize] scale=(3.50, 3.50, 1.00)\n  Outside [SpriteRenderer]\n", run.Output);
-		Assert.Contains("Changesize] scale=(7.00, 7.00, 1.00)\n  Outside [SpriteRenderer] alpha=0\n", run.Output);
+			Lines(run, "名称").Select(l => l.Substring(l.IndexOf('"')).Replace(" pos=(-5, -16, 0)", "")));
+		Assert.Matches(@"Changesize\] .* scale=\(3\.50, 3\.50, 1\.00\)\n  Outside \[SpriteRenderer\] sprite=static a=1 ", run.Output);
+		Assert.Matches(@"Changesize\] .* scale=\(7\.00, 7\.00, 1\.00\)\n  Outside \[SpriteRenderer\] sprite=static a=0 ", run.Output);
 	}
 
 	[Fact]
@@ -58,7 +58,7 @@ public class MapNavigationTests : IDisposable
 		Assert.Contains("LY [Button, Image]\n  Text [Text, TranslationText] \"璃月\"", run.Output);
 		Assert.Equal(new[] { "pos=(318, -198, -400)", "pos=(21, -33, -400)" }, Lines(run, "Main Camera").Select(l => l.Substring(l.IndexOf("pos="))));
 		Assert.Equal(new[] { "Index [Text] \"0/3\"" }, Lines(run, "Index"));
-		Assert.Equal(new[] { "提瓦特大陆 z=1000", "提瓦特大陆", "渊下宫", "渊下宫 z=1000" }, Lines(run, "提瓦特大陆").Concat(Lines(run, "渊下宫")));
+		Assert.Equal(new[] { "提瓦特大陆 pos=(0, 0, 1000)", "提瓦特大陆 pos=(0, 0, 0)", "渊下宫 pos=(0, 0, 0)", "渊下宫 pos=(0, 0, 1000)" }, Lines(run, "提瓦特大陆").Concat(Lines(run, "渊下宫")));
 		Assert.Equal(new[] { "Area [Text, TranslationText] \"(蒙德)\"", "Area [Text, TranslationText] \"(蒙德)\"" }, Lines(run, "Area ["));
 		Assert.Contains("\nContent\n\n", run.Output);
 		Assert.Contains("\"Area\":\"MD\"", File.ReadAllText(Path.Combine(path, "PlayerPrefs.json")));

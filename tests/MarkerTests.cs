@@ -26,7 +26,7 @@ public class MarkerTests : IDisposable
 
 	/// <summary>The markers on the map (z 0) in a tree: position "x, y" -> (icon, alpha), in ordinal order of position.</summary>
 	static SortedDictionary<string, (string icon, string alpha)> Markers(string tree) =>
-		new SortedDictionary<string, (string, string)>(Regex.Matches(tree, @"PointSP\(Clone\) .* sprite=(\S+) a=(\S+) pos=\((.*), 0\)$", RegexOptions.Multiline)
+		new SortedDictionary<string, (string, string)>(Regex.Matches(tree, @"PointSP\(Clone\) .* sprite=(\S+) a=(\S+) pos=\(([^)]*), 0\)", RegexOptions.Multiline)
 			.ToDictionary(m => m.Groups[3].Value, m => (m.Groups[1].Value, m.Groups[2].Value)), StringComparer.Ordinal);
 
 	static string ChipIcon(string tree, string name) =>
@@ -74,7 +74,7 @@ public class MarkerTests : IDisposable
 		Directory.CreateDirectory(Path.Combine(path, "Resources"));
 		File.WriteAllText(Path.Combine(path, "Resources/item_selected.json"), "[\"1001\", \"1002\"]");
 		PlayerRun run = Run(path, web, "tree Canvas/筛选/物品");
-		Assert.Contains("Title [Text, TranslationText] \"铁矿\"\n    Index [Text] \"3/4\"", run.Output);
+		Assert.Contains("Title [Text, ContentSizeFitter, TranslationText] \"铁矿\"\n    Index [Text] \"3/4\"", run.Output);
 		Assert.Contains("重置 [Button, Image, CanvasGroup] alpha=1", run.Output);
 	}
 
@@ -87,7 +87,7 @@ public class MarkerTests : IDisposable
 		string both = parts[^3], chestOnly = parts[^2], none = parts[^1];
 		string chest = ChipIcon(both, "普通宝箱"), puzzle = ChipIcon(both, "解谜机关");
 		Assert.NotEqual(chest, puzzle);
-		Assert.Matches(@"sprite=" + chest + @" a=\S+ pos=\(70, -10, 0\)\n\s+Inside \[SpriteRenderer\] sprite=" + puzzle, both);
+		Assert.Matches(@"sprite=" + chest + @" a=\S+ pos=\(70, -10, 0\)[^\n]*\n\s+Inside \[SpriteRenderer\] sprite=" + puzzle, both);
 		Assert.Equal(new[] { "-108, 70", "-128, -90", "-93, -63", "33, 43", "70, -10" }, Markers(both).Keys);
 		Assert.Equal(new[] { "33, 43", "70, -10" }, Markers(chestOnly).Keys);
 		Assert.Equal((chest, "1"), Markers(chestOnly)["70, -10"]);
