@@ -65,11 +65,14 @@ public class CurvePointControl : MonoBehaviour, IBeginDragHandler, IDragHandler,
         }
     }
 
-    // the zoom scale is meant for the world size; a control point sits under its scaled anchor
+    // the zoom scale is meant for the world size; a control point sits under its scaled anchor, so it
+    // goes back to its point of the line
     private void FixUpdate(Vector3 size)
     {
         Vector3 parent = transform.parent.lossyScale;
         transform.localScale = new Vector3(size.x / parent.x, size.y / parent.y, 1f);
+        Vector3 point = drawCurve.controlLine.points3[objectNumber];
+        transform.position = new Vector3(point.x, point.y, transform.position.z);
     }
 
     private void OnDestroy()

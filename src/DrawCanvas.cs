@@ -28,6 +28,9 @@ public class DrawCanvas : MonoBehaviour
             drawCurve.line.name = simgleCurve.lineName;
             drawCurve.InitPoint(simgleCurve.curve_poi);
             drawCurve.SetFixSize(true);
+            // the lines go under the canvas now, not at the curve's Start, so that hiding the canvas takes them along
+            drawCurve.line.rectTransform.SetParent(canvasParent);
+            drawCurve.controlLine.rectTransform.SetParent(canvasParent);
         }
         ShowHideCanvas(false);
         selectButton.onClick.AddListener(() => DrawController.Instance.SelectDrawCanvas(this));

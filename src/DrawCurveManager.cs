@@ -238,7 +238,8 @@ public class DrawCurveManager : MonoBehaviour
                         mp.z = 0;
                         // index / segments gives the curve section that was hit; with 20 segments,
                         // hit index 45 falls in section 2. The hit point and its two neighbours
-                        // are passed along.
+                        // are passed along; the line's first point has no left neighbour.
+                        index = Mathf.Max(index, 1);
                         currentCurve.InsertPoint(index / currentCurve.segments,
                             currentCurve.line.points3[index],
                             currentCurve.line.points3[index - 1],

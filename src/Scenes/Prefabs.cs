@@ -344,10 +344,12 @@ public static class Prefabs
 
     static GameObject Curve()
     {
-        GameObject go = SceneKit.Obj("DrawCurve");
+        // the handles are UI on a world canvas, so the curve's CanvasGroup lets them take the pointer or not
+        GameObject go = SceneKit.UI("DrawCurve", null);
+        go.AddComponent<Canvas>().renderMode = RenderMode.WorldSpace;
         DrawCurve curve = go.AddComponent<DrawCurve>();
         curve.canvas = go.transform;
-        curve.canvasGroup = go.AddComponent<CanvasGroup>();
+        curve.canvasGroup = SceneKit.Group(go, 0);
         curve.lineTex2 = new Texture2D(4, 4) { name = "arrow" };
         curve.frontTex = new Texture2D(4, 4) { name = "arrow_front" };
         curve.backTex = new Texture2D(4, 4) { name = "arrow_back" };
@@ -361,10 +363,8 @@ public static class Prefabs
     /// <summary>A curve handle (a prefab of its own that DrawCurve clones).</summary>
     static GameObject CurvePoint(string name)
     {
-        GameObject go = SceneKit.Obj(name);
-        go.AddComponent<SpriteRenderer>().sprite = SceneKit.Blank(name);
-        go.AddComponent<CircleCollider2D>();
-        go.AddComponent<CurvePointControl>();
-        return go;
+        Image image = SceneKit.Image(name, null, name);
+        image.gameObject.AddComponent<CurvePointControl>();
+        return image.gameObject;
     }
 }

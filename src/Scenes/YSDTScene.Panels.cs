@@ -218,8 +218,9 @@ public static partial class YSDTScene
         draw.content = SceneKit.UI("Content", panel.transform).transform;
         draw.EditOff = SceneKit.Blank("edit_off");
         draw.EditOn = SceneKit.Blank("edit_on");
-        draw.EditCanvas = (RectTransform)SceneKit.UI("编辑", panel.transform).transform;
-        draw.Edit = SceneKit.Button("编辑模式", draw.EditCanvas, draw.EditMode).GetComponent<Image>();
+        // the edit toolbar slides up in edit mode and stays while the panel is closed to draw on the map
+        draw.EditCanvas = (RectTransform)SceneKit.UI("编辑", canvas).transform;
+        draw.Edit = SceneKit.Button("编辑模式", panel.transform, draw.EditMode).GetComponent<Image>();
         draw.Edit.sprite = draw.EditOff;
         SceneKit.Button("导入", panel.transform, draw.LoadFileName, "导入画布");
         SceneKit.Button("关闭", panel.transform, () => draw.Close());

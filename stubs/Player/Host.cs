@@ -84,13 +84,14 @@ public static class Host
 
 	/// <summary>Pointer down, up and click on a UI object, or OnMouseDown/Up/UpAsButton on a world object with a collider,
 	/// with the mouse button down for one frame in between.</summary>
-	public static void Click(string path, bool right = false)
+	public static void Click(string path, bool right = false, Vector2? at = null)
 	{
 		GameObject go = Find(path);
 		KeyCode mouse = right ? KeyCode.Mouse1 : KeyCode.Mouse0;
 		bool world = go.GetComponent<Collider2D>() != null && !(go.transform is RectTransform);
 		var data = Pointer(go, right ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left);
-		Input.mousePosition = ScreenPoint(go);
+		if (at != null) data.position = data.pressPosition = at.Value;
+		Input.mousePosition = data.position;
 		Input.Press(mouse);
 		Frame();
 		if (world) { if (!right) go.SendMessage("OnMouseDown"); }
@@ -140,9 +141,11 @@ public static class Host
 		else throw new ArgumentException(path + " has no Slider, Toggle, Dropdown or Scrollbar");
 	}
 
+	/// <summary>Drags an object onto another, or to a screen point "x,y".</summary>
 	public static void Drag(string from, string to)
 	{
-		GameObject a = Find(from), b = Find(to);
+		GameObject a = Find(from);
+		string[] xy = to.Split(',');
 		var data = Pointer(a, 0);
 		Input.mousePosition = data.position;
 		Input.Press(KeyCode.Mouse0);
@@ -150,7 +153,8 @@ public static class Host
 		Frames(2);
 		data.dragging = true;
 		ExecuteEvents.ExecuteHierarchy(a, data, ExecuteEvents.beginDragHandler);
-		Vector2 end = ScreenPoint(b);
+		Vector2 end = xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)
+			? new Vector2(x, float.Parse(xy[1], CultureInfo.InvariantCulture)) : ScreenPoint(Find(to));
 		data.delta = end - data.position;
 		data.position = end;
 		Input.mousePosition = end;
@@ -243,6 +247,7 @@ public static class Host
 			case "tree": return Tree(line.Trim().Length > 4 ? line.Trim().Substring(5) : null);
 			case "click": Click(line.Trim().Substring(6)); return "ok";
 			case "rclick": Click(line.Trim().Substring(7), true); return "ok";
+			case "clickat": Click(rest.Split(' ', 2)[1], false, new Vector2(float.Parse(arg, CultureInfo.InvariantCulture), float.Parse(rest.Split(' ')[0], CultureInfo.InvariantCulture))); return "ok";
 			case "hover": Hover(line.Trim().Substring(6)); return "ok";
 			case "type": Type(arg, rest ?? ""); return "ok";
 			case "set": Set(arg, rest); return "ok";
