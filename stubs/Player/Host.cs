@@ -73,8 +73,10 @@ public static class Host
 			Vector3[] c = new Vector3[4];
 			rt.GetWorldCorners(c);
 			Vector3 mid = (c[0] + c[2]) / 2;
-			if (canvas == null || canvas.renderMode == RenderMode.ScreenSpaceOverlay || canvas.worldCamera == null) return RectTransformUtility.WorldToScreenPoint(null, mid);
-			return canvas.worldCamera.WorldToScreenPoint(mid);
+			// a world-space canvas without a camera takes the main camera's events, as its raycaster does
+			Camera cam = canvas?.worldCamera ?? (canvas?.renderMode == RenderMode.WorldSpace ? Camera.main : null);
+			if (canvas == null || canvas.renderMode == RenderMode.ScreenSpaceOverlay || cam == null) return RectTransformUtility.WorldToScreenPoint(null, mid);
+			return cam.WorldToScreenPoint(mid);
 		}
 		return Camera.main != null ? (Vector2)Camera.main.WorldToScreenPoint(go.transform.position) : Vector2.zero;
 	}
