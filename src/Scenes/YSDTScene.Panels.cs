@@ -296,7 +296,8 @@ public static partial class YSDTScene
         saves.canvasGroup = SceneKit.Group(window, 0);
         saves.userName = SceneKit.Text("用户名", window.transform);
         saves.content = SceneKit.UI("Content", window.transform).transform;
-        saves.syncNow = SceneKit.UI("同步中", window.transform, false);
+        saves.syncNow = SceneKit.Button("新建存档", window.transform, () => GitFunction.Instance.AddGistFile(), "新建存档").gameObject;
+        SceneKit.Group(saves.syncNow);
         saves.fileItem = SaveFileItem(window.transform);
         saves.fileItem.gameObject.SetActive(false);
         SceneKit.Button("关闭", window.transform, () => saves.OpenClose(false), "关闭");
@@ -314,8 +315,10 @@ public static partial class YSDTScene
         file.date = SceneKit.Text("日期", row.transform);
         file.line = SceneKit.Image("线", row.transform);
         file.line2 = SceneKit.Image("线2", row.transform);
-        Button more = SceneKit.Button("删除或复制", row.transform, file.DeleteOrCopy);
-        file.deleteOrCopy = SceneKit.Text("Text", more.transform, "删除");
+        // the button is its own text, so the copy limit's CanvasGroup on deleteOrCopy disables it
+        file.deleteOrCopy = SceneKit.Text("删除或复制", row.transform, "删除");
+        file.deleteOrCopy.gameObject.AddComponent<Button>().onClick.AddListener(file.DeleteOrCopy);
+        SceneKit.Group(file.deleteOrCopy.gameObject);
         SceneKit.Button("重命名", row.transform, file.UpdateDescription);
         file.alltext = new[] { file.description, file.date, file.deleteOrCopy };
         return file;

@@ -16,6 +16,7 @@ public static class Program
 			{
 				int port = arg.Contains('=') ? int.Parse(arg.Substring(arg.IndexOf('=') + 1)) : 5080;
 				server = new Servers.LocalServer();
+				server.GistsFile = System.IO.Path.Combine(server.DataDir, "gists.json");
 				port = server.Start(port);
 				Environment.SetEnvironmentVariable("UNITY_WEB_BASE", "http://127.0.0.1:" + port);
 				Console.WriteLine("server on http://127.0.0.1:" + port);

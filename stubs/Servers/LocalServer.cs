@@ -31,6 +31,8 @@ namespace Servers
         readonly Dictionary<string, string> accessTokens = new Dictionary<string, string>();
         readonly Dictionary<string, string> refreshTokens = new Dictionary<string, string>();
         readonly Dictionary<string, JObject> gists = new Dictionary<string, JObject>();
+        /// <summary>File that keeps the gists from one start to the next (null: memory only).</summary>
+        public string GistsFile;
 
         public LocalServer(string dataDir = null)
         {
@@ -44,6 +46,9 @@ namespace Servers
             Scan();
             string acc = Path.Combine(DataDir, "accounts.json");
             accounts = File.Exists(acc) ? JArray.Parse(File.ReadAllText(acc)) : new JArray();
+            if (GistsFile != null && File.Exists(GistsFile))
+                foreach (var g in JObject.Parse(File.ReadAllText(GistsFile)).Properties())
+                    gists[g.Name] = (JObject)g.Value;
             if (port == 0)
             {
                 var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -314,6 +319,7 @@ namespace Servers
                 };
                 SetGistFiles(gist, body["files"] as JObject);
                 gists[(string)gist["id"]] = gist;
+                KeepGists();
                 return Json(gist, 201);
             }
             if (!gists.TryGetValue(id, out JObject g2) || (string)g2["owner"]["login"] != (string)account["login"])
@@ -328,12 +334,20 @@ namespace Servers
                     if (description != null)
                         g2["description"] = description;
                     g2["updated_at"] = now;
+                    KeepGists();
                     return Json(g2);
                 case "DELETE":
                     gists.Remove(id);
+                    KeepGists();
                     return new Reply { Status = 204 };
             }
             return NotFound();
+        }
+
+        void KeepGists()
+        {
+            if (GistsFile != null)
+                File.WriteAllText(GistsFile, JObject.FromObject(gists).ToString());
         }
 
         static void SetGistFiles(JObject gist, JObject files)
