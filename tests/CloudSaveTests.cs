@@ -17,9 +17,9 @@ public class CloudSaveTests : IDisposable
 	readonly string web;
 	const string Entry = "Canvas/筛选/物品/筛选项(Clone)", Saves = "Canvas/存档", Row = Saves + "/Content/存档项(Clone)";
 	static readonly string[] Loaded = { "until " + Entry + " 90", "wait 5" };
-	static readonly string[] Login = { "click Canvas/账号", "type Login(Clone)/账号 tester", "type Login(Clone)/密码 secret123", "key Return", "wait 3" };
+	static readonly string[] Login = { "click Canvas/账号", "type Login(Clone)/账号 tester", "type Login(Clone)/密码 secret123", "key Return", "until Canvas/账号/登出 30", "wait 2" };
 	// a save made from the local marks (1001 counts 2, 1002: 3 of the 4 iron ores), then chosen
-	static readonly string[] SaveOfLocalMarks = { "click Canvas/账号/存档", "wait 2", "click " + Saves + "/新建存档", "click DoubleTips(Clone)/确认", "wait 2", "click " + Row, "wait 1" };
+	static readonly string[] SaveOfLocalMarks = { "click Canvas/账号/存档", "wait 2", "click " + Saves + "/新建存档", "click DoubleTips(Clone)/确认", "until " + Row + " 30", "click " + Row, "wait 1" };
 
 	public CloudSaveTests() { web = "http://127.0.0.1:" + server.Start(0); }
 	public void Dispose() => server.Stop();
@@ -76,7 +76,7 @@ public class CloudSaveTests : IDisposable
 	public void TheSaveManagerCreatesSwitchesRenamesCopiesAndDeletes()
 	{
 		PlayerRun run = Run(NewDataPathWithMarks(), Login, SaveOfLocalMarks, new[] {
-			"click " + Saves + "/新建存档", "click DoubleTips(Clone)/取消", "wait 2", "tree " + Entry + "/Index",
+			"click " + Saves + "/新建存档", "click DoubleTips(Clone)/取消", "until " + Row + "#1 30", "tree " + Entry + "/Index",
 			"click " + Row + "#1", "wait 1", "tree " + Entry + "/Index", "click " + Row + "#0", "wait 1", "tree " + Entry + "/Index",
 			"click " + Row + "#1/重命名", "type Input(Clone)/InputField 第二个", "click Input(Clone)/确认", "wait 2",
 			"click " + Row + "#0/删除或复制", "wait 2", "click " + Row + "#1/删除或复制", "click DoubleTips(Clone)/确认", "wait 2", "tree " + Saves + "/Content" });
@@ -93,8 +93,9 @@ public class CloudSaveTests : IDisposable
 		for (int i = 0; i < 19; i++)
 			Gists(t => new HttpRequestMessage(HttpMethod.Post, web + "/gitee.com/api/v5/gists/") { Content = new StringContent(
 				"{\"access_token\":\"" + t + "\",\"files\":{\"Data_MELTEVEL\":{\"content\":\"[]\"},\"Time_MELTEVEL\":{\"content\":\"{}\"}},\"description\":\"s" + i + "\"}") });
-		PlayerRun run = Run(PlayerRun.NewDataPath(), Login, new[] { "click Canvas/账号/存档", "wait 2", "click " + Saves + "/新建存档", "click DoubleTips(Clone)/取消", "wait 2",
-			"tree " + Saves + "/新建存档", "tree DoubleTips(Clone)/Text", "click DoubleTips(Clone)/取消", "click " + Row + "/删除或复制", "click DoubleTips(Clone)/确认", "wait 2", "tree " + Saves + "/新建存档" });
+		PlayerRun run = Run(PlayerRun.NewDataPath(), Login, new[] { "click Canvas/账号/存档", "wait 2", "click " + Saves + "/新建存档", "click DoubleTips(Clone)/取消",
+			"until " + Saves + "/新建存档 30 alpha=0.5", "wait 1", "tree " + Saves + "/新建存档", "tree DoubleTips(Clone)/Text", "click DoubleTips(Clone)/取消", "wait 1",
+			"click " + Row + "/删除或复制", "click DoubleTips(Clone)/确认", "until " + Saves + "/新建存档 30 alpha=1", "tree " + Saves + "/新建存档" });
 		Assert.Contains("新建存档 [Button, Image, CanvasGroup] alpha=0.5", run.Output);
 		Assert.Contains("您要将当前存档上传并同步吗？", run.Output);
 		Assert.Contains("新建存档 [Button, Image, CanvasGroup] alpha=1", run.Output.Substring(run.Output.IndexOf("alpha=0.5")));
