@@ -106,7 +106,6 @@ public class RightSelectObjects : MonoBehaviour
                 {
                     if(ClickPOI.Instance.popup.GetComponent<PopupShowHide>().pOIObj == tempPOI){
                         ClickPOI.Instance.popup.GetComponent<PopupShowHide>().ButtonSelectOnlySwitch();
-                        return;
                     }
                 }
                 catch{

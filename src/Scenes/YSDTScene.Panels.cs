@@ -191,6 +191,8 @@ public static partial class YSDTScene
         git.UserLogout = login.logout = SceneKit.Text("登出", button.transform, "登出", true);
         login.logout.gameObject.SetActive(false);
         SceneKit.Button("存档", button.transform, git.SavePopup, "存档");
+        Button history = SceneKit.Button("存档回溯", button.transform, null, "存档回溯");
+        history.onClick.AddListener(ArgCall.Of(history.gameObject, git, "SaveRevert", false));
         LinkButton("官网", button.transform, git.MainHtml);
         LinkButton("反馈", button.transform, git.Feedback);
         LinkButton("教程", button.transform, git.Course);

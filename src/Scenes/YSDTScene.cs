@@ -37,6 +37,7 @@ public static partial class YSDTScene
         ClickNull clickNull = clickMap.AddComponent<ClickNull>();
         SceneKit.Trigger(clickMap, EventTriggerType.PointerDown, e => clickNull.CheckLeft());
         SceneKit.Trigger(clickMap, EventTriggerType.PointerUp, e => clickNull.Click());
+        SceneKit.Obj("RightSelectObjects").AddComponent<RightSelectObjects>();
 
         ItemAreaController areas = AreaPicker(canvas.transform);
         Transform map = SceneKit.Obj("Map").transform;

@@ -82,7 +82,7 @@ public static class Host
 	static PointerEventData Pointer(GameObject go, PointerEventData.InputButton button) =>
 		new PointerEventData(EventSystem.current) { position = ScreenPoint(go), pressPosition = ScreenPoint(go), button = button, pointerPress = go, pointerEnter = go };
 
-	/// <summary>Pointer down, up and click on a UI object, or OnMouseDown/Up/UpAsButton on a world object with a collider,
+	/// <summary>Pointer down, up and click on a UI object, or OnMouseDown/Up/UpAsButton (right: OnMouseOver) on a world object with a collider,
 	/// with the mouse button down for one frame in between.</summary>
 	public static void Click(string path, bool right = false)
 	{
@@ -93,11 +93,11 @@ public static class Host
 		Input.mousePosition = ScreenPoint(go);
 		Input.Press(mouse);
 		Frame();
-		if (world) { if (!right) go.SendMessage("OnMouseDown"); }
+		if (world) { if (!right) go.SendMessage("OnMouseDown"); else go.SendMessage("OnMouseOver"); }
 		else ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
 		Input.Release(mouse);
 		Frame();
-		if (world) { if (!right) { go.SendMessage("OnMouseUp"); go.SendMessage("OnMouseUpAsButton"); } return; }
+		if (world) { if (!right) { go.SendMessage("OnMouseUp"); go.SendMessage("OnMouseUpAsButton"); } else go.SendMessage("OnMouseOver"); return; }
 		ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
 		ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
 	}
