@@ -580,6 +580,7 @@ public class ItemSelect : MonoBehaviour, IPointerDownHandler
         }
         GameController.Instance.coolDownFlush();
         GameController.Instance.initDefaultCount2();
+        GameController.Instance.SaveJson();
     }
 
     //清除已点击信息
