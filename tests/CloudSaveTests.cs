@@ -1,6 +1,7 @@
 // The cloud account and cloud saves (Gitee gists on the local server): login with its wrong-password and offline
 // answers and the login at the next start, the save manager's actions and its 20-save limit, the settings sent on
-// quit, a cloud or local copy that is newer, and logout.
+// quit, a cloud or local copy that is newer, marks kept over a switch and sent on quit, a history revert in web mode,
+// and logout.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -125,6 +126,26 @@ public class CloudSaveTests : IDisposable
 		Assert.Contains("上传并同步成功", local.Output);
 		Assert.Contains("Index [Text] \"2/4\"", local.Output);
 		Assert.Equal("[\"1001\"]", Marks(Gists()));
+	}
+
+	[Fact]
+	public void MarksOfACloudSaveComeBackAfterASwitchGoUpOnQuitAndARevertMakesANewCloudSave()
+	{
+		string path = PlayerRun.NewDataPath();
+		string[] empty = { "click " + Saves + "/新建存档", "click DoubleTips(Clone)/取消" };
+		PlayerRun run = Run(path, Login, new[] { "click Canvas/账号/存档", "wait 2" }, empty, new[] { "until " + Row + " 30", "click " + Row, "wait 1",
+			"click " + Entry, "wait 1", "rclick POICanvasSP(Clone)/PointSP(Clone)#0", "wait 1" }, empty, new[] { "until " + Row + "#1 30",
+			"click " + Row + "#1", "wait 2", "tree " + Entry + "/Index", "click " + Row + "#0", "wait 2", "tree DoubleTips(Clone)/Text",
+			"click DoubleTips(Clone)/确认", "wait 1", "click DoubleTips(Clone)/确认", "wait 2", "tree " + Entry + "/Index" });
+		Assert.Contains("Index [Text] \"0/4\"\n\nok\nText [Text] \"检测到您上次登录的存档缓存与云存档版本不一致", run.Output);
+		Assert.Contains("Index [Text] \"2/4\"", run.Output);
+		Assert.Equal("[\"1001\"]|[]", Marks(Gists()));
+
+		PlayerRun revert = Run(path, new[] { "tree " + Entry + "/Index", "click Canvas/账号/存档回溯", "wait 3",
+			"click 存档回溯UI(Clone)/Content/某个存档(Clone)/Content/历史存档(Clone)", "click DoubleTips(Clone)/确认", "wait 3", "tree Tips(Clone)/Text" });
+		Assert.Contains("Index [Text] \"2/4\"", revert.Output);
+		Assert.Contains("新建回溯成功", revert.Output);
+		Assert.Contains(Gists(), g => ((string)g["description"]).StartsWith("回溯存档"));
 	}
 
 	[Fact]

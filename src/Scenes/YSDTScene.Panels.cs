@@ -311,7 +311,7 @@ public static partial class YSDTScene
     {
         Button row = SceneKit.Button("存档项", parent);
         SaveFile file = row.gameObject.AddComponent<SaveFile>();
-        row.onClick.AddListener(file.SelectFile);
+        row.onClick.AddListener(file.SelectFileWithSync);
         file.background = row.GetComponent<Image>();
         file.background2 = SceneKit.Image("背景2", row.transform);
         file.description = SceneKit.Text("描述", row.transform);
