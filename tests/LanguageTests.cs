@@ -21,15 +21,17 @@ public class LanguageTests : IDisposable
 	{
 		string path = PlayerRun.NewDataPath(), table = Path.Combine(path, "Resources/LANGUAGE/en-US.json");
 		PlayerRun first = PlayerRun.Start(path, web, "until " + Entries + " 90", "wait 4", "tree " + Teleport, "set " + Language + " 1", "wait 3",
-			"tree " + Teleport, "tree " + Entries + "/Name/Title", "click Canvas/设置/翻译说明", "wait 1", "tree TanslationTip(Clone)");
+			"tree " + Teleport, "tree " + Entries + "/Name/Title", "click Canvas/设置/翻译说明", "wait 1", "tree TanslationTip(Clone)",
+			"click TanslationTip(Clone)/关闭", "wait 1", "tree TanslationTip(Clone)");
 		DateTime downloaded = File.GetLastWriteTimeUtc(table);
 		PlayerRun second = PlayerRun.Start(path, web, "until " + Entries + " 90", "wait 4", "tree " + Teleport, "set " + Language + " 2", "wait 3",
 			"tree " + Language, "set " + Language + " 0", "wait 3", "tree " + Language, "tree " + Teleport);
 		Assert.DoesNotContain("Exception", first.Log + second.Log);
 		Assert.Contains("Text [Text, TranslationText] \"传送点\"\n\nok\n", first.Output);
 		Assert.Contains("Text [Text, TranslationText] \"Teleporters\"\n\nTitle [Text, ContentSizeFitter, TranslationText] \"Iron Ore\"", first.Output);
-		Assert.Contains("\"简体中文  100.00%\\nEnglish  98.41%\\n日本語  15.87%\\n\" font=zh-cn", first.Output);
+		Assert.Contains("\"简体中文  100.00%\\nEnglish  98.99%\\n日本語  10.10%\\n\" font=zh-cn", first.Output);
 		Assert.Contains("[TextMeshProUGUI, TranslationTextMeshPro, FontSettingMeshPro] \"About Translations\"", first.Output);
+		Assert.EndsWith("error: no object at TanslationTip(Clone)\nquit\n", first.Output);
 		Assert.StartsWith("ok\nText [Text, TranslationText] \"Teleporters\"", second.Output);
 		Assert.Equal(downloaded, File.GetLastWriteTimeUtc(table));
 		Assert.Contains("Label [Text, FontSetting] \"日本語\" font=ja-jp", second.Output);

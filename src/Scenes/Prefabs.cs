@@ -126,7 +126,7 @@ public static class Prefabs
         Canvas canvas = SceneKit.Canvas("TanslationTip", 900);
         GameObject go = canvas.gameObject;
         TranslationTipsController tip = go.AddComponent<TranslationTipsController>();
-        tip.canvasGroup = SceneKit.Group(go, 0);
+        tip.canvasGroup = SceneKit.Group(go);
         tip.text = SceneKit.Text("Text", go.transform);
         tip.text.gameObject.AddComponent<FontSetting>();
         TextMeshProUGUI title = SceneKit.UI("Title", go.transform).AddComponent<TextMeshProUGUI>();
