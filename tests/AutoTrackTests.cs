@@ -66,7 +66,7 @@ public class AutoTrackTests : IDisposable
 		string delete = "click DoubleTips(Clone)/确认";
 		PlayerRun run = PlayerRun.Start(path, web, Loaded, "wait 3", "click " + Panel + "检查更新", "wait 4",
 			"click " + Panel + "删除缓存", delete, "tree Tips(Clone)", "wait 4.5", "key End",
-			"click " + Panel + "删除缓存", delete, "tree Tips(Clone)", "wait 4.5", "click " + Panel + "删除资源", delete, "wait 0.5", "tree " + Panel + "版本");
+			"click " + Panel + "删除缓存", delete, "tree Tips(Clone)", "wait 4.5", "click " + Panel + "删除资源", delete, "wait 3", "tree " + Panel + "版本");
 		Assert.DoesNotContain("Exception", run.Log);
 		string[] tips = Regex.Matches(run.Output, "  Text \\[TextEx, NonBreakingSpaceTextComponent\\] \"(.*)\"").Select(m => m.Groups[1].Value).ToArray();
 		Assert.Equal(new[] { "清理失败，请尝试重启客户端后再次清理！", "清理完毕！" }, tips);
