@@ -53,7 +53,8 @@ public class AutoMapSwitch : MonoBehaviour
         poiIds = new List<int>();
         foreach (var item in markers)
         {
-            poiIds = poiIds.Union(MonoController.Instance.itemId_poiIds[item.itemId]).ToList();
+            if (MonoController.Instance.itemId_poiIds.TryGetValue(item.itemId, out var ids))
+                poiIds = poiIds.Union(ids).ToList();
         }
     }
 

@@ -53,6 +53,9 @@ public class BXSwitch : MonoBehaviour
 
     public void Switch()
     {
+        // A click while the last switch is still locked changes nothing, the area's state included.
+        if (isLock)
+            return;
         if (!AreaOpen.ContainsKey(areaController.area))
         {
             AreaOpen.Add(areaController.area, (!isOpen).ToString());

@@ -68,7 +68,7 @@ public class ButtonTrigger : MonoBehaviour
             // it grows back to 1 for on, or to 0.8 for off.
             buttonIcon?.transform.DOScale(0.5f,0.05f).OnComplete(() => {
 
-                buttonIcon.DOColor(disbleIconColor,0);
+                buttonIcon.DOColor(enableIconColor,0);
                 buttonIcon.sprite = enableIcon;
                 buttonIcon.transform.DOScale(1f, 0.05f);
             });
@@ -89,7 +89,7 @@ public class ButtonTrigger : MonoBehaviour
             buttonIcon?.transform.DOKill();
             buttonIcon?.transform.DOScale(0.5f, 0.05f).OnComplete(() => {
 
-                buttonIcon.DOColor(enableIconColor, 0);
+                buttonIcon.DOColor(disbleIconColor, 0);
                 buttonIcon.sprite = disableIcon;
                 buttonIcon.transform.DOScale(0.8f, 0.05f);
             });

@@ -532,6 +532,7 @@ public class cameraController : MonoBehaviour
 
         // 把图片保存到本地磁盘上
         byte[] bytes = screenShot.EncodeToPNG();
+        Destroy(screenShot);
         string filename = Application.dataPath + "/Screenshot.png";
         System.IO.File.WriteAllBytes(filename, bytes);
         Debug.Log(string.Format("截屏了一张照片: {0}", filename));

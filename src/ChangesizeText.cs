@@ -44,6 +44,14 @@ public class ChangesizeText : MonoBehaviour
         GameController.Instance.delegate_func += FixUpdate;
     }
 
+    private void OnDestroy()
+    {
+        if (GameController.Instance != null)
+        {
+            GameController.Instance.delegate_func -= FixUpdate;
+        }
+    }
+
 
 
     float MapRangeClamp(float value, float InFrom,float InEnd, float OutFrom,float OutEnd)

@@ -76,6 +76,7 @@ public class ClickPOI : MonoBehaviour
                     popup = null;
                 }
 
+                if (lastPOI != null)
                 if (lastPOI.isStatic)
                 {
                     lastPOI.GetComponent<FixSizeStatic>().sizeDelta /= 1.2f;

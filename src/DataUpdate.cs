@@ -168,11 +168,14 @@ public class DataUpdate : MonoBehaviour
                             canClick = true;
                             foreach (KeyValuePair<string, string> keyValue in localFileJson)
                             {
-                                // A remaining local name is deleted when the server list lacks
-                                // that name plus ".7z".
+                                // A remaining local name is deleted, in whichever subfolder it lies,
+                                // when the server list lacks that name plus ".7z".
                                 if (!webFileJson.ContainsKey(keyValue.Key + ".7z"))
                                 {
-                                    File.Delete(DownloadJson.Instance.LocalFilePath + keyValue.Key);
+                                    foreach (string stale in Directory.GetFiles(DownloadJson.Instance.LocalFilePath, keyValue.Key, SearchOption.AllDirectories))
+                                    {
+                                        File.Delete(stale);
+                                    }
                                 }
                             }
                         }

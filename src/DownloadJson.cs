@@ -287,7 +287,14 @@ public class DownloadJson : MonoBehaviour
                                         ///直接使用异步下载文件到创建的这个路径
                                         HttpDownLoad.DownloadFileAsync("https://download.map.example/d_5/YuanshendtUpdater.exe", System.IO.Path.Combine(UnityEngine.Application.dataPath, "YuanshendtUpdater.exe"), (AsyncCompletedEventArgs res) =>
                                         {
-                                        
+                                            ///下载失败或与MD5不符时不启动更新器
+                                            if (res.Error != null || MD5["MD5"].ToString() != CommonTools.GetMD5HashFromFile(Path.Combine(UnityEngine.Application.dataPath, "YuanshendtUpdater.exe")))
+                                            {
+                                                var downloadTips = Instantiate(JResource.LoadRes<GameObject>("Tips.prefab", JResource.MatchMode.AutoMatch)).GetComponent<TipsController>();
+                                                downloadTips.SetText(CommonTools.SetTranslation("下载更新器失败！"));
+                                                downloadTips.SetSort(10000);
+                                                return;
+                                            }
                                             UnityEngine.Debug.Log("更新更新器成功:" + Directory.GetCurrentDirectory() + "/");
                                             try
                                             {
@@ -359,7 +366,14 @@ public class DownloadJson : MonoBehaviour
                             ///直接使用异步下载文件到创建的这个路径
                             HttpDownLoad.DownloadFileAsync("https://download.map.example/d_5/YuanshendtUpdater.exe", System.IO.Path.Combine(UnityEngine.Application.dataPath, "YuanshendtUpdater.exe"), (AsyncCompletedEventArgs res) =>
                             {
-
+                                ///下载失败时不启动更新器
+                                if (res.Error != null)
+                                {
+                                    var downloadTips = Instantiate(JResource.LoadRes<GameObject>("Tips.prefab", JResource.MatchMode.AutoMatch)).GetComponent<TipsController>();
+                                    downloadTips.SetText(CommonTools.SetTranslation("下载更新器失败！"));
+                                    downloadTips.SetSort(10000);
+                                    return;
+                                }
                                 UnityEngine.Debug.Log("直接启动更新成功:" + Directory.GetCurrentDirectory() + "/");
                                 try
                                 {

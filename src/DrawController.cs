@@ -107,7 +107,8 @@ public class DrawController : MonoBehaviour
         {
             System.IO.FileInfo FI = new System.IO.FileInfo(openFileName.file);
             CurveCanvas curveCanvas = (CurveCanvas)ParseJson<CurveCanvas>(FI.FullName);
-            CopyCurve(curveCanvas);
+            if (curveCanvas != null)
+                CopyCurve(curveCanvas);
         }
 
     }
@@ -237,7 +238,7 @@ public class DrawController : MonoBehaviour
         }
         drawCanvas_list.Clear();
         string filepath = Application.persistentDataPath + "/Resources/DrawCurve.json";     
-        curveCanvas_list = (List<CurveCanvas>)ParseJson<List<CurveCanvas>>(filepath);
+        curveCanvas_list = (List<CurveCanvas>)ParseJson<List<CurveCanvas>>(filepath) ?? new List<CurveCanvas>();
         if (curveCanvas_list.Count != 0)
         {
             foreach (CurveCanvas curveCanvas in curveCanvas_list)

@@ -172,7 +172,6 @@ public class DrawCurve : MonoBehaviour
 		controlLine.points3[objectNumber] = pos;
 		int num = objectNumber / 4;
 		int num2 = num * 4;
-		line.MakeCurve(controlLine.points3[num2], controlLine.points3[num2 + 1], controlLine.points3[num2 + 2], controlLine.points3[num2 + 3], segments, num * segments);
 		if (objectNumber % 2 == 0)
 		{
 			controlLine.points3[objectNumber + 1] += pos - vector;
@@ -183,6 +182,7 @@ public class DrawCurve : MonoBehaviour
 				line.MakeCurve(controlLine.points3[num2 + 4], controlLine.points3[num2 + 5], controlLine.points3[num2 + 6], controlLine.points3[num2 + 7], segments, (num + 1) * segments);
 			}
 		}
+		line.MakeCurve(controlLine.points3[num2], controlLine.points3[num2 + 1], controlLine.points3[num2 + 2], controlLine.points3[num2 + 3], segments, num * segments);
 		line.Draw3D();
 		controlLine.Draw3D();
 		CancelInvoke(nameof(Save));
@@ -202,7 +202,7 @@ public class DrawCurve : MonoBehaviour
 		{
 			DestroyImmediate(canvas.GetChild(0).gameObject);
 		}
-		numberOfCurves = vector3s.Count / 4;
+		numberOfCurves = Mathf.Max(1, vector3s.Count / 4);
 		line.Resize(segments * numberOfCurves + 1);
 		if (controlLine.points3.Count == 0)
 		{
@@ -535,7 +535,7 @@ public class DrawCurve : MonoBehaviour
 
 	private void LateUpdate()
 	{
-		if (DrawCurveManager.Instance.isEdit && line.rectTransform.position.z == 0f)
+		if (line != null && DrawCurveManager.Instance.isEdit && line.rectTransform.position.z == 0f)
 		{
 			if (!ClickPOI.Instance.isDraged && (!DrawCurveManager.Instance.isAltDown || !(DrawCurveManager.Instance.currentCurve != null)) && Input.GetMouseButtonUp(0) && line.Selected(Input.mousePosition))
 			{

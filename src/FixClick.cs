@@ -16,6 +16,11 @@ public class FixClick : MonoBehaviour
         transform.localScale = new Vector3(scale, scale, 1); 
         GameController.Instance.delegate_func += FixUpdate;
     }
+    // Start subscribes the first time; a later enable after a disable subscribes again.
+    private void OnEnable()
+    {
+        if (mainCamera != null) GameController.Instance.delegate_func += FixUpdate;
+    }
     private void OnDisable()
     {
         if(GameController.Instance != null) GameController.Instance.delegate_func -= FixUpdate;

@@ -103,12 +103,13 @@ public class FixSize : MonoBehaviour
     public async void ReUpdate()
     {
         currentCameraSize = mainCamera.orthographicSize;
+        Vector3 size = Vector3.one;
         await Task.Run(() =>
         {
             var scale = MapRangeClamp(currentCameraSize,0,4096,0,7) * sizeDelta * sizeDeltaMulti;
-            currentSize = new Vector3(scale, scale, 1); 
+            size = new Vector3(scale, scale, 1); 
         });
-        transformSelf.localScale = currentSize;
+        transformSelf.localScale = currentSize = size;
     }
 
     void Reset()

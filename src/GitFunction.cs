@@ -44,7 +44,7 @@ public class GitFunction : MonoBehaviour
     int clientIndex = 0;
     IEnumerator GetUserAvatar(string url)
     {
-        var www = new UnityWebRequest(url);
+        using var www = new UnityWebRequest(url);
         DownloadHandlerTexture texD1 = new DownloadHandlerTexture(true);
         www.downloadHandler = texD1;
         yield return www.SendWebRequest();
@@ -54,8 +54,7 @@ public class GitFunction : MonoBehaviour
         {
             if (texD1.texture)
             {
-                Texture2D t2d1 = new Texture2D(width, height);
-                t2d1 = texD1.texture;
+                Texture2D t2d1 = texD1.texture;
 
                 Sprite sprite1 = Sprite.Create(t2d1, new Rect(0, 0, t2d1.width, t2d1.height), new Vector2(0.5f, 0.5f));
                 UserAvatar.sprite = sprite1;
@@ -295,7 +294,7 @@ public class GitFunction : MonoBehaviour
             {
                 string account = EncryptHelper.Decrypt(PlayerPref.GetString("ACCOUNT"));
                 acont = account.Split(',')[0];
-                pswd = account.Split(',')[1];
+                pswd = account.Substring(acont.Length + 1);
                 Login(acont, pswd);
             }
             else
@@ -396,7 +395,7 @@ public class GitFunction : MonoBehaviour
     {
         this.acont = account;
         this.pswd = password;
-        array_Client_temp = array_Client;
+        array_Client_temp = new List<string[]>(array_Client);
         StartCoroutine(_Login(account, password, success, error));
     }
     public void RefreshToken()
@@ -426,7 +425,7 @@ public class GitFunction : MonoBehaviour
         var formData = "grant_type=password&username=" + Uri.EscapeDataString(account ?? "") + "&password="
               + Uri.EscapeDataString(password ?? "") + "&client_id=" + client1 + "&client_secret=" + client2 + "&scope=user_info issues gists";
         byte[] postBytes = System.Text.Encoding.UTF8.GetBytes(formData);
-        var request = new UnityWebRequest("https://gitee.com/oauth/token", "POST");
+        using var request = new UnityWebRequest("https://gitee.com/oauth/token", "POST");
         request.uploadHandler = (UploadHandler)new UploadHandlerRaw(postBytes);
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/x-www-form-urlencoded");
@@ -500,7 +499,7 @@ public class GitFunction : MonoBehaviour
 
     IEnumerator _RefreshToken(Action success = null, Action<string> error = null)
     {
-        var request = new UnityWebRequest("https://gitee.com/oauth/token?grant_type=refresh_token&refresh_token=" + refresh_token, "POST");
+        using var request = new UnityWebRequest("https://gitee.com/oauth/token?grant_type=refresh_token&refresh_token=" + refresh_token, "POST");
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/x-www-form-urlencoded");
         GameObject loading = Instantiate(JResource.LoadRes<GameObject>("Loading.prefab", JResource.MatchMode.AutoMatch));
@@ -570,7 +569,7 @@ public class GitFunction : MonoBehaviour
     IEnumerator _GetUserData(Action<JObject> success, Action<string> error)
     {
         var accesstoken = "?access_token=" + account_token;
-        var request = new UnityWebRequest("https://gitee.com/api/v5/user" + accesstoken, "GET");
+        using var request = new UnityWebRequest("https://gitee.com/api/v5/user" + accesstoken, "GET");
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = Instantiate(JResource.LoadRes<GameObject>("Loading.prefab", JResource.MatchMode.AutoMatch));
@@ -650,7 +649,7 @@ public class GitFunction : MonoBehaviour
     IEnumerator _GetGistList(Action<JArray> success, Action<string> error)
     {
         var accesstoken = "?access_token=" + account_token;
-        var request = new UnityWebRequest("https://gitee.com/api/v5/gists" + accesstoken, "GET");
+        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists" + accesstoken, "GET");
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = Instantiate(JResource.LoadRes<GameObject>("Loading.prefab", JResource.MatchMode.AutoMatch));
@@ -769,7 +768,7 @@ public class GitFunction : MonoBehaviour
     IEnumerator _FirstGetGistList(Action<JArray> success, Action<string> error)
     {
         var accesstoken = "?access_token=" + account_token;
-        var request = new UnityWebRequest("https://gitee.com/api/v5/gists" + accesstoken, "GET");
+        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists" + accesstoken, "GET");
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = Instantiate(JResource.LoadRes<GameObject>("Loading.prefab", JResource.MatchMode.AutoMatch));
@@ -957,7 +956,7 @@ public class GitFunction : MonoBehaviour
     IEnumerator _GetGistSingle(string ID, Action<GitFileData> success, Action<string> error)
     {
         var accesstoken = ID + "?access_token=" + account_token;
-        var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + accesstoken, "GET");
+        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + accesstoken, "GET");
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = null;
@@ -1610,7 +1609,7 @@ public class GitFunction : MonoBehaviour
         itemTime["content"] = JsonConvert.SerializeObject(GameController.Instance.itemTime);
         var formData = "{\"access_token\":\"" + account_token + "\",\"files\":" + "{\"Data_MELTEVEL\":" + JsonConvert.SerializeObject(itemSelect) + ",\"Time_MELTEVEL\":" + JsonConvert.SerializeObject(itemTime) + "}}";
         byte[] postBytes = System.Text.Encoding.UTF8.GetBytes(formData);
-        var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + ID, "PATCH");
+        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + ID, "PATCH");
         request.uploadHandler = (UploadHandler)new UploadHandlerRaw(postBytes);
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
@@ -1628,6 +1627,10 @@ public class GitFunction : MonoBehaviour
         {
             AutoLoadingController.Instance.ForceEnd();
             ShowTips(CommonTools.SetTranslation("同步失败，网络连接失败"));
+            if (error != null)
+            {
+                error(request.downloadHandler.text);
+            }
         }
         else if (request.result == UnityWebRequest.Result.ProtocolError)
         {
@@ -1733,7 +1736,7 @@ public class GitFunction : MonoBehaviour
         }
         var formData = "{\"access_token\":\"" + account_token + "\",\"files\":" + "{\"Data_MELTEVEL\":" + JsonConvert.SerializeObject(itemSelect) + ",\"Time_MELTEVEL\":" + JsonConvert.SerializeObject(itemTime) + "}}";
         byte[] postBytes = System.Text.Encoding.UTF8.GetBytes(formData);
-        var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + ID, "PATCH");
+        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + ID, "PATCH");
         request.uploadHandler = (UploadHandler)new UploadHandlerRaw(postBytes);
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
@@ -1843,7 +1846,7 @@ public class GitFunction : MonoBehaviour
         itemSelect["content"] = localSave;
         var formData = "{\"access_token\":\"" + account_token + "\",\"files\":" + "{\"Save_MELTEVEL\":" + JsonConvert.SerializeObject(itemSelect) + "}}";
         byte[] postBytes = System.Text.Encoding.UTF8.GetBytes(formData);
-        var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + ID, "PATCH");
+        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + ID, "PATCH");
         request.uploadHandler = (UploadHandler)new UploadHandlerRaw(postBytes);
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
@@ -1860,10 +1863,18 @@ public class GitFunction : MonoBehaviour
         if (request.result == UnityWebRequest.Result.ConnectionError || request.result == UnityWebRequest.Result.DataProcessingError || request.result == UnityWebRequest.Result.InProgress)
         {
             AutoLoadingController.Instance.ForceEnd();
+            if (error != null)
+            {
+                error(request.downloadHandler.text);
+            }
         }
         else if (request.result == UnityWebRequest.Result.ProtocolError)
         {
             AutoLoadingController.Instance.ForceEnd();
+            if (error != null)
+            {
+                error(request.downloadHandler.text);
+            }
         }
         else
         {
@@ -1881,7 +1892,7 @@ public class GitFunction : MonoBehaviour
     IEnumerator _UpdateGistDescription(string ID, string description, Action<GitFileData> success, Action<string> error)
     {
         var accesstoken = ID + "?access_token=" + account_token + "&description=" + Uri.EscapeDataString(description ?? "");
-        var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + accesstoken, "PATCH");
+        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + accesstoken, "PATCH");
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = Instantiate(JResource.LoadRes<GameObject>("Loading.prefab", JResource.MatchMode.AutoMatch));
@@ -1965,7 +1976,7 @@ public class GitFunction : MonoBehaviour
     IEnumerator _DeleteGistFile(string ID, Action success, Action<string> error)
     {
         var accesstoken = ID + "?access_token=" + account_token;
-        var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + accesstoken, "DELETE");
+        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + accesstoken, "DELETE");
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = Instantiate(JResource.LoadRes<GameObject>("Loading.prefab", JResource.MatchMode.AutoMatch));
@@ -2069,9 +2080,9 @@ public class GitFunction : MonoBehaviour
         JObject itemTime = new JObject();
         itemSelect["content"] = JsonConvert.SerializeObject(copy ? GameController.Instance.itemSelected : a_content);
         itemTime["content"] = JsonConvert.SerializeObject(copy ? GameController.Instance.itemTime : b_content);
-        var formData = "{\"access_token\":\"" + account_token + "\",\"files\":" + "{\"Data_MELTEVEL\":" + JsonConvert.SerializeObject(itemSelect) + ",\"Time_MELTEVEL\":" + JsonConvert.SerializeObject(itemTime) + "},\"description\":\"" + (autoSave ? description : copy ? description + " " + CommonTools.SetTranslation("复制") : description + " " + (gitFileDatas.Count + 1)) + "\"" + "}";
+        var formData = "{\"access_token\":\"" + account_token + "\",\"files\":" + "{\"Data_MELTEVEL\":" + JsonConvert.SerializeObject(itemSelect) + ",\"Time_MELTEVEL\":" + JsonConvert.SerializeObject(itemTime) + "},\"description\":" + JsonConvert.SerializeObject(autoSave ? description : copy ? description + " " + CommonTools.SetTranslation("复制") : description + " " + (gitFileDatas.Count + 1)) + "}";
         byte[] postBytes = System.Text.Encoding.UTF8.GetBytes(formData);
-        var request = new UnityWebRequest("https://gitee.com/api/v5/gists/", "POST");
+        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/", "POST");
         request.uploadHandler = (UploadHandler)new UploadHandlerRaw(postBytes);
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
@@ -2197,7 +2208,7 @@ public class GitFunction : MonoBehaviour
     }
     IEnumerator _GetCurrentTime( Action<string> success)
     {
-        var request = new UnityWebRequest("https://gitee.com/404.html", "GET");
+        using var request = new UnityWebRequest("https://gitee.com/404.html", "GET");
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         //超时时间1s
@@ -2227,7 +2238,7 @@ public class GitFunction : MonoBehaviour
     }
     IEnumerator _GetCurrentWebTime(Action<string> success)
     {
-        var request = new UnityWebRequest("https://gitee.com/404.html", "GET");
+        using var request = new UnityWebRequest("https://gitee.com/404.html", "GET");
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         yield return request.SendWebRequest();
@@ -2262,7 +2273,7 @@ public class GitFunction : MonoBehaviour
         itemSelect["content"] = localSave;
         var formData = "{\"access_token\":\"" + account_token + "\",\"files\":" + "{\"Save_MELTEVEL\":" + JsonConvert.SerializeObject(itemSelect) + "},\"description\":" + "\"Save_MELTEVEL\"" + "}";
         byte[] postBytes = System.Text.Encoding.UTF8.GetBytes(formData);
-        var request = new UnityWebRequest("https://gitee.com/api/v5/gists/", "POST");
+        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/", "POST");
         request.uploadHandler = (UploadHandler)new UploadHandlerRaw(postBytes);
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");

@@ -175,6 +175,7 @@ public class IconRefresh : MonoBehaviour
 				if (Outside.sprite != defaultSprite)
 				{
 					TempSide.sprite = Outside.sprite;
+					TempSide.size = Outside.size;
 					TempSide.color = operate;
 					Outside.color = transparent;
 					Outside.sprite = defaultSprite;

@@ -97,6 +97,7 @@ public class ItemSelect : MonoBehaviour, IPointerDownHandler
         {
             if (isBX) GameController.Instance.bxSelectObj.Remove(itemId);
             else GameController.Instance.itemSelectObj.Remove(itemId);
+            GameController.Instance.InitCpmplete -= ReUpdate;
         }
     }
     public ITEM item = new ITEM();
@@ -295,9 +296,9 @@ public class ItemSelect : MonoBehaviour, IPointerDownHandler
                         });
                     }
                 }
-                if (hasSprite != (spriteNormal != atlas.GetSprite("-1") || spriteSelected != atlas.GetSprite("-1")))
+                if (hasSprite != (spriteNormal?.name != atlas.GetSprite("-1").name || spriteSelected?.name != atlas.GetSprite("-1").name))
                 {
-                    hasSprite = spriteNormal != atlas.GetSprite("-1") || spriteSelected != atlas.GetSprite("-1");
+                    hasSprite = spriteNormal?.name != atlas.GetSprite("-1").name || spriteSelected?.name != atlas.GetSprite("-1").name;
                     POICanvas.GetComponent<polymerization>().ResetImage();
                     Debug.Log("iconChange");
                 }
@@ -305,9 +306,9 @@ public class ItemSelect : MonoBehaviour, IPointerDownHandler
                 break;
             default:
                 spriteNormal = spriteSelected = sprite;
-                if (hasSprite != (sprite != atlas.GetSprite("-1")))
+                if (hasSprite != (sprite?.name != atlas.GetSprite("-1").name))
                 {
-                    hasSprite = sprite != atlas.GetSprite("-1");
+                    hasSprite = sprite?.name != atlas.GetSprite("-1").name;
                     POICanvas.GetComponent<polymerization>().ResetImage();
                 }
                 break;

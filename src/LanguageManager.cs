@@ -114,9 +114,13 @@ public class LanguageManager : MonoBehaviour
                             (res) =>
                             {
                                 // Recording the hash lets later switches to this language skip the
-                                // download while the remote hash stays the same.
-                                DownloadJson.Instance.localLangJson[language.langCode + ".json"] = language.md5Hash;
-                                DownloadJson.Instance.SaveJson();
+                                // download while the remote hash stays the same; a failed download
+                                // records nothing, so the next switch fetches the file again.
+                                if (res.result == UnityWebRequest.Result.Success)
+                                {
+                                    DownloadJson.Instance.localLangJson[language.langCode + ".json"] = language.md5Hash;
+                                    DownloadJson.Instance.SaveJson();
+                                }
                                 LangExDic = ParseJson<Dictionary<string, string>>(PlayerPref.GetString("Language"));
                                 if (ReSetLanguage != null)
                                     ReSetLanguage();
@@ -126,13 +130,16 @@ public class LanguageManager : MonoBehaviour
                             else if (DownloadJson.Instance.localLangJson[language.langCode + ".json"] != language.md5Hash)
                             {
                                 // The hash differs from the remote list, so the file is downloaded
-                                // again and the stored hash is overwritten.
+                                // again and, once it has arrived, the stored hash is overwritten.
                                 MyUnityWebRequest.Instance.DownloadFile(DownloadJson.Instance.TranslationUrl + PlayerPref.GetString("Language"),
                                 Application.persistentDataPath + "/Resources/LANGUAGE/" + PlayerPref.GetString("Language"),
                                 (res) =>
                                 {
-                                    DownloadJson.Instance.localLangJson[language.langCode + ".json"] = language.md5Hash;
-                                    DownloadJson.Instance.SaveJson();
+                                    if (res.result == UnityWebRequest.Result.Success)
+                                    {
+                                        DownloadJson.Instance.localLangJson[language.langCode + ".json"] = language.md5Hash;
+                                        DownloadJson.Instance.SaveJson();
+                                    }
                                     LangExDic = ParseJson<Dictionary<string, string>>(PlayerPref.GetString("Language"));
                                     if (ReSetLanguage != null)
                                         ReSetLanguage();

@@ -26,7 +26,8 @@ public class OverlayClick : MonoBehaviour
         if (!clicked)
         {
             MouseTips.Instance.ClearTips();
-            MouseTips.Instance.StartTips(new List<string>() { "左键点击查看地下地形" }, 10);
+            if (hovered)
+                MouseTips.Instance.StartTips(new List<string>() { "左键点击查看地下地形" }, 10);
         }
     }
 

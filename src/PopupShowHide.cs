@@ -146,7 +146,7 @@ public class PopupShowHide : MonoBehaviour
     public IEnumerator GetImage(string url)
     {
         url = url.Replace(".png", ".jpg");
-        UnityWebRequest uwr = new UnityWebRequest( url );
+        using UnityWebRequest uwr = new UnityWebRequest( url );
         DownloadHandlerTexture texD1 = new DownloadHandlerTexture(true);
         uwr.downloadHandler = texD1;
         yield return uwr.SendWebRequest();
@@ -165,8 +165,7 @@ public class PopupShowHide : MonoBehaviour
                     popupTextBarButton.interactable = true;
                     popupTextBarImage.DOColor(new Color(0.1647059f, 0.1960784f, 0.3764706f, 1)
                     , 0.33f);
-                    Texture2D texture2d = new Texture2D(width, height);
-                    texture2d = texD1.texture;
+                    Texture2D texture2d = texD1.texture;
                     //贴图转图片
                     Sprite sprite = Sprite.Create(texture2d, new Rect(0, 0, ((Texture)texture2d).width, ((Texture)texture2d).height), new Vector2(0.5f, 0.5f));
                     image.sprite = (Sprite)sprite;
@@ -276,7 +275,7 @@ public class PopupShowHide : MonoBehaviour
                 isImageShow = true;
                 AudioManager.Instance.audioSource.PlayOneShot(audioClipOn);
 
-                popupTransform.DOSizeDelta(new Vector2(353, popupTextTransform.sizeDelta.y + 514.69f), 0.33f);
+                popupTransform.DOSizeDelta(new Vector2(353, popupTextTransform.sizeDelta.y * popupTextTransform.localScale.y + 514.69f), 0.33f);
                 popupTextBar.DORotate(Vector3.forward * 180, 0.33f);
             }
             else
@@ -284,7 +283,7 @@ public class PopupShowHide : MonoBehaviour
                 isImageShow = false;
                 AudioManager.Instance.audioSource.PlayOneShot(audioClipOff);
 
-                popupTransform.DOSizeDelta(new Vector2(353, popupTextTransform.sizeDelta.y + 192.84f), 0.33f);
+                popupTransform.DOSizeDelta(new Vector2(353, popupTextTransform.sizeDelta.y * popupTextTransform.localScale.y + 192.84f), 0.33f);
                 popupTextBar.DORotate(Vector3.zero, 0.33f);
             }
 

@@ -71,9 +71,10 @@ public class SaveHistoryController : MonoBehaviour
                         {
                             continue;
                         }
-                        string text1 = File.ReadAllText(finfo[i].FullName.Replace("_saveTime", GameController.Instance.webSaveMode ? "_time" : "_time_selected"));
+                        string text1;
                         try
                         {
+                            text1 = File.ReadAllText(finfo[i].FullName.Replace("_saveTime", GameController.Instance.webSaveMode ? "_time" : "_time_selected"));
                             JsonConvert.DeserializeObject<Dictionary<string, string>>(text1);
                         }
                         catch

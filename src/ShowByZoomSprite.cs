@@ -52,6 +52,8 @@ public class ShowByZoomSprite : MonoBehaviour
             GameController.Instance.SyncTransforms();
         }
 
+        // Start also calls this, so a handler added there is not added twice.
+        GameController.Instance.delegate_func -= FixUpdate;
         GameController.Instance.delegate_func += FixUpdate;
     }
 

@@ -30,7 +30,7 @@ public class TranslationTextMeshPro: MonoBehaviour
     {
         currentLanguage = PlayerPref.GetString("Language");
         if (key == null)
-            key = GetComponent<UnityEngine.UI.Text>().text;
+            key = GetComponent<TMP_Text>().text;
         if (key != null)
         {
             m_text = GetComponent<TMP_Text>();

@@ -30,9 +30,9 @@ public class UndergroundSwitch : MonoBehaviour
             return;
         }
 
-        // Calls Switch when the saved value is true. Because Switch inverts isOpen, this restores
-        // the saved state only when isOpen starts as false.
-        if (PlayerPref.GetBool("UndergroundSwitch"))
+        // Calls Switch when the saved value differs from isOpen; Switch inverts isOpen, so the
+        // saved state is restored whichever value isOpen starts with.
+        if (PlayerPref.GetBool("UndergroundSwitch") != isOpen)
             Switch();
     }
 

@@ -475,7 +475,7 @@ public class WinSetting : MonoBehaviour
 			GetWindowRect(hwnd_ys, out margins_xy);
 			GetClientRect(hwnd_ys, out margins_size);
 			Debug.Log("原神边框=" + margins_xy.cxLeftWidth.ToString() + " " + margins_xy.cxRightWidth.ToString() + " " + margins_size.cyTopHeight.ToString() + " " + margins_size.cyBottomHeight.ToString());
-			if (margins_size.cyTopHeight == 0)
+			if (b && margins_size.cyTopHeight == 0)
 			{
 				GameObject obj = UnityEngine.Object.Instantiate(JResource.LoadRes<GameObject>("Tips.prefab"));
 				obj.GetComponent<TipsController>().SetText(CommonTools.SetTranslation("检测到游戏处于全屏模式，请退出全屏模式后再尝试开启覆盖模式"));

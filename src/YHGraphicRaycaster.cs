@@ -228,7 +228,8 @@ public class YHGraphicRaycaster : GraphicRaycaster
 	private void CheckOutScreenMethod(Vector3 curPos)
 	{
 		bool flag = false;
-		Vector3 vector = eventCamera.WorldToViewportPoint(curPos);
+		// A screen-space overlay canvas has no event camera; its positions are screen pixels.
+		Vector3 vector = eventCamera != null ? eventCamera.WorldToViewportPoint(curPos) : new Vector3(curPos.x / Screen.width, curPos.y / Screen.height, 0f);
 		if (vector.x < 0f || vector.y < 0f || vector.x > 1f || vector.y > 1f)
 		{
 			flag = true;

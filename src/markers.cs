@@ -180,7 +180,7 @@ public class markers : MonoBehaviour
                         });
                     }
                 }
-                bool flag = spriteNormal != atlas.GetSprite("-1") || spriteSelected != atlas.GetSprite("-1");
+                bool flag = spriteNormal?.name != atlas.GetSprite("-1").name || spriteSelected?.name != atlas.GetSprite("-1").name;
                 if (hasSprite != flag)
                 {
                     hasSprite = flag;
@@ -190,7 +190,7 @@ public class markers : MonoBehaviour
                 break;
             default:
                 spriteNormal = spriteSelected = sprite;
-                bool flag1 = sprite != atlas.GetSprite("-1");
+                bool flag1 = sprite?.name != atlas.GetSprite("-1").name;
                 if (hasSprite != flag1)
                 {
                     hasSprite = flag1;
@@ -383,7 +383,7 @@ public class markers : MonoBehaviour
                     }
                     catch
                     {
-                        Debug.LogError("坐标转换失败,位置为:" + position_temp + "\nxyStr[0]=" + xyStr[0] + " xyStr[1]=" + xyStr[1] + " xStr=" + xStr + " yStr=" + yStr + "\n点位id:" + poiId + "\nJson为:" + JsonConvert.SerializeObject(_json));
+                        Debug.LogError("坐标转换失败,位置为:" + position_temp + "\nxyStr[0]=" + xyStr[0] + " xyStr[1]=" + xyStr.ElementAtOrDefault(1) + " xStr=" + xStr + " yStr=" + yStr + "\n点位id:" + poiId + "\nJson为:" + JsonConvert.SerializeObject(_json));
                     }
                     var position = polymerization.FixPosition(new Vector3(x, y));
                     item.transform.position = position;
@@ -553,7 +553,7 @@ public class markers : MonoBehaviour
                     }
                     catch
                     {
-                        Debug.LogError("坐标转换失败,位置为:" + position_temp + "\nxyStr[0]=" + xyStr[0] + " xyStr[1]=" + xyStr[1] + " xStr=" + xStr + " yStr=" + yStr + "\n点位id:" + poiId + "\nJson为:" + JsonConvert.SerializeObject(_json));
+                        Debug.LogError("坐标转换失败,位置为:" + position_temp + "\nxyStr[0]=" + xyStr[0] + " xyStr[1]=" + xyStr.ElementAtOrDefault(1) + " xStr=" + xStr + " yStr=" + yStr + "\n点位id:" + poiId + "\nJson为:" + JsonConvert.SerializeObject(_json));
                     }
                     var position = polymerization.FixPosition(new Vector3(x, y));
                     item.transform.position = position;

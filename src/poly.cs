@@ -54,11 +54,12 @@ public class poly : MonoBehaviour
                     point.GetComponent<poly>().childOBJs.Add(obj);
                     tempChildOBJs.Remove(obj);
                 }
-                point.GetComponent<FixSize>().sizeDelta = 1.25f + polyChildOBJs.Count / 30;
+                point.GetComponent<FixSize>().sizeDelta = 1.25f + polyChildOBJs.Count / 30f;
                 childPolyOBJs.Add(point);
             }
             else if(polyChildOBJs.Count == 1)
             {
+                singlePolyChildOBJs.Add(tempChildOBJs[0]);
                 tempChildOBJs.Remove(tempChildOBJs[0]);
                 foreach (var obj in polyChildOBJs)
                 {

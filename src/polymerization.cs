@@ -183,6 +183,7 @@ public class polymerization : MonoBehaviour
                                 {
                                     POIPoolManager.Instance.DestroyPOI(poiGO);
                                     POIObjs.Remove(poiId);
+                                    break;
                                 }
                             }
                         }
@@ -198,6 +199,7 @@ public class polymerization : MonoBehaviour
                                 {
                                     POIPoolManager.Instance.DestroyPOI(poiGO);
                                     POIObjs.Remove(poiId);
+                                    break;
                                 }
                             }
                         }
@@ -232,7 +234,7 @@ public class polymerization : MonoBehaviour
                 }
                 catch
                 {
-                    Debug.LogError("坐标转换失败,位置为:" + PosStr + "\nxyStr[0]=" + xyStr[0] + " xyStr[1]=" + xyStr[1] + " xStr=" + xStr + " yStr=" + yStr + "\n点位id:" + poiId.ToString() + "\nJson为:" + Newtonsoft.Json.JsonConvert.SerializeObject(poiJson));
+                    Debug.LogError("坐标转换失败,位置为:" + PosStr + "\nxyStr[0]=" + xyStr[0] + " xyStr[1]=" + xyStr.ElementAtOrDefault(1) + " xStr=" + xStr + " yStr=" + yStr + "\n点位id:" + poiId.ToString() + "\nJson为:" + Newtonsoft.Json.JsonConvert.SerializeObject(poiJson));
                 }
 
                 Vector3 newPoiTrans = FixPosition((new Vector3(tempX, tempY, 0)));

@@ -14,7 +14,7 @@ using Xunit;
 
 public class CloudSaveTests : IDisposable
 {
-	readonly LocalServer server = new LocalServer(Path.Combine(AppContext.BaseDirectory, "data"));
+	readonly LocalServer server = new LocalServer(DataUpdateTests.CopyOfData());
 	readonly string web;
 	const string Entry = "Canvas/筛选/物品/筛选项(Clone)", Saves = "Canvas/存档", Row = Saves + "/Content/存档项(Clone)";
 	static readonly string[] Loaded = { "until " + Entry + " 90", "wait 5" };
@@ -49,7 +49,7 @@ public class CloudSaveTests : IDisposable
 	static string Marks(JArray gists) => string.Join("|", gists.Where(g => g["files"]["Data_MELTEVEL"] != null).Select(g => (string)g["files"]["Data_MELTEVEL"]["content"]));
 
 	[Fact]
-	public void AWrongPasswordShowsTheTipTheRightOneTheNameAndTheNextStartLogsInByItself()
+	public void AWrongPasswordShowsTheTipTheRightOneTheNameAndTheNextStartLogsInByItselfAndQuitsWhenTheUploadFails()
 	{
 		string path = PlayerRun.NewDataPath();
 		PlayerRun run = Run(path, new[] { "click Canvas/账号", "type Login(Clone)/账号 tester", "type Login(Clone)/密码 wrong", "key Return", "wait 2", "tree Tips(Clone)",
@@ -59,6 +59,11 @@ public class CloudSaveTests : IDisposable
 		Assert.Contains("error: no object at Login(Clone)", run.Output);
 		Assert.DoesNotContain("secret123", File.ReadAllText(path + "/PlayerPrefs.json"));
 		Assert.Contains("用户名 [Text] \"测试用户\"", Run(path, new[] { "tree Canvas/账号/用户名" }).Output);
+
+		// the settings upload on quit fails: the program still quits by itself
+		string save = (string)Gists().Single(g => (string)g["description"] == "Save_MELTEVEL")["id"];
+		File.WriteAllText(Path.Combine(server.DataDir, "errors.json"), "{\"gitee.com/api/v5/gists/" + save + "\": 500}");
+		Assert.EndsWith("quit refused\n", Run(path, new[] { "tree Canvas/账号/用户名", "quit", "wait 10" }).Output);
 	}
 
 	[Fact]

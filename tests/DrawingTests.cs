@@ -40,9 +40,9 @@ public class DrawingTests : IDisposable
 	static string LastTree(PlayerRun run) => Regex.Split(run.Output, "^ok$", RegexOptions.Multiline)[^1];
 
 	[Fact]
-	public void CanvasesAreAddedShownOneAtATimeAndDeleted()
+	public void CanvasesAreAddedShownOneAtATimeAndDeletedOverAnUnreadableFile()
 	{
-		string path = PlayerRun.NewDataPath();
+		string path = Seeded("{");
 		PlayerRun run = PlayerRun.Start(path, web, Started.Concat(new[] { "click Canvas/绘制/Content/AddNewDraw(Clone)", "click Canvas/绘制/Content/AddNewDraw(Clone)",
 			"click " + Entry + "#0", "click " + Entry + "#1", "tree Map/画布", "click " + Entry + "#0/删除", "wait 0.3", "tree Canvas/绘制/Content" }).ToArray());
 		string[] parts = Regex.Split(run.Output, "^ok$", RegexOptions.Multiline);

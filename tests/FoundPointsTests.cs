@@ -68,16 +68,23 @@ public class FoundPointsTests : IDisposable
 	}
 
 	[Fact]
-	public void TheHistoryListsSnapshotsAndRevertsToOne()
+	public void TheHistoryListsSnapshotsAlsoOneWithoutItsTimeFileAndRevertsToOne()
 	{
-		string path = Seed("[]", "{}"), old = Path.Combine(path, "Resources/LocalFile/20261201/1200");
+		string path = Seed("[]", "{}"), old = Path.Combine(path, "Resources/LocalFile/20261201/1200"), older = Path.Combine(path, "Resources/LocalFile/20261130/1200");
 		Directory.CreateDirectory(old);
 		File.WriteAllText(Path.Combine(old, "item_saveTime.json"), "\"2026-12-01 12:00:00\"");
 		File.WriteAllText(Path.Combine(old, "item_selected.json"), "[\"1001\",\"1003\"]");
 		File.WriteAllText(Path.Combine(old, "item_time_selected.json"), "{}");
+		Directory.CreateDirectory(older);
+		File.WriteAllText(Path.Combine(older, "item_saveTime.json"), "\"2026-11-30 12:00:00\"");
+		File.WriteAllText(Path.Combine(older, "item_selected.json"), "[\"1002\"]");
+		// listed by file time: the older snapshot first
+		File.SetLastWriteTime(Path.Combine(older, "item_saveTime.json"), new DateTime(2026, 11, 30, 12, 0, 0));
+		File.SetLastWriteTime(Path.Combine(old, "item_saveTime.json"), new DateTime(2026, 12, 1, 12, 0, 0));
 		PlayerRun run = PlayerRun.Start(path, web, "until " + Entry + " 90", "wait 8", Found, "click Canvas/账号/存档回溯", "wait 2", "tree 存档回溯UI(Clone)",
-			"click 存档回溯UI(Clone)/Content/历史存档(Clone)", "wait 0.5", "click DoubleTips(Clone)/确认", "wait 2", Found);
+			"click 存档回溯UI(Clone)/Content/历史存档(Clone)#1", "wait 0.5", "click DoubleTips(Clone)/确认", "wait 2", Found);
 		Assert.Contains("时间 [Text] \"2026-12-01 12:00:00\"\n      数量 [Text] \"2\"", run.Output);
+		Assert.Contains("时间 [Text] \"2026-11-30 12:00:00\"\n      数量 [Text] \"1\"", run.Output);
 		Assert.Equal(new[] { "0/4", "3/4" }, Counts(run));
 		Assert.Equal("[\"1001\",\"1003\"]", Read(path, "item_selected.json"));
 	}

@@ -2,6 +2,8 @@
 // and the first start's language, through the program as its start command runs it.
 using System;
 using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
 using Servers;
 using Xunit;
 
@@ -41,15 +43,31 @@ public class LanguageTests : IDisposable
 	}
 
 	[Fact]
-	public void AFailedTableDownloadLeavesTheLabelsUntranslated()
+	public void AFailedTableDownloadLeavesTheLabelsUntranslatedAndTheNextSwitchFetchesItAgain()
 	{
-		File.WriteAllText(Path.Combine(server.DataDir, "errors.json"), "{\"map.example/HotUpdate/Language/en-US.json\": 500}");
-		string path = PlayerRun.NewDataPath();
+		string errors = Path.Combine(server.DataDir, "errors.json"), table = Path.Combine(server.DataDir, "Language/en-US.json");
+		File.WriteAllText(errors, "{\"map.example/HotUpdate/Language/en-US.json\": 500}");
+		string path = PlayerRun.NewDataPath(), list = Path.Combine(path, "Resources/file_lang_MD5.json");
 		PlayerRun run = PlayerRun.Start(path, web, "until " + Entries + " 90", "wait 4", "set " + Language + " 1", "wait 3", "tree " + Language, "tree " + Teleport);
 		Assert.DoesNotContain("Exception", run.Log);
 		Assert.Contains("Label [Text, FontSetting] \"English\"", run.Output);
 		Assert.EndsWith("Text [Text, TranslationText] \"传送点\"\n\nquit\n", run.Output);
 		Assert.False(File.Exists(Path.Combine(path, "Resources/LANGUAGE/en-US.json")));
+
+		// The start asks for the saved English table while the server still fails; once it answers again, switching
+		// away and back fetches the table (first missing, then changed on the server).
+		PlayerRun Restart()
+		{
+			File.Delete(list);
+			Task recover = DataUpdateTests.When(list, t => true, () => { Thread.Sleep(1500); File.Delete(errors); });
+			PlayerRun again = PlayerRun.Start(path, web, "until " + Entries + " 90", "wait 4", "set " + Language + " 0", "wait 3", "set " + Language + " 1", "wait 3", "tree " + Teleport);
+			Assert.True(recover.IsCompletedSuccessfully);
+			return again;
+		}
+		Assert.EndsWith("Text [Text, TranslationText] \"Teleporters\"\n\nquit\n", Restart().Output);
+		File.WriteAllText(table, File.ReadAllText(table).Replace("\"Teleporters\"", "\"Waypoints\""));
+		File.WriteAllText(errors, "{\"map.example/HotUpdate/Language/en-US.json\": 500}");
+		Assert.EndsWith("Text [Text, TranslationText] \"Waypoints\"\n\nquit\n", Restart().Output);
 	}
 
 	[Fact]

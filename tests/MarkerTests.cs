@@ -96,15 +96,20 @@ public class MarkerTests : IDisposable
 	}
 
 	[Fact]
-	public void AnIconThatCannotBeDownloadedFallsBackToThePlaceholder()
+	public void AnIconThatCannotBeDownloadedFallsBackToThePlaceholderAndAPositionWithoutACommaToTheOrigin()
 	{
 		string icons = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data/public_new/icon.json"));
 		server.SetFile("icon.json", icons.Replace("assets.map.example/icons/iron.png", "missing.example/iron.png"));
+		string pois = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data/public_new/poi.json"));
+		server.SetFile("poi.json", pois.Replace("\"position\": \"502,-2124\"", "\"position\": \"502\""));
 		PlayerRun run = Run(PlayerRun.NewDataPath(), web, "click " + Entry, "wait 1", "tree");
 		string tree = Parts(run)[^1];
 		Assert.Equal("-1(Clone)", ChipIcon(tree, "铁矿"));
 		Assert.Equal(3, Markers(tree).Count);
-		Assert.All(Markers(tree).Values, m => Assert.Equal("-1(Clone)", m.icon));
+		Assert.Contains("-528, -2190", Markers(tree).Keys);
+		Assert.All(Markers(tree).Values, m => Assert.Equal("poi_default", m.icon));
+		Assert.Contains("坐标转换失败", run.Log);
+		Assert.DoesNotContain("Exception", run.Log);
 	}
 
 	[Fact]

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Servers;
 using Xunit;
 
@@ -73,7 +74,7 @@ public class SettingsTests : IDisposable
 	}
 
 	[Fact]
-	public void OverlayModeOverAFullscreenGameShowsTheTipAndLeavesTheWindowAlone()
+	public void OverlayModeOverAFullscreenGameShowsTheTipAndLeavesTheWindowAloneAndTurnedOffThereGetsItsBorderBack()
 	{
 		File.WriteAllText(windows, "UnityWndClass|" + game + "|0|0|1920|1080|0xB4000000\n");
 		PlayerRun run = PlayerRun.Start(PlayerRun.NewDataPath(), web, Loaded, "wait 1", "click " + Panel + "窗口模式", "window", "tree Tips(Clone)", "tree " + Panel);
@@ -81,5 +82,17 @@ public class SettingsTests : IDisposable
 		Assert.Contains("\"检测到游戏处于全屏模式，请退出全屏模式后再尝试开启覆盖模式\"", run.Output);
 		Assert.Contains("window 0 0 1920 1080 style=0x10CF0000 exstyle=0x0 foreground=1", run.Output);
 		Assert.Equal("0", Look(run.Output, "窗口模式"));
+
+		// overlay mode on over the windowed game, which then goes fullscreen (under its other title) before the mode is turned off
+		string path = PlayerRun.NewDataPath(), other = Regex.Matches(Source, "FindWindow\\(\"UnityWndClass\", \"([^\"]+)\"\\)")[1].Groups[1].Value;
+		File.WriteAllText(windows, "UnityWndClass|" + game + "|100|50|1380|770\n");
+		Task fullscreen = DataUpdateTests.When(Path.Combine(path, "PlayerPrefs.json"), t => t.Contains("\"WinMode\":true"),
+			() => File.WriteAllText(windows, "UnityWndClass|" + other + "|0|0|1920|1080|0xB4000000\n"));
+		PlayerRun off = PlayerRun.Start(path, web, Loaded, "wait 1", "click " + Panel + "窗口模式", "window", "wait 2", "click " + Panel + "窗口模式", "wait 0.3", "window");
+		Assert.True(fullscreen.IsCompletedSuccessfully);
+		Assert.DoesNotContain("Exception", off.Log);
+		string[] window = off.Output.Split('\n').Where(l => l.StartsWith("window ")).ToArray();
+		Assert.StartsWith("window 103 76 1377 767 style=0x100B0000", window[0]);
+		Assert.StartsWith("window 0 0 1440 810 style=0x10CF0000", window[1]);
 	}
 }
