@@ -76,15 +76,14 @@ public class ClickPOI : MonoBehaviour
                     popup = null;
                 }
 
-                if (lastPOI != null)
-                if (lastPOI.isStatic)
+                if (lastPOI != null && lastPOI.isStatic)
                 {
                     lastPOI.GetComponent<FixSizeStatic>().sizeDelta /= 1.2f;
                     lastPOI.GetComponent<FixSizeStatic>().ReUpdate();
                     lastPOI.isClicked = false;
                     lastPOI = null;
                 }
-                else
+                else if (lastPOI != null)
                 {
                     lastPOI.fixSize.sizeDelta /= 1.2f;
                     lastPOI.fixSize.ReUpdate();
