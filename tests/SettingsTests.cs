@@ -14,7 +14,9 @@ public class SettingsTests : IDisposable
 {
 	readonly LocalServer server = new LocalServer(Path.Combine(AppContext.BaseDirectory, "data"));
 	readonly string web, windows = Path.GetTempFileName();
-	readonly string game = Regex.Match(Source, "FindWindow\\(\"UnityWndClass\", \"([^\"]+)\"\\)").Groups[1].Value;
+	/// <summary>Matches the game window titles WinSetting looks for, in its order.</summary>
+	const string GameTitle = "FindWindow\\(\"UnityWndClass\", \"([^\"]+)\"\\)";
+	readonly string game = Regex.Match(Source, GameTitle).Groups[1].Value;
 	const string Loaded = "until Canvas/筛选/物品/筛选项(Clone) 90", Panel = "Canvas/设置/";
 
 	static string Source => File.ReadAllText(Path.Combine(PlayerRun.Root, "src/WinSetting.cs"));
@@ -84,7 +86,7 @@ public class SettingsTests : IDisposable
 		Assert.Equal("0", Look(run.Output, "窗口模式"));
 
 		// overlay mode on over the windowed game, which then goes fullscreen (under its other title) before the mode is turned off
-		string path = PlayerRun.NewDataPath(), other = Regex.Matches(Source, "FindWindow\\(\"UnityWndClass\", \"([^\"]+)\"\\)")[1].Groups[1].Value;
+		string path = PlayerRun.NewDataPath(), other = Regex.Matches(Source, GameTitle)[1].Groups[1].Value;
 		File.WriteAllText(windows, "UnityWndClass|" + game + "|100|50|1380|770\n");
 		Task fullscreen = DataUpdateTests.When(Path.Combine(path, "PlayerPrefs.json"), t => t.Contains("\"WinMode\":true"),
 			() => File.WriteAllText(windows, "UnityWndClass|" + other + "|0|0|1920|1080|0xB4000000\n"));
