@@ -105,8 +105,8 @@ public class DrawController : MonoBehaviour
         openFileName.flags = 530952;
         if (GetOpenFileName(openFileName))
         {
-            System.IO.FileInfo FI = new System.IO.FileInfo(openFileName.file);
-            CurveCanvas curveCanvas = (CurveCanvas)ParseJson<CurveCanvas>(FI.FullName);
+            System.IO.FileInfo fileInfo = new System.IO.FileInfo(openFileName.file);
+            CurveCanvas curveCanvas = ParseJson<CurveCanvas>(fileInfo.FullName);
             if (curveCanvas != null)
                 CopyCurve(curveCanvas);
         }
@@ -238,7 +238,7 @@ public class DrawController : MonoBehaviour
         }
         drawCanvas_list.Clear();
         string filepath = Application.persistentDataPath + "/Resources/DrawCurve.json";     
-        curveCanvas_list = (List<CurveCanvas>)ParseJson<List<CurveCanvas>>(filepath) ?? new List<CurveCanvas>();
+        curveCanvas_list = ParseJson<List<CurveCanvas>>(filepath) ?? new List<CurveCanvas>();
         if (curveCanvas_list.Count != 0)
         {
             foreach (CurveCanvas curveCanvas in curveCanvas_list)
@@ -257,18 +257,17 @@ public class DrawController : MonoBehaviour
     /// <summary>
     /// 根据路径读取JSON信息
     /// </summary>
-    /// <param name="filename">路径</param>
-    private static T ParseJson<T>(string filename)
+    /// <param name="filepath">路径</param>
+    private static T ParseJson<T>(string filepath)
     {
         try
         {
-            string filepath = filename;
             if (!System.IO.File.Exists(filepath))
             {
                 System.IO.File.Create(filepath).Dispose();
-                string abc = Newtonsoft.Json.JsonConvert.SerializeObject(new List<CurveCanvas>());
-                System.IO.File.WriteAllText(filepath, abc);
-                return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(abc);
+                string json = Newtonsoft.Json.JsonConvert.SerializeObject(new List<CurveCanvas>());
+                System.IO.File.WriteAllText(filepath, json);
+                return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(json);
             }
             return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(System.IO.File.ReadAllText(filepath));
         }
@@ -291,8 +290,7 @@ public class DrawController : MonoBehaviour
         {
             System.IO.File.Create(filePath).Dispose();
         }
-        string abc = Newtonsoft.Json.JsonConvert.SerializeObject(curveCanvas_list);
-        System.IO.File.WriteAllText(filePath, abc);
+        System.IO.File.WriteAllText(filePath, Newtonsoft.Json.JsonConvert.SerializeObject(curveCanvas_list));
         Debug.Log("保存成功");
 
     }
