@@ -69,8 +69,7 @@ public class DrawCurve : MonoBehaviour
 		canvasParent = canvas.parent;
 		pointIndex = 0;
 		oldSegments = segments;
-		List<Vector3> list = new List<Vector3>();
-		controlLine = new VectorLine("Control Line", list, lineTexture, 3f);
+		controlLine = new VectorLine("Control Line", new List<Vector3>(), lineTexture, 3f);
 		controlLine.rectTransform.gameObject.AddComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = 1;
 		controlLine.color = new Color(0f, 0.75f, 0.1f, 0f);
 		controlLine.rectTransform.DOLocalMoveZ(-1f, 0f, false);
@@ -93,12 +92,12 @@ public class DrawCurve : MonoBehaviour
 	public void SaveSingle()
 	{
 		simgleCurve.lineName = line.name;
-		List<SerializableVector3> list = new List<SerializableVector3>();
-		foreach (Vector3 points in controlLine.points3)
+		List<SerializableVector3> points = new List<SerializableVector3>();
+		foreach (Vector3 point in controlLine.points3)
 		{
-			list.Add(points);
+			points.Add(point);
 		}
-		simgleCurve.curve_poi = list;
+		simgleCurve.curve_poi = points;
 	}
 
 	private void SetLine()
@@ -126,15 +125,15 @@ public class DrawCurve : MonoBehaviour
 		anchorObject.transform.DOLocalMoveZ(0f, 0f, false);
 		anchorObject.objectNumber = pointIndex++;
 		anchorObject.drawCurve = this;
-		CurvePointControl component = Instantiate(controlPoint, controlLine.points3[pointIndex], Quaternion.identity).GetComponent<CurvePointControl>();
-		component.transform.SetParent(anchorObject.transform, true);
-		component.transform.DOLocalMoveZ(0f, 0f, false);
-		component.objectNumber = pointIndex++;
-		component.drawCurve = this;
+		CurvePointControl controlObject = Instantiate(controlPoint, controlLine.points3[pointIndex], Quaternion.identity).GetComponent<CurvePointControl>();
+		controlObject.transform.SetParent(anchorObject.transform, true);
+		controlObject.transform.DOLocalMoveZ(0f, 0f, false);
+		controlObject.objectNumber = pointIndex++;
+		controlObject.drawCurve = this;
 		if (isShowControl)
 		{
 			anchorObject.SetFixSize(true);
-			component.SetFixSize(true);
+			controlObject.SetFixSize(true);
 		}
 	}
 
@@ -154,55 +153,55 @@ public class DrawCurve : MonoBehaviour
 		}
 		else
 		{
-			CurvePointControl component = Instantiate(controlPoint, controlLine.points3[pointIndex], Quaternion.identity).GetComponent<CurvePointControl>();
-			component.transform.SetParent(anchorObject.transform, true);
-			component.transform.DOLocalMoveZ(0f, 0f, false);
-			component.objectNumber = pointIndex++;
-			component.drawCurve = this;
+			CurvePointControl controlObject = Instantiate(controlPoint, controlLine.points3[pointIndex], Quaternion.identity).GetComponent<CurvePointControl>();
+			controlObject.transform.SetParent(anchorObject.transform, true);
+			controlObject.transform.DOLocalMoveZ(0f, 0f, false);
+			controlObject.objectNumber = pointIndex++;
+			controlObject.drawCurve = this;
 			if (isShowControl)
 			{
-				component.SetFixSize(true);
+				controlObject.SetFixSize(true);
 			}
 		}
 	}
 
 	public void UpdateLine(int objectNumber, Vector3 pos)
 	{
-		Vector3 vector = controlLine.points3[objectNumber];
+		Vector3 oldPos = controlLine.points3[objectNumber];
 		controlLine.points3[objectNumber] = pos;
-		int num = objectNumber / 4;
-		int num2 = num * 4;
+		int curveNumber = objectNumber / 4;
+		int firstPoint = curveNumber * 4;
 		if (objectNumber % 2 == 0)
 		{
-			controlLine.points3[objectNumber + 1] += pos - vector;
+			controlLine.points3[objectNumber + 1] += pos - oldPos;
 			if (objectNumber > 0 && objectNumber < controlLine.points3.Count - 2)
 			{
 				controlLine.points3[objectNumber + 2] = pos;
-				controlLine.points3[objectNumber + 3] += pos - vector;
-				line.MakeCurve(controlLine.points3[num2 + 4], controlLine.points3[num2 + 5], controlLine.points3[num2 + 6], controlLine.points3[num2 + 7], segments, (num + 1) * segments);
+				controlLine.points3[objectNumber + 3] += pos - oldPos;
+				line.MakeCurve(controlLine.points3[firstPoint + 4], controlLine.points3[firstPoint + 5], controlLine.points3[firstPoint + 6], controlLine.points3[firstPoint + 7], segments, (curveNumber + 1) * segments);
 			}
 		}
-		line.MakeCurve(controlLine.points3[num2], controlLine.points3[num2 + 1], controlLine.points3[num2 + 2], controlLine.points3[num2 + 3], segments, num * segments);
+		line.MakeCurve(controlLine.points3[firstPoint], controlLine.points3[firstPoint + 1], controlLine.points3[firstPoint + 2], controlLine.points3[firstPoint + 3], segments, curveNumber * segments);
 		line.Draw3D();
 		controlLine.Draw3D();
 		CancelInvoke(nameof(Save));
 		Invoke(nameof(Save), 10f);
 	}
 
-	public void InitPoint(List<SerializableVector3> vector3s)
+	public void InitPoint(List<SerializableVector3> savedPoints)
 	{
-		List<Vector3> list = new List<Vector3>();
-		foreach (SerializableVector3 vector3 in vector3s)
+		List<Vector3> points = new List<Vector3>();
+		foreach (SerializableVector3 point in savedPoints)
 		{
-			list.Add(vector3);
+			points.Add(point);
 		}
-		controlLine.points3 = list;
+		controlLine.points3 = points;
 		pointIndex = 0;
 		while (canvas.childCount > 0)
 		{
 			DestroyImmediate(canvas.GetChild(0).gameObject);
 		}
-		numberOfCurves = Mathf.Max(1, vector3s.Count / 4);
+		numberOfCurves = Mathf.Max(1, savedPoints.Count / 4);
 		line.Resize(segments * numberOfCurves + 1);
 		if (controlLine.points3.Count == 0)
 		{
@@ -221,10 +220,10 @@ public class DrawCurve : MonoBehaviour
 		{
 			pointIndex++;
 			Vector3 pos = controlLine.points3[pointIndex];
-			CurvePointControl component = Instantiate(controlPoint, pos, Quaternion.identity).GetComponent<CurvePointControl>();
-			component.transform.SetParent(anchorObject.transform, true);
-			component.objectNumber = pointIndex++;
-			component.drawCurve = this;
+			CurvePointControl controlObject = Instantiate(controlPoint, pos, Quaternion.identity).GetComponent<CurvePointControl>();
+			controlObject.transform.SetParent(anchorObject.transform, true);
+			controlObject.objectNumber = pointIndex++;
+			controlObject.drawCurve = this;
 			AddControlObjects();
 			controlLine.Draw3D();
 			line.MakeCurve(controlLine.points3[pointIndex - 4], controlLine.points3[pointIndex - 3], controlLine.points3[pointIndex - 2], controlLine.points3[pointIndex - 1], segments, segments * i);
@@ -248,21 +247,21 @@ public class DrawCurve : MonoBehaviour
 		}
 		controlLine.points3.Add(controlLine.points3[pointIndex - 2]);
 		controlLine.points3.Add(controlLine.points3[pointIndex - 1]);
-		Vector3 vector = (controlLine.points3[pointIndex - 2] - controlLine.points3[pointIndex - 4]) * 0.25f;
-		controlLine.points3.Add(controlLine.points3[pointIndex - 2] + vector);
-		controlLine.points3.Add(controlLine.points3[pointIndex - 1] + vector);
-		if (controlLine.points3[pointIndex + 2].x > (float)Screen.width || controlLine.points3[pointIndex + 2].y > (float)Screen.height || controlLine.points3[pointIndex + 2].x < 0f || controlLine.points3[pointIndex + 2].y < 0f)
+		Vector3 step = (controlLine.points3[pointIndex - 2] - controlLine.points3[pointIndex - 4]) * 0.25f;
+		controlLine.points3.Add(controlLine.points3[pointIndex - 2] + step);
+		controlLine.points3.Add(controlLine.points3[pointIndex - 1] + step);
+		if (controlLine.points3[pointIndex + 2].x > Screen.width || controlLine.points3[pointIndex + 2].y > Screen.height || controlLine.points3[pointIndex + 2].x < 0f || controlLine.points3[pointIndex + 2].y < 0f)
 		{
-			controlLine.points3[pointIndex + 2] = controlLine.points3[pointIndex - 2] - vector;
-			controlLine.points3[pointIndex + 3] = controlLine.points3[pointIndex - 1] - vector;
+			controlLine.points3[pointIndex + 2] = controlLine.points3[pointIndex - 2] - step;
+			controlLine.points3[pointIndex + 3] = controlLine.points3[pointIndex - 1] - step;
 		}
-		Vector3 vector3 = controlLine.points3[pointIndex - 1] + (controlLine.points3[pointIndex] - controlLine.points3[pointIndex - 1]) * 2f;
+		Vector3 controlPos = controlLine.points3[pointIndex - 1] + (controlLine.points3[pointIndex] - controlLine.points3[pointIndex - 1]) * 2f;
 		pointIndex++;
-		controlLine.points3[pointIndex] = vector3;
-		CurvePointControl component = UnityEngine.Object.Instantiate(controlPoint, vector3, Quaternion.identity).GetComponent<CurvePointControl>();
-		component.transform.SetParent(anchorObject.transform, true);
-		component.objectNumber = pointIndex++;
-		component.drawCurve = this;
+		controlLine.points3[pointIndex] = controlPos;
+		CurvePointControl controlObject = UnityEngine.Object.Instantiate(controlPoint, controlPos, Quaternion.identity).GetComponent<CurvePointControl>();
+		controlObject.transform.SetParent(anchorObject.transform, true);
+		controlObject.objectNumber = pointIndex++;
+		controlObject.drawCurve = this;
 		AddControlObjects();
 		controlLine.Draw3D();
 		line.Resize(segments * ++numberOfCurves + 1);
@@ -273,7 +272,7 @@ public class DrawCurve : MonoBehaviour
 		Invoke(nameof(Save), 10f);
 	}
 
-	public void AddPoint(Vector3 vector3)
+	public void AddPoint(Vector3 pos)
 	{
 		if (line.points3.Count + controlLine.points3.Count + segments + 4 > 16383)
 		{
@@ -281,17 +280,17 @@ public class DrawCurve : MonoBehaviour
 		}
 		if (controlLine.points3.Count == 0)
 		{
-			controlLine.points3.Add(vector3);
+			controlLine.points3.Add(pos);
 			AddControlObject();
 			CancelInvoke(nameof(Save));
 			Invoke(nameof(Save), 10f);
 		}
 		else if (controlLine.points3.Count == 1)
 		{
-			Vector3 vector = (vector3 - controlLine.points3[pointIndex - 1]) * 0.25f;
-			controlLine.points3.Add(controlLine.points3[pointIndex - 1] + vector);
-			controlLine.points3.Add(vector3);
-			controlLine.points3.Add(vector3 - vector);
+			Vector3 handleOffset = (pos - controlLine.points3[pointIndex - 1]) * 0.25f;
+			controlLine.points3.Add(controlLine.points3[pointIndex - 1] + handleOffset);
+			controlLine.points3.Add(pos);
+			controlLine.points3.Add(pos - handleOffset);
 			controlLine.Draw3D();
 			line.MakeCurve(controlLine.points3[0], controlLine.points3[1], controlLine.points3[2], controlLine.points3[3], segments);
 			line.Draw3D();
@@ -302,11 +301,11 @@ public class DrawCurve : MonoBehaviour
 		}
 		else
 		{
-			Vector3 vector2 = (vector3 - controlLine.points3[pointIndex - 2]) * 0.25f;
+			Vector3 handleOffset = (pos - controlLine.points3[pointIndex - 2]) * 0.25f;
 			controlLine.points3.Add(controlLine.points3[pointIndex - 2]);
-			controlLine.points3.Add(controlLine.points3[pointIndex - 2] + vector2);
-			controlLine.points3.Add(vector3);
-			controlLine.points3.Add(vector3 - vector2);
+			controlLine.points3.Add(controlLine.points3[pointIndex - 2] + handleOffset);
+			controlLine.points3.Add(pos);
+			controlLine.points3.Add(pos - handleOffset);
 			pointIndex++;
 			AddControlObject();
 			AddControlObjects();
@@ -320,17 +319,17 @@ public class DrawCurve : MonoBehaviour
 		}
 	}
 
-	public void InsertPoint(int insertNumber, Vector3 vector3, Vector3 vector3_l, Vector3 vector3_r)
+	public void InsertPoint(int insertNumber, Vector3 pos, Vector3 previous, Vector3 next)
 	{
-		int num = insertNumber * 4;
+		int firstPoint = insertNumber * 4;
 		if (line.points3.Count + controlLine.points3.Count + segments + 4 <= 16383)
 		{
-			Vector3 vector = (vector3 - vector3_r) * 1f;
-			Vector3 vector2 = (vector3_l - vector3) * 1f;
-			controlLine.points3.Insert(num + 2, vector3 - vector2);
-			controlLine.points3.Insert(num + 2, vector3);
-			controlLine.points3.Insert(num + 2, vector3 + vector);
-			controlLine.points3.Insert(num + 2, vector3);
+			Vector3 fromNext = (pos - next) * 1f;
+			Vector3 toPrevious = (previous - pos) * 1f;
+			controlLine.points3.Insert(firstPoint + 2, pos - toPrevious);
+			controlLine.points3.Insert(firstPoint + 2, pos);
+			controlLine.points3.Insert(firstPoint + 2, pos + fromNext);
+			controlLine.points3.Insert(firstPoint + 2, pos);
 			line.MakeCurve(controlLine.points3[0], controlLine.points3[1], controlLine.points3[2], controlLine.points3[3], segments);
 			line.Draw3D();
 			line.Resize(segments * ++numberOfCurves + 1);
@@ -436,13 +435,13 @@ public class DrawCurve : MonoBehaviour
 		{
 			if (curveIndex % 4 == 1)
 			{
-				Vector3 vector = (controlLine.points3[curveIndex + 1] - controlLine.points3[curveIndex - 1]) * 0.25f;
-				controlLine.points3[curveIndex] = controlLine.points3[curveIndex - 1] + vector;
+				Vector3 handleOffset = (controlLine.points3[curveIndex + 1] - controlLine.points3[curveIndex - 1]) * 0.25f;
+				controlLine.points3[curveIndex] = controlLine.points3[curveIndex - 1] + handleOffset;
 			}
 			else if (curveIndex % 4 == 3)
 			{
-				Vector3 vector2 = (controlLine.points3[curveIndex - 1] - controlLine.points3[curveIndex - 3]) * 0.25f;
-				controlLine.points3[curveIndex] = controlLine.points3[curveIndex - 1] - vector2;
+				Vector3 handleOffset = (controlLine.points3[curveIndex - 1] - controlLine.points3[curveIndex - 3]) * 0.25f;
+				controlLine.points3[curveIndex] = controlLine.points3[curveIndex - 1] - handleOffset;
 			}
 			curvePointControl.transform.position = controlLine.points3[curveIndex];
 			controlLine.Draw3D();
@@ -474,7 +473,7 @@ public class DrawCurve : MonoBehaviour
 		}
 	}
 
-	public void FixUpdate(Vector3 vector3)
+	public void FixUpdate(Vector3 size)
 	{
 		controlLine.Draw3D();
 		line.Draw3D();
@@ -494,13 +493,10 @@ public class DrawCurve : MonoBehaviour
 				controlLine.color = x;
 			}, new Color(controlLine.color.r, controlLine.color.g, controlLine.color.b, 1f), 0.2f);
 			canvasGroup.DOFade(1f, 0.2f);
-			CanvasGroup group = canvasGroup;
-			bool blocksRaycasts = canvasGroup.interactable = true;
-			group.blocksRaycasts = blocksRaycasts;
+			canvasGroup.blocksRaycasts = canvasGroup.interactable = true;
 			try
 			{
-				CurvePointControl[] componentsInChildren = canvas.GetComponentsInChildren<CurvePointControl>();
-				foreach (CurvePointControl curvePointControl in componentsInChildren)
+				foreach (CurvePointControl curvePointControl in canvas.GetComponentsInChildren<CurvePointControl>())
 				{
 					curvePointControl.SetFixSize(true);
 				}
@@ -516,13 +512,10 @@ public class DrawCurve : MonoBehaviour
 				controlLine.color = x;
 			}, new Color(controlLine.color.r, controlLine.color.g, controlLine.color.b, 0f), 0.2f);
 			canvasGroup.DOFade(0f, 0.2f);
-			CanvasGroup group = canvasGroup;
-			bool blocksRaycasts = canvasGroup.interactable = false;
-			group.blocksRaycasts = blocksRaycasts;
+			canvasGroup.blocksRaycasts = canvasGroup.interactable = false;
 			try
 			{
-				CurvePointControl[] componentsInChildren = canvas.GetComponentsInChildren<CurvePointControl>();
-				foreach (CurvePointControl curvePointControl in componentsInChildren)
+				foreach (CurvePointControl curvePointControl in canvas.GetComponentsInChildren<CurvePointControl>())
 				{
 					curvePointControl.SetFixSize(false);
 				}
@@ -541,12 +534,12 @@ public class DrawCurve : MonoBehaviour
 			{
 				DrawCurveManager.Instance.SelectCurve(this);
 			}
-			if (!line.Selected(Input.mousePosition, out int num))
+			if (!line.Selected(Input.mousePosition, out int index))
 			{
 				if (isSelected)
 				{
 					line.SetColor(Color.red, lastIndex);
-					lastIndex = num;
+					lastIndex = index;
 				}
 				if (line.lineWidth != 8f)
 				{
@@ -559,8 +552,8 @@ public class DrawCurve : MonoBehaviour
 				if (isSelected)
 				{
 					line.SetColor(Color.red, lastIndex);
-					line.SetColor(Color.yellow, num);
-					lastIndex = num;
+					line.SetColor(Color.yellow, index);
+					lastIndex = index;
 				}
 				if (line.lineWidth != 12f)
 				{
@@ -590,10 +583,9 @@ public class DrawCurve : MonoBehaviour
 
 	private void ChangeResolution()
 	{
-		GameObject[] array = GameObject.FindGameObjectsWithTag("GameController");
-		foreach (GameObject gameObject in array)
+		foreach (GameObject handle in GameObject.FindGameObjectsWithTag("GameController"))
 		{
-			gameObject.transform.position = controlLine.points3[gameObject.GetComponent<CurvePointControl>().objectNumber];
+			handle.transform.position = controlLine.points3[handle.GetComponent<CurvePointControl>().objectNumber];
 		}
 	}
 
@@ -611,12 +603,12 @@ public class DrawCurve : MonoBehaviour
 		isShow = b;
 		if (b)
 		{
-			GameController.Instance.delegate_func += new GameController.Delegate_func(FixUpdate);
+			GameController.Instance.delegate_func += FixUpdate;
 			FixUpdate(GameController.Instance.currentSize);
 		}
 		else if (GameController.Instance != null)
 		{
-			GameController.Instance.delegate_func -= new GameController.Delegate_func(FixUpdate);
+			GameController.Instance.delegate_func -= FixUpdate;
 		}
 	}
 }
