@@ -144,7 +144,7 @@ public class AutoMapSwitch : MonoBehaviour
                                     V3.z = -400;
                                     break;
                             }
-                            update = true;
+                            updatePosition = true;
                         }
                         if (cvAutoTrack.Instance.GetDirection(ref a))
                         {
@@ -189,7 +189,7 @@ public class AutoMapSwitch : MonoBehaviour
 
     public Vector3 V3 = Vector3.zero;
     public Transform autoMap;
-    private bool update = false;
+    private bool updatePosition = false;
     private bool updateDirection = false;
     private bool updateUID = false;
     private bool updateRotation = false;
@@ -200,7 +200,7 @@ public class AutoMapSwitch : MonoBehaviour
 
     private void Update()
     {
-        if (update)
+        if (updatePosition)
         {
             switch (b)
             {
@@ -258,7 +258,7 @@ public class AutoMapSwitch : MonoBehaviour
                     break;
             }
 
-            update = false;
+            updatePosition = false;
             if (selfPosition.gameObject.activeSelf)
             {
                 selfPosition.transform.DOLocalMove(V3, toV3 ? 0f : 0.2f, false).onComplete = () => { if (AutoMapEx1.Instance.isOpen) cameraController.Instance.ChangePosition(new Vector2(selfPosition.transform.position.x, selfPosition.transform.position.y), 0.2f); };
