@@ -1,7 +1,7 @@
 /*
  * Selects the screen-capture mode of the cvAutoTrack tracker from a UI choice: 0 picks BitBlt
  * capture and 1 picks DX11 capture. OnAutoMapTypeChanged applies the choice at once and stores it
- * in number. The initComplete handler registered in Start reapplies the stored choice when the
+ * in captureMode. The initComplete handler registered in Start reapplies the stored choice when the
  * tracker finishes initialising, so a choice made before then is kept. Every call is skipped
  * unless the tracker reports its library loaded.
  */
@@ -17,13 +17,13 @@ public class AutoMapTypeSwitch : MonoBehaviour
     /// The last chosen mode, 0 by default, so BitBlt is applied at init if nothing was chosen.
     /// Values other than 0 and 1 change nothing.
     /// </summary>
-    int number = 0;
+    int captureMode = 0;
 
     private void Start()
     {
         cvAutoTrackCSharpImpl.cvAutoTrack.Instance.initComplete += delegate
         {
-            switch (number)
+            switch (captureMode)
             {
                 case 0:
                     if (cvAutoTrackCSharpImpl.cvAutoTrack.Instance.IsLoadLibrary)
@@ -47,12 +47,12 @@ public class AutoMapTypeSwitch : MonoBehaviour
     /// <summary>
     /// 自动地图类型选择监听
     /// </summary>
-    /// <param name="num"></param>
-    public void OnAutoMapTypeChanged(int num)
+    /// <param name="mode"></param>
+    public void OnAutoMapTypeChanged(int mode)
     {
-        number = num;
+        captureMode = mode;
         AudioManager.Instance.PlayAudioOnce(ClickedSoundSwitch);
-        switch (num)
+        switch (mode)
         {
             case 0:
                 if (cvAutoTrackCSharpImpl.cvAutoTrack.Instance.IsLoadLibrary)
