@@ -146,11 +146,11 @@ public class AutoMapVersion : MonoBehaviour, IPointerClickHandler
 
                versionList.Clear();
 
-               List<string> vcerlist = new List<string>();
+               List<string> serverVersions = new List<string>();
 
                foreach (JObject o in json)
                {
-                   vcerlist.Add(Utils.GetValueByKey<string>(o, "version"));
+                   serverVersions.Add(Utils.GetValueByKey<string>(o, "version"));
                    dropdown.options.Add(new Dropdown.OptionData(Utils.GetValueByKey<string>(o, "version")));
                    versionList.Add(Utils.GetValueByKey<string>(o, "version"));
 
@@ -168,7 +168,7 @@ public class AutoMapVersion : MonoBehaviour, IPointerClickHandler
                    FileInfo[] files = root.GetFiles("CVAUTOTRACK.dll", SearchOption.AllDirectories);
                    for (int i = 0; i < files.Length; i++)
                    {
-                       if (!vcerlist.Contains(files[i].DirectoryName.Split('\\', '/').Last()))
+                       if (!serverVersions.Contains(files[i].DirectoryName.Split('\\', '/').Last()))
                        {
                            dropdown.options.Add(new Dropdown.OptionData(files[i].DirectoryName.Split('\\', '/').Last() + " " + CommonTools.SetTranslation("（✓）")));
                            versionList.Add(files[i].DirectoryName.Split('\\', '/').Last());
@@ -181,7 +181,7 @@ public class AutoMapVersion : MonoBehaviour, IPointerClickHandler
                        }
                        else
                        {
-                           dropdown.options[vcerlist.IndexOf(files[i].DirectoryName.Split('\\', '/').Last())].text = files[i].DirectoryName.Split('\\', '/').Last() + " " + CommonTools.SetTranslation("（✓）");
+                           dropdown.options[serverVersions.IndexOf(files[i].DirectoryName.Split('\\', '/').Last())].text = files[i].DirectoryName.Split('\\', '/').Last() + " " + CommonTools.SetTranslation("（✓）");
                        }
                    }
                }
