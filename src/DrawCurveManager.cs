@@ -234,8 +234,8 @@ public class DrawCurveManager : MonoBehaviour
                     else
                     {
                         doubleClick = false;
-                        Vector3 mp = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-                        mp.z = 0;
+                        Vector3 mousePoint = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+                        mousePoint.z = 0;
                         // index / segments gives the curve section that was hit; with 20 segments,
                         // hit index 45 falls in section 2. The hit point and its two neighbours
                         // are passed along; the line's first point has no left neighbour.
