@@ -28,7 +28,7 @@ public class DrawCanvas : MonoBehaviour
             drawCurve.line.name = simgleCurve.lineName;
             drawCurve.InitPoint(simgleCurve.curve_poi);
             drawCurve.SetFixSize(true);
-            // the lines go under the canvas now, not at the curve's Start, so that hiding the canvas takes them along
+            // the lines go under the canvas here, not at the curve's Start, so that hiding the canvas takes them along
             drawCurve.line.rectTransform.SetParent(canvasParent);
             drawCurve.controlLine.rectTransform.SetParent(canvasParent);
         }
