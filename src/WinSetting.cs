@@ -219,7 +219,7 @@ public class WinSetting : MonoBehaviour
 		hwnd_ys = GetGenshinWnd();
 		if (hwnd_ys != IntPtr.Zero)
 		{
-			if (GetWindowLong(hwnd_ys, -16) == -1811939328 || GetWindowLong(hwnd_ys, -16) == -1778384896)
+			if (GetWindowLong(hwnd_ys, GWL_STYLE) == -1811939328 || GetWindowLong(hwnd_ys, GWL_STYLE) == -1778384896)
 			{
 				isNoBorder = true;
 			}
@@ -231,10 +231,10 @@ public class WinSetting : MonoBehaviour
 		GetWindowRect(hwnd, out margins_xy2);
 		GetClientRect(hwnd, out margins_size2);
 		SetForegroundWindow(hwnd);
-		x_offset = GetSystemMetrics(7);
-		y_offset = GetSystemMetrics(8) + GetSystemMetrics(4);
-		screenX = GetSystemMetrics(52);
-		screenY = GetSystemMetrics(53);
+		x_offset = GetSystemMetrics(SM_CXDLGFRAME);
+		y_offset = GetSystemMetrics(SM_CYDLGFRAME) + GetSystemMetrics(SM_CYCAPTION);
+		screenX = GetSystemMetrics(SM_CXSMSIZE);
+		screenY = GetSystemMetrics(SM_CYSMSIZE);
 		Application.targetFrameRate = 144;
 	}
 
@@ -244,7 +244,7 @@ public class WinSetting : MonoBehaviour
 		hwnd_ys = GetGenshinWnd();
 		if (hwnd_ys != IntPtr.Zero)
 		{
-			if (GetWindowLong(hwnd_ys, -16) == -1811939328 || GetWindowLong(hwnd_ys, -16) == -1778384896)
+			if (GetWindowLong(hwnd_ys, GWL_STYLE) == -1811939328 || GetWindowLong(hwnd_ys, GWL_STYLE) == -1778384896)
 			{
 				isNoBorder = true;
 			}
@@ -284,7 +284,7 @@ public class WinSetting : MonoBehaviour
 			if (hwnd_ys != IntPtr.Zero)
 			{
 				ReleaseCapture();
-				ShowWindow(hwnd_ys, 9);
+				ShowWindow(hwnd_ys, SW_RESTORE);
 				SetForegroundWindow(hwnd_ys);
 				SetCapture(hwnd_ys);
 			}
@@ -301,7 +301,7 @@ public class WinSetting : MonoBehaviour
 		if (hwnd_ys != IntPtr.Zero)
 		{
 			ReleaseCapture();
-			ShowWindow(hwnd_ys, 9);
+			ShowWindow(hwnd_ys, SW_RESTORE);
 			SetForegroundWindow(hwnd_ys);
 			SetCapture(hwnd_ys);
 		}
@@ -310,27 +310,27 @@ public class WinSetting : MonoBehaviour
 	private IEnumerator setpos()
 	{
 		yield return new WaitForSeconds(0.01f);
-		SetWindowPos(hwnd, 0, margins_xy2.cxLeftWidth, margins_xy2.cxRightWidth, 1440, 810, 96);
+		SetWindowPos(hwnd, 0, margins_xy2.cxLeftWidth, margins_xy2.cxRightWidth, 1440, 810, SWP_SHOWWINDOW | SWP_FRAMECHANGED);
 	}
 
 	private void RemoveRim(bool b)
 	{
 		if (b)
 		{
-			SetWindowLong(hwnd, -16, GetWindowLong(hwnd, -16) | 0xC00000 | 0x800000 | 0x40000);
+			SetWindowLong(hwnd, GWL_STYLE, GetWindowLong(hwnd, GWL_STYLE) | WS_CAPTION | WS_BORDER | WS_SIZEBOX);
 			StartCoroutine("setpos");
 		}
 		else if (hwnd != IntPtr.Zero && hwnd_ys != IntPtr.Zero)
 		{
 			GetWindowRect(hwnd, out margins_xy2);
 			GetClientRect(hwnd, out margins_size2);
-			SetWindowLong(hwnd, -16, GetWindowLong(hwnd, -16) & -12582913 & -8388609 & -262145);
+			SetWindowLong(hwnd, GWL_STYLE, GetWindowLong(hwnd, GWL_STYLE) & ~WS_CAPTION & ~WS_BORDER & ~WS_SIZEBOX);
 		}
 	}
 
 	public void SetTop(bool isTop)
 	{
-		SetWindowPos(hwnd, isTop ? (-1) : (-2), 0, 0, 0, 0, 64 | 2 | 1);
+		SetWindowPos(hwnd, isTop ? (-1) : (-2), 0, 0, 0, 0, SWP_SHOWWINDOW | SWP_NOMOVE | SWP_NOSIZE);
 	}
 
 	private void SetTransparency(bool b)
@@ -360,7 +360,7 @@ public class WinSetting : MonoBehaviour
 					GetWindowRect(hwnd_ys, out margins_xy);
 					GetClientRect(hwnd_ys, out margins_size);
 					Debug.Log("原神边框=" + margins_xy.cxLeftWidth.ToString() + " " + margins_xy.cxRightWidth.ToString() + " " + margins_size.cyTopHeight.ToString() + " " + margins_size.cyBottomHeight.ToString());
-					SetWindowPos(hwnd, 0, 0, 0, 0, 0, 1 | 2 | 4 | 0x10 | 0x80);
+					SetWindowPos(hwnd, 0, 0, 0, 0, 0, SWP_NOSIZE | SWP_NOMOVE | SWP_NOZORDER | SWP_NOACTIVATE | SWP_HIDEWINDOW);
 				}
 				else
 				{
@@ -393,7 +393,7 @@ public class WinSetting : MonoBehaviour
 					{
 						AutoMapSwitch.Instance.toV3 = true;
 					}
-					if (GetWindowLong(hwnd_ys, -16) == -1811939328 || GetWindowLong(hwnd_ys, -16) == -1778384896)
+					if (GetWindowLong(hwnd_ys, GWL_STYLE) == -1811939328 || GetWindowLong(hwnd_ys, GWL_STYLE) == -1778384896)
 					{
 						isNoBorder = true;
 					}
@@ -406,11 +406,11 @@ public class WinSetting : MonoBehaviour
 					Debug.Log("原神边框=" + margins_xy.cxLeftWidth.ToString() + " " + margins_xy.cxRightWidth.ToString() + " " + margins_size.cyTopHeight.ToString() + " " + margins_size.cyBottomHeight.ToString());
 					if (margins_size.cyTopHeight == 0)
 					{
-						SetWindowPos(hwnd, 0, 0, 0, GetSystemMetrics(0), GetSystemMetrics(1), 0x20);
+						SetWindowPos(hwnd, 0, 0, 0, GetSystemMetrics(0), GetSystemMetrics(1), SWP_FRAMECHANGED);
 					}
 					else
 					{
-						SetWindowPos(hwnd, 0, margins_xy.cxLeftWidth + (isNoBorder ? 0 : x_offset), margins_xy.cxRightWidth + (isNoBorder ? 0 : y_offset), margins_size.cyTopHeight, margins_size.cyBottomHeight, 64 | 0x20);
+						SetWindowPos(hwnd, 0, margins_xy.cxLeftWidth + (isNoBorder ? 0 : x_offset), margins_xy.cxRightWidth + (isNoBorder ? 0 : y_offset), margins_size.cyTopHeight, margins_size.cyBottomHeight, SWP_SHOWWINDOW | SWP_FRAMECHANGED);
 					}
 				}
 				else
@@ -464,7 +464,7 @@ public class WinSetting : MonoBehaviour
 		hwnd_ys = GetGenshinWnd();
 		if (hwnd_ys != IntPtr.Zero)
 		{
-			if (GetWindowLong(hwnd_ys, -16) == -1811939328 || GetWindowLong(hwnd_ys, -16) == -1778384896)
+			if (GetWindowLong(hwnd_ys, GWL_STYLE) == -1811939328 || GetWindowLong(hwnd_ys, GWL_STYLE) == -1778384896)
 			{
 				isNoBorder = true;
 			}
@@ -499,7 +499,7 @@ public class WinSetting : MonoBehaviour
 					obj3.GetComponent<TipsController>().SetText(CommonTools.SetTranslation("检测到地图处于全屏模式，请退出全屏模式后再尝试开启覆盖模式"));
 					return false;
 				}
-				SetWindowPos(hwnd, 0, margins_xy.cxLeftWidth + (isNoBorder ? 0 : x_offset), margins_xy.cxRightWidth + (isNoBorder ? 0 : y_offset), margins_size.cyTopHeight, margins_size.cyBottomHeight, 0x10 | 0x20);
+				SetWindowPos(hwnd, 0, margins_xy.cxLeftWidth + (isNoBorder ? 0 : x_offset), margins_xy.cxRightWidth + (isNoBorder ? 0 : y_offset), margins_size.cyTopHeight, margins_size.cyBottomHeight, SWP_NOACTIVATE | SWP_FRAMECHANGED);
 				return true;
 			}
 			GameObject obj4 = UnityEngine.Object.Instantiate(JResource.LoadRes<GameObject>("Tips.prefab"));
