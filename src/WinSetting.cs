@@ -342,10 +342,10 @@ public class WinSetting : MonoBehaviour
 		DwmExtendFrameIntoClientArea(hwnd, ref margins);
 	}
 
-	private void OnApplicationFocus(bool pause)
+	private void OnApplicationFocus(bool hasFocus)
 	{
-		isFocus = pause;
-		if (!pause)
+		isFocus = hasFocus;
+		if (!hasFocus)
 		{
 			Debug.Log("暂停");
 			hwnd_ys = GetGenshinWnd();
