@@ -477,15 +477,13 @@ public class WinSetting : MonoBehaviour
 			Debug.Log("原神边框=" + margins_xy.cxLeftWidth.ToString() + " " + margins_xy.cxRightWidth.ToString() + " " + margins_size.cyTopHeight.ToString() + " " + margins_size.cyBottomHeight.ToString());
 			if (b && margins_size.cyTopHeight == 0)
 			{
-				GameObject obj = UnityEngine.Object.Instantiate(JResource.LoadRes<GameObject>("Tips.prefab"));
-				obj.GetComponent<TipsController>().SetText(CommonTools.SetTranslation("检测到游戏处于全屏模式，请退出全屏模式后再尝试开启覆盖模式"));
+				UnityEngine.Object.Instantiate(JResource.LoadRes<GameObject>("Tips.prefab")).GetComponent<TipsController>().SetText(CommonTools.SetTranslation("检测到游戏处于全屏模式，请退出全屏模式后再尝试开启覆盖模式"));
 				return false;
 			}
 		}
 		else if (b)
 		{
-			GameObject obj2 = UnityEngine.Object.Instantiate(JResource.LoadRes<GameObject>("Tips.prefab"));
-			obj2.GetComponent<TipsController>().SetText(CommonTools.SetTranslation("未检测到游戏，覆盖模式开启失败"));
+			UnityEngine.Object.Instantiate(JResource.LoadRes<GameObject>("Tips.prefab")).GetComponent<TipsController>().SetText(CommonTools.SetTranslation("未检测到游戏，覆盖模式开启失败"));
 			return false;
 		}
 		RemoveRim(!b);
@@ -495,15 +493,13 @@ public class WinSetting : MonoBehaviour
 			{
 				if (Screen.fullScreen)
 				{
-					GameObject obj3 = UnityEngine.Object.Instantiate(JResource.LoadRes<GameObject>("Tips.prefab"));
-					obj3.GetComponent<TipsController>().SetText(CommonTools.SetTranslation("检测到地图处于全屏模式，请退出全屏模式后再尝试开启覆盖模式"));
+					UnityEngine.Object.Instantiate(JResource.LoadRes<GameObject>("Tips.prefab")).GetComponent<TipsController>().SetText(CommonTools.SetTranslation("检测到地图处于全屏模式，请退出全屏模式后再尝试开启覆盖模式"));
 					return false;
 				}
 				SetWindowPos(hwnd, 0, margins_xy.cxLeftWidth + (isNoBorder ? 0 : x_offset), margins_xy.cxRightWidth + (isNoBorder ? 0 : y_offset), margins_size.cyTopHeight, margins_size.cyBottomHeight, SWP_NOACTIVATE | SWP_FRAMECHANGED);
 				return true;
 			}
-			GameObject obj4 = UnityEngine.Object.Instantiate(JResource.LoadRes<GameObject>("Tips.prefab"));
-			obj4.GetComponent<TipsController>().SetText(CommonTools.SetTranslation("未检测到本窗口，可能由于防火墙阻挡，覆盖模式开启失败"));
+			UnityEngine.Object.Instantiate(JResource.LoadRes<GameObject>("Tips.prefab")).GetComponent<TipsController>().SetText(CommonTools.SetTranslation("未检测到本窗口，可能由于防火墙阻挡，覆盖模式开启失败"));
 			return false;
 		}
 		return false;
