@@ -151,9 +151,9 @@ public class WinSetting : MonoBehaviour
 		{
 			if (_instance == null)
 			{
-				GameObject gameObject = new GameObject("WinSetting");
-				_instance = gameObject.AddComponent<WinSetting>();
-				UnityEngine.Object.DontDestroyOnLoad(gameObject);
+				GameObject go = new GameObject("WinSetting");
+				_instance = go.AddComponent<WinSetting>();
+				UnityEngine.Object.DontDestroyOnLoad(go);
 			}
 			return _instance;
 		}
@@ -507,23 +507,23 @@ public class WinSetting : MonoBehaviour
 
 	public IntPtr GetGenshinWnd()
 	{
-		IntPtr intPtr = FindWindow("UnityWndClass", "原神");
-		if (intPtr == IntPtr.Zero)
+		IntPtr gameWnd = FindWindow("UnityWndClass", "原神");
+		if (gameWnd == IntPtr.Zero)
 		{
-			intPtr = FindWindow("UnityWndClass", "Genshin Impact");
+			gameWnd = FindWindow("UnityWndClass", "Genshin Impact");
 		}
-		if (intPtr == IntPtr.Zero)
+		if (gameWnd == IntPtr.Zero)
 		{
-			intPtr = FindWindow("UnityWndClass", "원신");
+			gameWnd = FindWindow("UnityWndClass", "원신");
 		}
-		if (intPtr == IntPtr.Zero)
+		if (gameWnd == IntPtr.Zero)
 		{
-			intPtr = FindWindow(null, "云·原神");
+			gameWnd = FindWindow(null, "云·原神");
 		}
-		if (intPtr == IntPtr.Zero)
+		if (gameWnd == IntPtr.Zero)
 		{
-			intPtr = FindWindow(null, "原神-调试");
+			gameWnd = FindWindow(null, "原神-调试");
 		}
-		return intPtr;
+		return gameWnd;
 	}
 }
