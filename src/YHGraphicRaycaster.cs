@@ -65,43 +65,43 @@ public class YHGraphicRaycaster : GraphicRaycaster
 		{
 			targetDisplay = camera.targetDisplay;
 		}
-		Vector3 vector = Display.RelativeMouseAt(eventData.position);
-		if (vector != Vector3.zero)
+		Vector3 eventPosition = Display.RelativeMouseAt(eventData.position);
+		if (eventPosition != Vector3.zero)
 		{
-			if ((int)vector.z != targetDisplay)
+			if ((int)eventPosition.z != targetDisplay)
 			{
 				return;
 			}
 		}
 		else
 		{
-			vector = eventData.position;
+			eventPosition = eventData.position;
 		}
-		Vector2 vector2;
+		Vector2 viewportPosition;
 		if (camera == null)
 		{
-			float num = Screen.width;
-			float num2 = Screen.height;
+			float displayWidth = Screen.width;
+			float displayHeight = Screen.height;
 			if (targetDisplay > 0 && targetDisplay < Display.displays.Length)
 			{
-				num = Display.displays[targetDisplay].systemWidth;
-				num2 = Display.displays[targetDisplay].systemHeight;
+				displayWidth = Display.displays[targetDisplay].systemWidth;
+				displayHeight = Display.displays[targetDisplay].systemHeight;
 			}
-			vector2 = new Vector2(vector.x / num, vector.y / num2);
+			viewportPosition = new Vector2(eventPosition.x / displayWidth, eventPosition.y / displayHeight);
 		}
 		else
 		{
-			vector2 = camera.ScreenToViewportPoint(vector);
+			viewportPosition = camera.ScreenToViewportPoint(eventPosition);
 		}
-		if (vector2.x < 0f || vector2.x > 1f || vector2.y < 0f || vector2.y > 1f)
+		if (viewportPosition.x < 0f || viewportPosition.x > 1f || viewportPosition.y < 0f || viewportPosition.y > 1f)
 		{
 			return;
 		}
-		float maxValue = float.MaxValue;
+		float hitDistance = float.MaxValue;
 		Ray ray = default(Ray);
 		if (camera != null)
 		{
-			ray = camera.ScreenPointToRay(vector);
+			ray = camera.ScreenPointToRay(eventPosition);
 		}
 		if (canvas.renderMode != RenderMode.ScreenSpaceOverlay && base.blockingObjects != BlockingObjects.None && camera != null)
 		{
@@ -112,59 +112,59 @@ public class YHGraphicRaycaster : GraphicRaycaster
 			}
 		}
 		m_RaycastResults.Clear();
-		Raycast(canvas, camera, vector, graphicsForCanvas, m_RaycastResults);
+		Raycast(canvas, camera, eventPosition, graphicsForCanvas, m_RaycastResults);
 		int count = m_RaycastResults.Count;
 		for (int i = 0; i < count; i++)
 		{
-			GameObject gameObject = m_RaycastResults[i].gameObject;
-			bool flag = true;
+			GameObject go = m_RaycastResults[i].gameObject;
+			bool appendGraphic = true;
 			if (base.ignoreReversedGraphics)
 			{
 				if (camera == null)
 				{
-					Vector3 rhs = gameObject.transform.rotation * Vector3.forward;
-					flag = Vector3.Dot(Vector3.forward, rhs) > 0f;
+					Vector3 graphicForward = go.transform.rotation * Vector3.forward;
+					appendGraphic = Vector3.Dot(Vector3.forward, graphicForward) > 0f;
 				}
 				else
 				{
-					Vector3 lhs = camera.transform.rotation * Vector3.forward;
-					Vector3 rhs2 = gameObject.transform.rotation * Vector3.forward;
-					flag = Vector3.Dot(lhs, rhs2) > 0f;
+					Vector3 cameraForward = camera.transform.rotation * Vector3.forward;
+					Vector3 graphicForward = go.transform.rotation * Vector3.forward;
+					appendGraphic = Vector3.Dot(cameraForward, graphicForward) > 0f;
 				}
 			}
-			if (!flag)
+			if (!appendGraphic)
 			{
 				continue;
 			}
-			float num3 = 0f;
+			float distance = 0f;
 			if (camera == null || canvas.renderMode == RenderMode.ScreenSpaceOverlay)
 			{
-				num3 = 0f;
+				distance = 0f;
 			}
 			else
 			{
-				Transform transform = gameObject.transform;
+				Transform transform = go.transform;
 				Vector3 forward = transform.forward;
-				num3 = Vector3.Dot(forward, transform.position - camera.transform.position) / Vector3.Dot(forward, ray.direction);
-				if (num3 < 0f)
+				distance = Vector3.Dot(forward, transform.position - camera.transform.position) / Vector3.Dot(forward, ray.direction);
+				if (distance < 0f)
 				{
 					continue;
 				}
 			}
-			if (!(num3 >= maxValue))
+			if (!(distance >= hitDistance))
 			{
-				RaycastResult item = new RaycastResult
+				RaycastResult castResult = new RaycastResult
 				{
-					gameObject = gameObject,
+					gameObject = go,
 					module = this,
-					distance = num3,
-					screenPosition = vector,
+					distance = distance,
+					screenPosition = eventPosition,
 					index = resultAppendList.Count,
 					depth = GetGraphicDepth(m_RaycastResults[i]),
 					sortingLayer = canvas.sortingLayerID,
 					sortingOrder = canvas.sortingOrder
 				};
-				resultAppendList.Add(item);
+				resultAppendList.Add(castResult);
 			}
 		}
 	}
@@ -172,24 +172,24 @@ public class YHGraphicRaycaster : GraphicRaycaster
 	private static void Raycast(Canvas canvas, Camera eventCamera, Vector2 pointerPosition, IList<Graphic> foundGraphics, List<Graphic> results)
 	{
 		int count = foundGraphics.Count;
-		Graphic graphic = null;
-		int num = -1;
+		Graphic topGraphic = null;
+		int topDepth = -1;
 		for (int i = 0; i < count; i++)
 		{
-			Graphic graphic2 = foundGraphics[i];
-			if (graphic2.raycastTarget)
+			Graphic candidate = foundGraphics[i];
+			if (candidate.raycastTarget)
 			{
-				int graphicDepth = GetGraphicDepth(graphic2);
-				if (graphicDepth != -1 && !GetGraphicCanvasRenderer(graphic2).cull && RectTransformUtility.RectangleContainsScreenPoint(graphic2.rectTransform, pointerPosition, eventCamera) && !(eventCamera != null && eventCamera.WorldToScreenPoint(graphic2.rectTransform.position).z > eventCamera.farClipPlane) && graphic2.Raycast(pointerPosition, eventCamera) && graphicDepth > num)
+				int graphicDepth = GetGraphicDepth(candidate);
+				if (graphicDepth != -1 && !GetGraphicCanvasRenderer(candidate).cull && RectTransformUtility.RectangleContainsScreenPoint(candidate.rectTransform, pointerPosition, eventCamera) && !(eventCamera != null && eventCamera.WorldToScreenPoint(candidate.rectTransform.position).z > eventCamera.farClipPlane) && candidate.Raycast(pointerPosition, eventCamera) && graphicDepth > topDepth)
 				{
-					num = graphicDepth;
-					graphic = graphic2;
+					topDepth = graphicDepth;
+					topGraphic = candidate;
 				}
 			}
 		}
-		if (graphic != null)
+		if (topGraphic != null)
 		{
-			results.Add(graphic);
+			results.Add(topGraphic);
 		}
 	}
 
@@ -227,13 +227,13 @@ public class YHGraphicRaycaster : GraphicRaycaster
 
 	private void CheckOutScreenMethod(Vector3 curPos)
 	{
-		bool flag = false;
+		bool outScreen = false;
 		// A screen-space overlay canvas has no event camera; its positions are screen pixels.
-		Vector3 vector = eventCamera != null ? eventCamera.WorldToViewportPoint(curPos) : new Vector3(curPos.x / Screen.width, curPos.y / Screen.height, 0f);
-		if (vector.x < 0f || vector.y < 0f || vector.x > 1f || vector.y > 1f)
+		Vector3 viewportPosition = eventCamera != null ? eventCamera.WorldToViewportPoint(curPos) : new Vector3(curPos.x / Screen.width, curPos.y / Screen.height, 0f);
+		if (viewportPosition.x < 0f || viewportPosition.y < 0f || viewportPosition.x > 1f || viewportPosition.y > 1f)
 		{
-			flag = true;
+			outScreen = true;
 		}
-		_IsOutScreen = flag;
+		_IsOutScreen = outScreen;
 	}
 }
