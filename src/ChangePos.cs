@@ -11,18 +11,18 @@ public class ChangePos : MonoBehaviour
     public GameObject Object;
     Camera m_camera;
 
-    private bool isinit = true;
+    private bool waitingInit = true;
     public void Init() {
         m_camera = Camera.main;
         Object = Instantiate(JResource.LoadRes<GameObject>("Point.prefab"), canvas.transform);
         // LateUpdate does nothing until Init has created the marker and cached the camera.
-        isinit = false;
+        waitingInit = false;
     }
 
 
     void LateUpdate()
     {
-        if (!isinit) {
+        if (!waitingInit) {
             Object.transform.position = m_camera.WorldToScreenPoint(this.transform.position);
         }
     }
