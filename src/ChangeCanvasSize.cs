@@ -14,7 +14,7 @@ public class ChangeCanvasSize : MonoBehaviour
     SpriteRenderer spriteRenderer;
     int poiCount;
 
-    polymerization polymerization1;
+    polymerization parentPolymerization;
     BoxCollider2D boxCollider2D;
 
     public bool isPol = true;
@@ -33,11 +33,11 @@ public class ChangeCanvasSize : MonoBehaviour
         // polymerization must be on this object or an ancestor, because GetComponentInParent
         // searches upward from this object.
         poiCount = GetComponentInParent<polymerization>().pois.list.Length;
-        polymerization1 = GetComponentInParent<polymerization>();
+        parentPolymerization = GetComponentInParent<polymerization>();
         boxCollider2D = GetComponent<BoxCollider2D>();
         // The zoom threshold halves per layer from 4096; for example, zoomLayer 3 gives 4096 / 2²
         // = 1024.
-        MathLevel = 4096 / Mathf.Pow(2, polymerization1.zoomLayer - 1);
+        MathLevel = 4096 / Mathf.Pow(2, parentPolymerization.zoomLayer - 1);
     }
     
     float MapRangeClamp(float value, float InFrom, float InEnd, float OutFrom, float OutEnd)
