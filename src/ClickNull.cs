@@ -27,7 +27,7 @@ public class ClickNull : MonoBehaviour
             if(QDController.Instance.currentQDSwitcher)
                 QDController.Instance.currentQDSwitcher.Remove();
             ClickPOI.Instance.Click(null, true);
-            GameObject mcd = Instantiate(JResource.LoadRes<GameObject>("ClickedNull.prefab"));
+            Instantiate(JResource.LoadRes<GameObject>("ClickedNull.prefab"));
             DrawCurveManager.Instance.AddPoint();
         }
     }
@@ -38,7 +38,7 @@ public class ClickNull : MonoBehaviour
         if (Input.GetMouseButtonUp(0) && !ClickPOI.Instance.isDraged)
         {
             ClickPOI.Instance.Click(null, true);
-            GameObject mcd = Instantiate(JResource.LoadRes<GameObject>("ClickedNull.prefab"));
+            Instantiate(JResource.LoadRes<GameObject>("ClickedNull.prefab"));
             DrawCurveManager.Instance.AddPoint();
         }
     }
