@@ -18,8 +18,8 @@ public class QDController : SerializedMonoBehaviour
         {
             if (instance == null)
             {
-                GameObject obj = new GameObject("QDController");
-                instance = obj.AddComponent<QDController>();
+                GameObject go = new GameObject("QDController");
+                instance = go.AddComponent<QDController>();
             }
             return instance;
         }
