@@ -50,9 +50,9 @@ public class DoubleTipsController : MonoBehaviour
 		AudioManager.Instance.PlayAudioOnce(audioClip);
 	}
 
-	public void SetSort(int a)
+	public void SetSort(int order)
 	{
-		canvas.sortingOrder = a;
+		canvas.sortingOrder = order;
 	}
 
 	public void Complete(bool b)

@@ -25,9 +25,9 @@ public class TipsController : MonoBehaviour
 		GetComponent<DestroyDelayTime>().Close(showTime);
 	}
 
-	public void SetSort(int a)
+	public void SetSort(int order)
 	{
-		canvas.sortingOrder = a;
+		canvas.sortingOrder = order;
 	}
 
 	public void SetText(string str)

@@ -430,9 +430,9 @@ public class WinSetting : MonoBehaviour
 		}
 	}
 
-	public void SetMaxFPS(int i)
+	public void SetMaxFPS(int fps)
 	{
-		maxFPS = i;
+		maxFPS = fps;
 		if (isFocus)
 		{
 			if (isVsync || QualitySettings.vSyncCount != 0)
@@ -443,9 +443,9 @@ public class WinSetting : MonoBehaviour
 		}
 	}
 
-	public void SetMinFPS(int i)
+	public void SetMinFPS(int fps)
 	{
-		minFPS = i;
+		minFPS = fps;
 		if (!isFocus)
 		{
 			Application.targetFrameRate = minFPS;
