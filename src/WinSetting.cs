@@ -151,9 +151,9 @@ public class WinSetting : MonoBehaviour
 		{
 			if (_instance == null)
 			{
-				GameObject gameObject = new GameObject("WinSetting");
-				_instance = gameObject.AddComponent<WinSetting>();
-				UnityEngine.Object.DontDestroyOnLoad(gameObject);
+				GameObject go = new GameObject("WinSetting");
+				_instance = go.AddComponent<WinSetting>();
+				UnityEngine.Object.DontDestroyOnLoad(go);
 			}
 			return _instance;
 		}
@@ -219,7 +219,7 @@ public class WinSetting : MonoBehaviour
 		hwnd_ys = GetGenshinWnd();
 		if (hwnd_ys != IntPtr.Zero)
 		{
-			if (GetWindowLong(hwnd_ys, -16) == -1811939328 || GetWindowLong(hwnd_ys, -16) == -1778384896)
+			if (GetWindowLong(hwnd_ys, GWL_STYLE) == -1811939328 || GetWindowLong(hwnd_ys, GWL_STYLE) == -1778384896)
 			{
 				isNoBorder = true;
 			}
@@ -231,10 +231,10 @@ public class WinSetting : MonoBehaviour
 		GetWindowRect(hwnd, out margins_xy2);
 		GetClientRect(hwnd, out margins_size2);
 		SetForegroundWindow(hwnd);
-		x_offset = GetSystemMetrics(7);
-		y_offset = GetSystemMetrics(8) + GetSystemMetrics(4);
-		screenX = GetSystemMetrics(52);
-		screenY = GetSystemMetrics(53);
+		x_offset = GetSystemMetrics(SM_CXDLGFRAME);
+		y_offset = GetSystemMetrics(SM_CYDLGFRAME) + GetSystemMetrics(SM_CYCAPTION);
+		screenX = GetSystemMetrics(SM_CXSMSIZE);
+		screenY = GetSystemMetrics(SM_CYSMSIZE);
 		Application.targetFrameRate = 144;
 	}
 
@@ -244,7 +244,7 @@ public class WinSetting : MonoBehaviour
 		hwnd_ys = GetGenshinWnd();
 		if (hwnd_ys != IntPtr.Zero)
 		{
-			if (GetWindowLong(hwnd_ys, -16) == -1811939328 || GetWindowLong(hwnd_ys, -16) == -1778384896)
+			if (GetWindowLong(hwnd_ys, GWL_STYLE) == -1811939328 || GetWindowLong(hwnd_ys, GWL_STYLE) == -1778384896)
 			{
 				isNoBorder = true;
 			}
@@ -284,7 +284,7 @@ public class WinSetting : MonoBehaviour
 			if (hwnd_ys != IntPtr.Zero)
 			{
 				ReleaseCapture();
-				ShowWindow(hwnd_ys, 9);
+				ShowWindow(hwnd_ys, SW_RESTORE);
 				SetForegroundWindow(hwnd_ys);
 				SetCapture(hwnd_ys);
 			}
@@ -301,7 +301,7 @@ public class WinSetting : MonoBehaviour
 		if (hwnd_ys != IntPtr.Zero)
 		{
 			ReleaseCapture();
-			ShowWindow(hwnd_ys, 9);
+			ShowWindow(hwnd_ys, SW_RESTORE);
 			SetForegroundWindow(hwnd_ys);
 			SetCapture(hwnd_ys);
 		}
@@ -310,27 +310,27 @@ public class WinSetting : MonoBehaviour
 	private IEnumerator setpos()
 	{
 		yield return new WaitForSeconds(0.01f);
-		SetWindowPos(hwnd, 0, margins_xy2.cxLeftWidth, margins_xy2.cxRightWidth, 1440, 810, 96);
+		SetWindowPos(hwnd, 0, margins_xy2.cxLeftWidth, margins_xy2.cxRightWidth, 1440, 810, SWP_SHOWWINDOW | SWP_FRAMECHANGED);
 	}
 
 	private void RemoveRim(bool b)
 	{
 		if (b)
 		{
-			SetWindowLong(hwnd, -16, GetWindowLong(hwnd, -16) | 0xC00000 | 0x800000 | 0x40000);
+			SetWindowLong(hwnd, GWL_STYLE, GetWindowLong(hwnd, GWL_STYLE) | WS_CAPTION | WS_BORDER | WS_SIZEBOX);
 			StartCoroutine("setpos");
 		}
 		else if (hwnd != IntPtr.Zero && hwnd_ys != IntPtr.Zero)
 		{
 			GetWindowRect(hwnd, out margins_xy2);
 			GetClientRect(hwnd, out margins_size2);
-			SetWindowLong(hwnd, -16, GetWindowLong(hwnd, -16) & -12582913 & -8388609 & -262145);
+			SetWindowLong(hwnd, GWL_STYLE, GetWindowLong(hwnd, GWL_STYLE) & ~WS_CAPTION & ~WS_BORDER & ~WS_SIZEBOX);
 		}
 	}
 
 	public void SetTop(bool isTop)
 	{
-		SetWindowPos(hwnd, isTop ? (-1) : (-2), 0, 0, 0, 0, 64 | 2 | 1);
+		SetWindowPos(hwnd, isTop ? (-1) : (-2), 0, 0, 0, 0, SWP_SHOWWINDOW | SWP_NOMOVE | SWP_NOSIZE);
 	}
 
 	private void SetTransparency(bool b)
@@ -342,10 +342,10 @@ public class WinSetting : MonoBehaviour
 		DwmExtendFrameIntoClientArea(hwnd, ref margins);
 	}
 
-	private void OnApplicationFocus(bool pause)
+	private void OnApplicationFocus(bool hasFocus)
 	{
-		isFocus = pause;
-		if (!pause)
+		isFocus = hasFocus;
+		if (!hasFocus)
 		{
 			Debug.Log("暂停");
 			hwnd_ys = GetGenshinWnd();
@@ -360,7 +360,7 @@ public class WinSetting : MonoBehaviour
 					GetWindowRect(hwnd_ys, out margins_xy);
 					GetClientRect(hwnd_ys, out margins_size);
 					Debug.Log("原神边框=" + margins_xy.cxLeftWidth.ToString() + " " + margins_xy.cxRightWidth.ToString() + " " + margins_size.cyTopHeight.ToString() + " " + margins_size.cyBottomHeight.ToString());
-					SetWindowPos(hwnd, 0, 0, 0, 0, 0, 1 | 2 | 4 | 0x10 | 0x80);
+					SetWindowPos(hwnd, 0, 0, 0, 0, 0, SWP_NOSIZE | SWP_NOMOVE | SWP_NOZORDER | SWP_NOACTIVATE | SWP_HIDEWINDOW);
 				}
 				else
 				{
@@ -393,7 +393,7 @@ public class WinSetting : MonoBehaviour
 					{
 						AutoMapSwitch.Instance.toV3 = true;
 					}
-					if (GetWindowLong(hwnd_ys, -16) == -1811939328 || GetWindowLong(hwnd_ys, -16) == -1778384896)
+					if (GetWindowLong(hwnd_ys, GWL_STYLE) == -1811939328 || GetWindowLong(hwnd_ys, GWL_STYLE) == -1778384896)
 					{
 						isNoBorder = true;
 					}
@@ -406,11 +406,11 @@ public class WinSetting : MonoBehaviour
 					Debug.Log("原神边框=" + margins_xy.cxLeftWidth.ToString() + " " + margins_xy.cxRightWidth.ToString() + " " + margins_size.cyTopHeight.ToString() + " " + margins_size.cyBottomHeight.ToString());
 					if (margins_size.cyTopHeight == 0)
 					{
-						SetWindowPos(hwnd, 0, 0, 0, GetSystemMetrics(0), GetSystemMetrics(1), 0x20);
+						SetWindowPos(hwnd, 0, 0, 0, GetSystemMetrics(0), GetSystemMetrics(1), SWP_FRAMECHANGED);
 					}
 					else
 					{
-						SetWindowPos(hwnd, 0, margins_xy.cxLeftWidth + (isNoBorder ? 0 : x_offset), margins_xy.cxRightWidth + (isNoBorder ? 0 : y_offset), margins_size.cyTopHeight, margins_size.cyBottomHeight, 64 | 0x20);
+						SetWindowPos(hwnd, 0, margins_xy.cxLeftWidth + (isNoBorder ? 0 : x_offset), margins_xy.cxRightWidth + (isNoBorder ? 0 : y_offset), margins_size.cyTopHeight, margins_size.cyBottomHeight, SWP_SHOWWINDOW | SWP_FRAMECHANGED);
 					}
 				}
 				else
@@ -430,9 +430,9 @@ public class WinSetting : MonoBehaviour
 		}
 	}
 
-	public void SetMaxFPS(int i)
+	public void SetMaxFPS(int fps)
 	{
-		maxFPS = i;
+		maxFPS = fps;
 		if (isFocus)
 		{
 			if (isVsync || QualitySettings.vSyncCount != 0)
@@ -443,9 +443,9 @@ public class WinSetting : MonoBehaviour
 		}
 	}
 
-	public void SetMinFPS(int i)
+	public void SetMinFPS(int fps)
 	{
-		minFPS = i;
+		minFPS = fps;
 		if (!isFocus)
 		{
 			Application.targetFrameRate = minFPS;
@@ -464,7 +464,7 @@ public class WinSetting : MonoBehaviour
 		hwnd_ys = GetGenshinWnd();
 		if (hwnd_ys != IntPtr.Zero)
 		{
-			if (GetWindowLong(hwnd_ys, -16) == -1811939328 || GetWindowLong(hwnd_ys, -16) == -1778384896)
+			if (GetWindowLong(hwnd_ys, GWL_STYLE) == -1811939328 || GetWindowLong(hwnd_ys, GWL_STYLE) == -1778384896)
 			{
 				isNoBorder = true;
 			}
@@ -477,15 +477,13 @@ public class WinSetting : MonoBehaviour
 			Debug.Log("原神边框=" + margins_xy.cxLeftWidth.ToString() + " " + margins_xy.cxRightWidth.ToString() + " " + margins_size.cyTopHeight.ToString() + " " + margins_size.cyBottomHeight.ToString());
 			if (b && margins_size.cyTopHeight == 0)
 			{
-				GameObject obj = UnityEngine.Object.Instantiate(JResource.LoadRes<GameObject>("Tips.prefab"));
-				obj.GetComponent<TipsController>().SetText(CommonTools.SetTranslation("检测到游戏处于全屏模式，请退出全屏模式后再尝试开启覆盖模式"));
+				UnityEngine.Object.Instantiate(JResource.LoadRes<GameObject>("Tips.prefab")).GetComponent<TipsController>().SetText(CommonTools.SetTranslation("检测到游戏处于全屏模式，请退出全屏模式后再尝试开启覆盖模式"));
 				return false;
 			}
 		}
 		else if (b)
 		{
-			GameObject obj2 = UnityEngine.Object.Instantiate(JResource.LoadRes<GameObject>("Tips.prefab"));
-			obj2.GetComponent<TipsController>().SetText(CommonTools.SetTranslation("未检测到游戏，覆盖模式开启失败"));
+			UnityEngine.Object.Instantiate(JResource.LoadRes<GameObject>("Tips.prefab")).GetComponent<TipsController>().SetText(CommonTools.SetTranslation("未检测到游戏，覆盖模式开启失败"));
 			return false;
 		}
 		RemoveRim(!b);
@@ -495,15 +493,13 @@ public class WinSetting : MonoBehaviour
 			{
 				if (Screen.fullScreen)
 				{
-					GameObject obj3 = UnityEngine.Object.Instantiate(JResource.LoadRes<GameObject>("Tips.prefab"));
-					obj3.GetComponent<TipsController>().SetText(CommonTools.SetTranslation("检测到地图处于全屏模式，请退出全屏模式后再尝试开启覆盖模式"));
+					UnityEngine.Object.Instantiate(JResource.LoadRes<GameObject>("Tips.prefab")).GetComponent<TipsController>().SetText(CommonTools.SetTranslation("检测到地图处于全屏模式，请退出全屏模式后再尝试开启覆盖模式"));
 					return false;
 				}
-				SetWindowPos(hwnd, 0, margins_xy.cxLeftWidth + (isNoBorder ? 0 : x_offset), margins_xy.cxRightWidth + (isNoBorder ? 0 : y_offset), margins_size.cyTopHeight, margins_size.cyBottomHeight, 0x10 | 0x20);
+				SetWindowPos(hwnd, 0, margins_xy.cxLeftWidth + (isNoBorder ? 0 : x_offset), margins_xy.cxRightWidth + (isNoBorder ? 0 : y_offset), margins_size.cyTopHeight, margins_size.cyBottomHeight, SWP_NOACTIVATE | SWP_FRAMECHANGED);
 				return true;
 			}
-			GameObject obj4 = UnityEngine.Object.Instantiate(JResource.LoadRes<GameObject>("Tips.prefab"));
-			obj4.GetComponent<TipsController>().SetText(CommonTools.SetTranslation("未检测到本窗口，可能由于防火墙阻挡，覆盖模式开启失败"));
+			UnityEngine.Object.Instantiate(JResource.LoadRes<GameObject>("Tips.prefab")).GetComponent<TipsController>().SetText(CommonTools.SetTranslation("未检测到本窗口，可能由于防火墙阻挡，覆盖模式开启失败"));
 			return false;
 		}
 		return false;
@@ -511,23 +507,23 @@ public class WinSetting : MonoBehaviour
 
 	public IntPtr GetGenshinWnd()
 	{
-		IntPtr intPtr = FindWindow("UnityWndClass", "原神");
-		if (intPtr == IntPtr.Zero)
+		IntPtr gameWnd = FindWindow("UnityWndClass", "原神");
+		if (gameWnd == IntPtr.Zero)
 		{
-			intPtr = FindWindow("UnityWndClass", "Genshin Impact");
+			gameWnd = FindWindow("UnityWndClass", "Genshin Impact");
 		}
-		if (intPtr == IntPtr.Zero)
+		if (gameWnd == IntPtr.Zero)
 		{
-			intPtr = FindWindow("UnityWndClass", "원신");
+			gameWnd = FindWindow("UnityWndClass", "원신");
 		}
-		if (intPtr == IntPtr.Zero)
+		if (gameWnd == IntPtr.Zero)
 		{
-			intPtr = FindWindow(null, "云·原神");
+			gameWnd = FindWindow(null, "云·原神");
 		}
-		if (intPtr == IntPtr.Zero)
+		if (gameWnd == IntPtr.Zero)
 		{
-			intPtr = FindWindow(null, "原神-调试");
+			gameWnd = FindWindow(null, "原神-调试");
 		}
-		return intPtr;
+		return gameWnd;
 	}
 }
