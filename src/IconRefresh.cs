@@ -22,7 +22,7 @@ public class IconRefresh : MonoBehaviour
 
 	public void LoadImage(Queue<Sprite> list = null)
 	{
-		C = false;
+		hasTempSide = false;
 		count = list != null ? list.Count : 0;
 		if (count != 0)
 		{
@@ -50,7 +50,7 @@ public class IconRefresh : MonoBehaviour
 					TempSide.size = Outside.size;
 					TempSide.color = operate;
 					Outside.color = transparent;
-					C = true;
+					hasTempSide = true;
 				}
 				Outside.sprite = OutsideKV;
 				if (Outside.sprite.rect.size.x > Outside.sprite.rect.size.y)//如果横图
@@ -82,7 +82,7 @@ public class IconRefresh : MonoBehaviour
 							TempSide.size = Inside.size;
 							TempSide.color = operate;
 							Inside.color = transparent;
-							C = true;
+							hasTempSide = true;
 						}
 					}
 					Inside.sprite = InsideKV;
@@ -101,7 +101,7 @@ public class IconRefresh : MonoBehaviour
 
 				firstOpen = GameController.Instance.firstOpen;
 
-				if (C)
+				if (hasTempSide)
 				{
 					if (!firstOpen && Inside.sprite == TempSide.sprite)
 					{
@@ -128,7 +128,7 @@ public class IconRefresh : MonoBehaviour
 			{
 				willFresh = useQueue = false;
 
-				if (C)//有temp图片
+				if (hasTempSide)//有temp图片
 				{
 					TempSide.DOFade(0, changingTime);
 					Outside.DOFade(alpha, changingTime);
@@ -265,7 +265,7 @@ public class IconRefresh : MonoBehaviour
 	Sprite InsideKV;
 	Color transparent = new Color(1, 1, 1, 0);
 	Color operate = new Color(1, 1, 1, 1);
-	private bool C;
+	private bool hasTempSide;
 
 	void preChangeImage()
 	{
