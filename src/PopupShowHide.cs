@@ -113,10 +113,10 @@ public class PopupShowHide : MonoBehaviour
         }
         else
         {
-            string str1 = (pOIObj.coolDownTimeSpan.Days!=0)?(pOIObj.coolDownTimeSpan.Days + CommonTools.SetTranslation("天")):("");
-            string str2 = (pOIObj.coolDownTimeSpan.Hours!=0)?(pOIObj.coolDownTimeSpan.Hours + CommonTools.SetTranslation("小时")):("");
-            string str3 = (pOIObj.coolDownTimeSpan.Minutes!=0)?(pOIObj.coolDownTimeSpan.Minutes + CommonTools.SetTranslation("分钟")):("");
-            coolDownText.text = CommonTools.SetTranslation("{0}后刷新",str1+str2+str3);
+            string days = (pOIObj.coolDownTimeSpan.Days!=0)?(pOIObj.coolDownTimeSpan.Days + CommonTools.SetTranslation("天")):("");
+            string hours = (pOIObj.coolDownTimeSpan.Hours!=0)?(pOIObj.coolDownTimeSpan.Hours + CommonTools.SetTranslation("小时")):("");
+            string minutes = (pOIObj.coolDownTimeSpan.Minutes!=0)?(pOIObj.coolDownTimeSpan.Minutes + CommonTools.SetTranslation("分钟")):("");
+            coolDownText.text = CommonTools.SetTranslation("{0}后刷新",days+hours+minutes);
         }
     }
     public void coolDown(float timeSpan)
@@ -147,8 +147,8 @@ public class PopupShowHide : MonoBehaviour
     {
         url = url.Replace(".png", ".jpg");
         using UnityWebRequest uwr = new UnityWebRequest( url );
-        DownloadHandlerTexture texD1 = new DownloadHandlerTexture(true);
-        uwr.downloadHandler = texD1;
+        DownloadHandlerTexture textureHandler = new DownloadHandlerTexture(true);
+        uwr.downloadHandler = textureHandler;
         yield return uwr.SendWebRequest();
         //获取贴图的原本大小
         int width = 256;
@@ -159,13 +159,13 @@ public class PopupShowHide : MonoBehaviour
         {
             try
             {
-                if (texD1.texture)
+                if (textureHandler.texture)
                 {
                     ImageShowHide(true);
                     popupTextBarButton.interactable = true;
                     popupTextBarImage.DOColor(new Color(0.1647059f, 0.1960784f, 0.3764706f, 1)
                     , 0.33f);
-                    Texture2D texture2d = texD1.texture;
+                    Texture2D texture2d = textureHandler.texture;
                     //贴图转图片
                     Sprite sprite = Sprite.Create(texture2d, new Rect(0, 0, ((Texture)texture2d).width, ((Texture)texture2d).height), new Vector2(0.5f, 0.5f));
                     image.sprite = (Sprite)sprite;
@@ -338,7 +338,7 @@ public class PopupShowHide : MonoBehaviour
             pOIObj.SetSelect(isButtonSelected);
 
             GitFunction.Instance.GetCurrentTime((res) => {
-                pa(res);
+                RecordSelectTime(res);
             });
 
             
@@ -411,7 +411,7 @@ public class PopupShowHide : MonoBehaviour
             .SetTarget(pOIObjFixSizeStatic);
     }
 
-    void pa(string res){
+    void RecordSelectTime(string res){
         if(isButtonSelected)
         {
             if(pOIObj.RefreshTime != 0 && pOIObj.RefreshTime!= -2){
