@@ -167,8 +167,8 @@ public class PopupShowHide : MonoBehaviour
                     , 0.33f);
                     Texture2D texture2d = textureHandler.texture;
                     //贴图转图片
-                    Sprite sprite = Sprite.Create(texture2d, new Rect(0, 0, ((Texture)texture2d).width, ((Texture)texture2d).height), new Vector2(0.5f, 0.5f));
-                    image.sprite = (Sprite)sprite;
+                    Sprite sprite = Sprite.Create(texture2d, new Rect(0, 0, texture2d.width, texture2d.height), new Vector2(0.5f, 0.5f));
+                    image.sprite = sprite;
                     mediaButton.SetActive(pOIObj.videoPath != "");
                 }
             }
