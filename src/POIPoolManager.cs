@@ -61,9 +61,9 @@ public class POIPoolManager : SerializedMonoBehaviour
     /// 获取POI
     /// </summary>
     /// <param name="poiId"></param>
-    public GameObject GetPOI(int poiId, out bool isCache, out int showNum)
+    public GameObject GetPOI(int poiId, out bool isCached, out int showNum)
     {
-        if (isCache = _dic_poi.ContainsKey(poiId))
+        if (isCached = _dic_poi.ContainsKey(poiId))
         {
             _dic_num[poiId]++;
             showNum = _dic_num[poiId];

@@ -245,13 +245,13 @@ public class markers : MonoBehaviour
         {
             var _json = MonoController.Instance.id_poi[poiId];
             if (_json.GetValueByKey<int>("hiddenFlag") != 0) continue;
-            var item = POIPoolManager.Instance.GetPOI(poiId, out bool isNew, out int zoomLayer);
+            var item = POIPoolManager.Instance.GetPOI(poiId, out bool isCached, out int showNum);
             var POIObj_temp = item.GetComponent<POIObj>();
             POIObjs.AddUniKey(poiId, item);
-            if (zoomLayer == 1)
+            if (showNum == 1)
             {
                 item.transform.SetParent(childrenTransform);
-                if (isNew)
+                if (isCached)
                 {
                     POIObj_temp.CheckQDState();
                     item.transform.DOMoveZ(0, 0, false);
@@ -411,7 +411,7 @@ public class markers : MonoBehaviour
         {
             var _json = MonoController.Instance.id_poi[poiId];
             if (_json.GetValueByKey<int>("hiddenFlag") != 0) return;
-            var item = POIPoolManager.Instance.GetPOI(poiId, out bool isNew, out int zoomLayer);
+            var item = POIPoolManager.Instance.GetPOI(poiId, out bool isCached, out int showNum);
             var POIObj_temp = item.GetComponent<POIObj>();
             if (POIObjs.AddUniKey(poiId, item) == 0)
             {
@@ -419,10 +419,10 @@ public class markers : MonoBehaviour
                 POIObj_temp.SetSelected(toSelect);
                 return;
             }
-            if (zoomLayer == 1)
+            if (showNum == 1)
             {
                 item.transform.SetParent(childrenTransform);
-                if (isNew)
+                if (isCached)
                 {
                     POIObj_temp.CheckQDState();
                     item.transform.DOMoveZ(0, 0, false);

@@ -87,18 +87,18 @@ public class polymerization : MonoBehaviour
         {
             JObject poiJson = MonoController.Instance.id_poi[poiId];
             if (Utils.GetValueByKey<int>(poiJson, "hiddenFlag") != 0) continue;
-            bool isNew;
-            int childPos;
-            GameObject poiGO = POIPoolManager.Instance.GetPOI(poiId, out isNew, out childPos);
+            bool isCached;
+            int showNum;
+            GameObject poiGO = POIPoolManager.Instance.GetPOI(poiId, out isCached, out showNum);
             POIObj poi = poiGO.GetComponent<POIObj>();
             this.POIObjs.AddUniKey(poiId, poiGO);
 			if(itemSelect.item.layer_name == "山洞洞口") {
 				poi.forceAlphaOne = true;
 			}
-            if (childPos == 1)
+            if (showNum == 1)
             {
                 poiGO.transform.SetParent(childrenTransform);
-                if (isNew)
+                if (isCached)
                 {
                     poi.CheckQDState();
                     poiGO.transform.DOMoveZ(0, 0);
