@@ -180,20 +180,20 @@ public class markers : MonoBehaviour
                         });
                     }
                 }
-                bool flag = spriteNormal?.name != atlas.GetSprite("-1").name || spriteSelected?.name != atlas.GetSprite("-1").name;
-                if (hasSprite != flag)
+                bool hasOwnSprites = spriteNormal?.name != atlas.GetSprite("-1").name || spriteSelected?.name != atlas.GetSprite("-1").name;
+                if (hasSprite != hasOwnSprites)
                 {
-                    hasSprite = flag;
+                    hasSprite = hasOwnSprites;
                     ResetImage();
                     Debug.Log("iconChange");
                 }
                 break;
             default:
                 spriteNormal = spriteSelected = sprite;
-                bool flag1 = sprite?.name != atlas.GetSprite("-1").name;
-                if (hasSprite != flag1)
+                bool hasOwnSprite = sprite?.name != atlas.GetSprite("-1").name;
+                if (hasSprite != hasOwnSprite)
                 {
-                    hasSprite = flag1;
+                    hasSprite = hasOwnSprite;
                     ResetImage();
                 }
                 break;
@@ -226,9 +226,9 @@ public class markers : MonoBehaviour
             isOpen = false;
         }
     }
-    public static Vector3 FixPosition(Vector3 pOIs)
+    public static Vector3 FixPosition(Vector3 position)
     {
-        return new Vector3(pOIs.y - 528, 0 - pOIs.x - 2190, pOIs.z);
+        return new Vector3(position.y - 528, 0 - position.x - 2190, position.z);
     }
     private float MapRangeClamp(float value, float InFrom, float InEnd, float OutFrom, float OutEnd)
     {
@@ -394,9 +394,9 @@ public class markers : MonoBehaviour
             }
             else if (hasSprite)
             {
-                int c1 = POIObj_temp.spriteNormal.AddUniKey(itemId, spriteNormal);
-                int c2 = POIObj_temp.spriteSelected.AddUniKey(itemId, spriteSelected);
-                if (c1 != 0 || c2 != 0)
+                int normalCount = POIObj_temp.spriteNormal.AddUniKey(itemId, spriteNormal);
+                int selectedCount = POIObj_temp.spriteSelected.AddUniKey(itemId, spriteSelected);
+                if (normalCount != 0 || selectedCount != 0)
                 {
                     POIObj_temp.ResetImage();
                 }
@@ -564,9 +564,9 @@ public class markers : MonoBehaviour
             }
             else if (hasSprite)
             {
-                int c1 = POIObj_temp.spriteNormal.AddUniKey(itemId, spriteNormal);
-                int c2 = POIObj_temp.spriteSelected.AddUniKey(itemId, spriteSelected);
-                if (c1 != 0 || c2 != 0)
+                int normalCount = POIObj_temp.spriteNormal.AddUniKey(itemId, spriteNormal);
+                int selectedCount = POIObj_temp.spriteSelected.AddUniKey(itemId, spriteSelected);
+                if (normalCount != 0 || selectedCount != 0)
                 {
                     POIObj_temp.ResetImage();
                 }
@@ -582,18 +582,18 @@ public class markers : MonoBehaviour
             var POIObj_temp = item.Value.GetComponent<POIObj>();
             if (hasSprite)
             {
-                int c1 = POIObj_temp.spriteNormal.AddUniKey(itemId, spriteNormal);
-                int c2 = POIObj_temp.spriteSelected.AddUniKey(itemId, spriteSelected);
-                if (c1 != 0 || c2 != 0)
+                int normalCount = POIObj_temp.spriteNormal.AddUniKey(itemId, spriteNormal);
+                int selectedCount = POIObj_temp.spriteSelected.AddUniKey(itemId, spriteSelected);
+                if (normalCount != 0 || selectedCount != 0)
                 {
                     POIObj_temp.ResetImage();
                 }
             }
             else
             {
-                bool a = POIObj_temp.spriteNormal.Remove(itemId);
-                bool b = POIObj_temp.spriteSelected.Remove(itemId);
-                if (a | b)
+                bool isNormalRemoved = POIObj_temp.spriteNormal.Remove(itemId);
+                bool isSelectedRemoved = POIObj_temp.spriteSelected.Remove(itemId);
+                if (isNormalRemoved | isSelectedRemoved)
                 {
                     POIObj_temp.ResetImage();
                 }
