@@ -70,9 +70,9 @@ public class polymerization : MonoBehaviour
         if (isOpen)
             isOpen = false;
     }
-    public static Vector3 FixPosition(Vector3 pOIs)
+    public static Vector3 FixPosition(Vector3 position)
     {
-        return new Vector3(pOIs.y - 528, -pOIs.x - 2190, pOIs.z);
+        return new Vector3(position.y - 528, -position.x - 2190, position.z);
     }
     float MapRangeClamp(float value, float InFrom, float InEnd, float OutFrom, float OutEnd)
     {
