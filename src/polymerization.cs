@@ -260,9 +260,9 @@ public class polymerization : MonoBehaviour
     }
     public void ResetImage()
     {
-        foreach (var POIObj in POIObjs)
+        foreach (var pair in POIObjs)
         {
-            POIObj tempPOIObjUnit = POIObj.Value.GetComponent<POIObj>();
+            POIObj tempPOIObjUnit = pair.Value.GetComponent<POIObj>();
             if (itemSelect.hasSprite)
             {
                 int normalCount = tempPOIObjUnit.spriteNormal.AddUniValue(itemSelect.itemId, itemSelect.spriteNormal);
