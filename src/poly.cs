@@ -80,14 +80,14 @@ public class poly : MonoBehaviour
             tempChildOBJs.Remove(tempChildOBJs[0]);
         }
     }
-    Vector2 GetCenter(List<GameObject> pOIObjs)
+    Vector2 GetCenter(List<GameObject> objs)
     {
-        Vector2 temp = Vector2.zero;
-        foreach (var POIObj in pOIObjs)
+        Vector2 sum = Vector2.zero;
+        foreach (var obj in objs)
         {
-            temp += new Vector2(POIObj.GetComponent<xy>().vector2[0], POIObj.GetComponent<xy>().vector2[1]);
+            sum += new Vector2(obj.GetComponent<xy>().vector2[0], obj.GetComponent<xy>().vector2[1]);
         }
-        return temp / pOIObjs.Count;
+        return sum / objs.Count;
     }
     void Updated(float res)
     {
