@@ -49,7 +49,7 @@ public class UndergroundSwitch : MonoBehaviour
                 item.DOLocalMoveZ(0, 0);
             }
 
-            if ((int)MapSelect.Instance.CurrentSelectMap == 0 && PlayerPref.GetBool("AutoUnderDK", true))
+            if (MapSelect.Instance.CurrentSelectMap == Map.提瓦特大陆 && PlayerPref.GetBool("AutoUnderDK", true))
             {
                 foreach (var item in GameController.Instance.itemSelectObj)
                 {
