@@ -245,7 +245,7 @@ public class cameraController : MonoBehaviour
 
             HandleMouseInput();
 
-            if (!Input.GetMouseButtonUp(0) || canDo1)
+            if (!Input.GetMouseButtonUp(MOUSE_BUTTON) || canDo1)
             {
                 return;
             }
