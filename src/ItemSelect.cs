@@ -235,8 +235,7 @@ public class ItemSelect : MonoBehaviour, IPointerDownHandler
             itemCancel.image.sprite = sprite;
         }
 
-        int temp = Utils.GetValueByKey<int>(Json,"iconStyleType");
-        switch (temp)
+        switch (Utils.GetValueByKey<int>(Json,"iconStyleType"))
         {
             case 2:
             case 3:
