@@ -564,17 +564,17 @@ public class ItemSelect : MonoBehaviour, IPointerDownHandler
         Debug.LogError("重置item:" + itemId);
         
         
-        foreach (var temp in MonoController.Instance.itemId_poiIds[itemId])
+        foreach (var poiId in MonoController.Instance.itemId_poiIds[itemId])
         {
             if (all)
             {
-                GameController.Instance.itemSelected.Remove(temp.ToString());
+                GameController.Instance.itemSelected.Remove(poiId.ToString());
             }
             else
             {
-                if (Utils.GetValueByKey<int>(MonoController.Instance.id_poi[temp], "refreshTime") != 0)
+                if (Utils.GetValueByKey<int>(MonoController.Instance.id_poi[poiId], "refreshTime") != 0)
                 {
-                    GameController.Instance.itemSelected.Remove(temp.ToString());
+                    GameController.Instance.itemSelected.Remove(poiId.ToString());
                 }
             }
         }
