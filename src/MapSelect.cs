@@ -46,17 +46,17 @@ public class MapSelect : SerializedMonoBehaviour
 
         // Inverts each area's areaMapList, which maps area to map, into MapArea, which maps a map
         // to all of its areas.
-        foreach (var item in itemAreaController.listArea)
+        foreach (var areaList in itemAreaController.listArea)
         {
-            foreach (var item2 in item.areaMapList)
+            foreach (var areaMap in areaList.areaMapList)
             {
-                if (!MapArea.ContainsKey(item2.Value))
+                if (!MapArea.ContainsKey(areaMap.Value))
                 {
-                    MapArea.Add(item2.Value, new List<Area>() { item2.Key });
+                    MapArea.Add(areaMap.Value, new List<Area>() { areaMap.Key });
                 }
                 else
                 {
-                    MapArea[item2.Value].Add(item2.Key);
+                    MapArea[areaMap.Value].Add(areaMap.Key);
                 }
 
             }
