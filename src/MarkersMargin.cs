@@ -14,13 +14,13 @@ public class markersMargin : MonoBehaviour
         List<string> datas = new List<string>();
         foreach (string s in strs)
         {
-            JArray t = JArray.Parse(s);
+            JArray array = JArray.Parse(s);
 
-            foreach (var VARIABLE in t)
+            foreach (var entry in array)
             {
-                if (!datas.Contains(VARIABLE.ToString()))
+                if (!datas.Contains(entry.ToString()))
                 {
-                    datas.Add(VARIABLE.ToString());
+                    datas.Add(entry.ToString());
                 }
             }
         }
