@@ -229,17 +229,17 @@ public class BXSwitch : MonoBehaviour
             {
                 if (item != null)
                 {
-                    ItemSelect i = item.GetComponent<ItemSelect>();
+                    ItemSelect select = item.GetComponent<ItemSelect>();
                     
                     if(areaController.area == area && isOpen)
                     {
                         item.transform.SetParent(Content, false);
                     }
 
-                    if (!i.isClcked && MapSelect.Instance.IdleSave[areaController.map].Contains(i.itemArea.ToString() + "_" + i.item.layer_name))
+                    if (!select.isClcked && MapSelect.Instance.IdleSave[areaController.map].Contains(select.itemArea.ToString() + "_" + select.item.layer_name))
                     {
-                        i.ClickAudio = false;
-                        i.Click();
+                        select.ClickAudio = false;
+                        select.Click();
                     }
                 }
             }
@@ -247,17 +247,17 @@ public class BXSwitch : MonoBehaviour
             {
                 if (item != null)
                 {
-                    ItemSelect i = item.GetComponent<ItemSelect>();
+                    ItemSelect select = item.GetComponent<ItemSelect>();
 
                     if (areaController.area == area && !isOpen)
                     {
                         item.transform.SetParent(Content, false);
                     }
 
-                    if (!i.isClcked && MapSelect.Instance.IdleSave[areaController.map].Contains(i.itemArea.ToString() + "_" + i.item.layer_name))
+                    if (!select.isClcked && MapSelect.Instance.IdleSave[areaController.map].Contains(select.itemArea.ToString() + "_" + select.item.layer_name))
                     {
-                        i.ClickAudio = false;
-                        i.Click();
+                        select.ClickAudio = false;
+                        select.Click();
                     }
                 }
             }
