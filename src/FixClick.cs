@@ -32,8 +32,7 @@ public class FixClick : MonoBehaviour
         var rangeA = Mathf.Abs(InEnd - InFrom);
         var rangeAValue = Mathf.Abs(value - InFrom);
         var alpha = rangeAValue / rangeA;
-        var outAValue = OutFrom + (OutEnd-OutFrom) * alpha;
-        return outAValue;
+        return OutFrom + (OutEnd-OutFrom) * alpha;
     }
 
     private void FixUpdate(Vector3 vector3)
