@@ -195,8 +195,7 @@ public class ItemSelect : MonoBehaviour, IPointerDownHandler
 
         if (POICanvas == null)
         {
-            var GO = JResource.LoadRes<GameObject>("POICanvasSP.prefab");
-            POICanvas = Instantiate(GO);
+            POICanvas = Instantiate(JResource.LoadRes<GameObject>("POICanvasSP.prefab"));
             
             POICanvas.GetComponent<polymerization>().canPol = false;
             POICanvas.GetComponent<polymerization>().itemSelect = this;
@@ -371,8 +370,7 @@ public class ItemSelect : MonoBehaviour, IPointerDownHandler
             }
             else
             {
-                var go = JResource.LoadRes<GameObject>("选中物品.prefab");
-                itemCancel = Instantiate(go, cancelContent.transform).GetComponent<ItemCancel>();
+                itemCancel = Instantiate(JResource.LoadRes<GameObject>("选中物品.prefab"), cancelContent.transform).GetComponent<ItemCancel>();
                 itemCancel.itemId = itemId;
                 string areaName = "";
                 switch (itemArea)
