@@ -1,7 +1,7 @@
 /*
  * Holds the map data that DownloadJson downloads into LocalFilePath (POI_JSON_API/): areas, item
  * types, items, icon URLs and POIs, read from the files area.json, type.json, item.json, icon.json
- * and poi.json (format: stubs/Servers/data/README.md). StartInit reads them before the map scene
+ * and poi.json. StartInit reads them before the map scene
  * loads (its Awake/Start read the tables); ReStartInit reads them again after a data update and
  * raises ReUpdateComplete so the filter lists rebuild. GetID maps a saved POI key (a current id or
  * an older uid) to the current POI id.
