@@ -113,11 +113,11 @@ public class TypeChoose : MonoBehaviour
                 if (item.itemDictionary[areaController.area].Count() != 0)
                 {
                     // Null entries are skipped, so they do not stop the rest from being shown.
-                    foreach (var item2 in item.itemDictionary[areaController.area].Values)
+                    foreach (var itemObject in item.itemDictionary[areaController.area].Values)
                     {
-                        if (item2 != null)
+                        if (itemObject != null)
                         {
-                            item2.transform.SetParent(Content, false);
+                            itemObject.transform.SetParent(Content, false);
                         }
                     }
                 }
@@ -203,11 +203,11 @@ public class TypeChoose : MonoBehaviour
 
                 if (item.itemDictionary[areaController.area].Count() != 0)
                 {
-                    foreach (var item2 in item.itemDictionary[areaController.area].Values)
+                    foreach (var itemObject in item.itemDictionary[areaController.area].Values)
                     {
-                        if (item2 != null)
+                        if (itemObject != null)
                         {
-                            item2.transform.SetParent(Content, false);
+                            itemObject.transform.SetParent(Content, false);
                         }
                     }
                 }
@@ -270,11 +270,11 @@ public class TypeChoose : MonoBehaviour
                 {
                     if (item.itemDictionary[area].Count() != 0)
                     {
-                        foreach (var item2 in item.itemDictionary[area].Values)
+                        foreach (var itemObject in item.itemDictionary[area].Values)
                         {
-                            if (item2 != null)
+                            if (itemObject != null)
                             {
-                                ItemSelect select = item2.GetComponent<ItemSelect>();
+                                ItemSelect select = itemObject.GetComponent<ItemSelect>();
                                 // Silently restores a selection when the item is unselected and
                                 // its key is in the map's IdleSave; for example, itemArea A and
                                 // layer_name B give "A_B". Selected items are never clicked, so
@@ -314,11 +314,11 @@ public class TypeChoose : MonoBehaviour
                         {
                             // Unchosen categories in the current area still get their saved
                             // selections restored, though their markers stay hidden.
-                            foreach (var item2 in item.itemDictionary[area].Values)
+                            foreach (var itemObject in item.itemDictionary[area].Values)
                             {
-                                if (item2 != null)
+                                if (itemObject != null)
                                 {
-                                    ItemSelect select = item2.GetComponent<ItemSelect>();
+                                    ItemSelect select = itemObject.GetComponent<ItemSelect>();
                                     if (!select.isClcked && MapSelect.Instance.IdleSave[areaController.map].Contains(select.itemArea + "_" + select.item.layer_name))
                                     {
                                         select.ClickAudio = false;
@@ -350,14 +350,14 @@ public class TypeChoose : MonoBehaviour
 
                         if (item.itemDictionary[area].Count() != 0)
                         {
-                            foreach (var item2 in item.itemDictionary[area].Values)
+                            foreach (var itemObject in item.itemDictionary[area].Values)
                             {
-                                if (item2 != null)
+                                if (itemObject != null)
                                 {
-                                    ItemSelect select = item2.GetComponent<ItemSelect>();
+                                    ItemSelect select = itemObject.GetComponent<ItemSelect>();
                                     // Moved into Content before the restore, so chosen markers are
                                     // shown whether or not they get clicked.
-                                    item2.transform.SetParent(Content, false);
+                                    itemObject.transform.SetParent(Content, false);
                                     if (!select.isClcked && MapSelect.Instance.IdleSave[areaController.map].Contains(select.itemArea + "_" + select.item.layer_name))
                                     {
                                         select.ClickAudio = false;
