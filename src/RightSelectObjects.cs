@@ -141,26 +141,26 @@ public class RightSelectObjects : MonoBehaviour
             });
 
             PlayerPref.SetString("CurrentTime", res);
-            foreach (POIObj i in tempPOIs)
+            foreach (POIObj poi in tempPOIs)
             {
-                if(i.isSelected)
+                if(poi.isSelected)
                 {
-                    if(i.RefreshTime != 0 && i.RefreshTime != -2){
-                        if(!GameController.Instance.itemTime.ContainsKey(i.poiId.ToString())){
-                            GameController.Instance.itemTime.Add(i.poiId.ToString(),res);
+                    if(poi.RefreshTime != 0 && poi.RefreshTime != -2){
+                        if(!GameController.Instance.itemTime.ContainsKey(poi.poiId.ToString())){
+                            GameController.Instance.itemTime.Add(poi.poiId.ToString(),res);
                         }else{
-                            GameController.Instance.itemTime[i.poiId.ToString()] = res;
+                            GameController.Instance.itemTime[poi.poiId.ToString()] = res;
                         }
                     }
                     
                 }else{
 
-                    if (GameController.Instance.itemTime.ContainsKey(i.poiId.ToString()))
+                    if (GameController.Instance.itemTime.ContainsKey(poi.poiId.ToString()))
                     {
-                        GameController.Instance.itemTime.Remove(i.poiId.ToString());
+                        GameController.Instance.itemTime.Remove(poi.poiId.ToString());
                     }
                 }
-                i.CheckSelect();
+                poi.CheckSelect();
             }
             tempPOIs.Clear();
             
