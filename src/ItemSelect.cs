@@ -109,11 +109,11 @@ public class ItemSelect : MonoBehaviour, IPointerDownHandler
     public JObject Json = new JObject();
     private string iconTag;
     private bool needThreeCheck;
-    public void Init_API(bool ClickCheckAll)
+    public void Init_API(bool inBXList)
     {
         spriteSelected = spriteNormal = sprite = null;
         currentIndex = 0;
-        isBX = ClickCheckAll;
+        isBX = inBXList;
         atlas = JResource.LoadRes<SpriteAtlas>("SpriteAtlas.spriteatlas");
         Json = MonoController.Instance.id_item[itemId];
         item.layer_name = Utils.GetValueByKey<string>(Json, "name");
