@@ -368,22 +368,22 @@ public class cameraController : MonoBehaviour
             {
                 AutoMode = false;
 
-                var temp = new Vector3();
+                var curMousePosition = new Vector3();
 
                 if (Input.touchCount <= 1)
                 {
-                    temp = Input.mousePosition;
+                    curMousePosition = Input.mousePosition;
                 }
                 else
                 {
-                    temp = GetCenter(Input.touches);
+                    curMousePosition = GetCenter(Input.touches);
                 }
 
 
-                if (whileMousePosition != temp)
+                if (whileMousePosition != curMousePosition)
                 {
                     ClickPOI.Instance.isDraged = true;
-                    whileMousePosition = temp;
+                    whileMousePosition = curMousePosition;
                 }
 
                 //计算本次事件发生点和初始化相机位置的偏移量
