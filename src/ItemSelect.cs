@@ -109,11 +109,11 @@ public class ItemSelect : MonoBehaviour, IPointerDownHandler
     public JObject Json = new JObject();
     private string iconTag;
     private bool needThreeCheck;
-    public void Init_API(bool ClickCheckAll)
+    public void Init_API(bool inBXList)
     {
         spriteSelected = spriteNormal = sprite = null;
         currentIndex = 0;
-        isBX = ClickCheckAll;
+        isBX = inBXList;
         atlas = JResource.LoadRes<SpriteAtlas>("SpriteAtlas.spriteatlas");
         Json = MonoController.Instance.id_item[itemId];
         item.layer_name = Utils.GetValueByKey<string>(Json, "name");
@@ -195,8 +195,7 @@ public class ItemSelect : MonoBehaviour, IPointerDownHandler
 
         if (POICanvas == null)
         {
-            var GO = JResource.LoadRes<GameObject>("POICanvasSP.prefab");
-            POICanvas = Instantiate(GO);
+            POICanvas = Instantiate(JResource.LoadRes<GameObject>("POICanvasSP.prefab"));
             
             POICanvas.GetComponent<polymerization>().canPol = false;
             POICanvas.GetComponent<polymerization>().itemSelect = this;
@@ -235,8 +234,7 @@ public class ItemSelect : MonoBehaviour, IPointerDownHandler
             itemCancel.image.sprite = sprite;
         }
 
-        int temp = Utils.GetValueByKey<int>(Json,"iconStyleType");
-        switch (temp)
+        switch (Utils.GetValueByKey<int>(Json,"iconStyleType"))
         {
             case 2:
             case 3:
@@ -372,8 +370,7 @@ public class ItemSelect : MonoBehaviour, IPointerDownHandler
             }
             else
             {
-                var go = JResource.LoadRes<GameObject>("选中物品.prefab");
-                itemCancel = Instantiate(go, cancelContent.transform).GetComponent<ItemCancel>();
+                itemCancel = Instantiate(JResource.LoadRes<GameObject>("选中物品.prefab"), cancelContent.transform).GetComponent<ItemCancel>();
                 itemCancel.itemId = itemId;
                 string areaName = "";
                 switch (itemArea)
@@ -565,17 +562,17 @@ public class ItemSelect : MonoBehaviour, IPointerDownHandler
         Debug.LogError("重置item:" + itemId);
         
         
-        foreach (var temp in MonoController.Instance.itemId_poiIds[itemId])
+        foreach (var poiId in MonoController.Instance.itemId_poiIds[itemId])
         {
             if (all)
             {
-                GameController.Instance.itemSelected.Remove(temp.ToString());
+                GameController.Instance.itemSelected.Remove(poiId.ToString());
             }
             else
             {
-                if (Utils.GetValueByKey<int>(MonoController.Instance.id_poi[temp], "refreshTime") != 0)
+                if (Utils.GetValueByKey<int>(MonoController.Instance.id_poi[poiId], "refreshTime") != 0)
                 {
-                    GameController.Instance.itemSelected.Remove(temp.ToString());
+                    GameController.Instance.itemSelected.Remove(poiId.ToString());
                 }
             }
         }

@@ -70,9 +70,9 @@ public class polymerization : MonoBehaviour
         if (isOpen)
             isOpen = false;
     }
-    public static Vector3 FixPosition(Vector3 pOIs)
+    public static Vector3 FixPosition(Vector3 position)
     {
-        return new Vector3(pOIs.y - 528, -pOIs.x - 2190, pOIs.z);
+        return new Vector3(position.y - 528, -position.x - 2190, position.z);
     }
     float MapRangeClamp(float value, float InFrom, float InEnd, float OutFrom, float OutEnd)
     {
@@ -87,18 +87,18 @@ public class polymerization : MonoBehaviour
         {
             JObject poiJson = MonoController.Instance.id_poi[poiId];
             if (Utils.GetValueByKey<int>(poiJson, "hiddenFlag") != 0) continue;
-            bool isNew;
-            int childPos;
-            GameObject poiGO = POIPoolManager.Instance.GetPOI(poiId, out isNew, out childPos);
+            bool isCached;
+            int showNum;
+            GameObject poiGO = POIPoolManager.Instance.GetPOI(poiId, out isCached, out showNum);
             POIObj poi = poiGO.GetComponent<POIObj>();
             this.POIObjs.AddUniKey(poiId, poiGO);
 			if(itemSelect.item.layer_name == "山洞洞口") {
 				poi.forceAlphaOne = true;
 			}
-            if (childPos == 1)
+            if (showNum == 1)
             {
                 poiGO.transform.SetParent(childrenTransform);
-                if (isNew)
+                if (isCached)
                 {
                     poi.CheckQDState();
                     poiGO.transform.DOMoveZ(0, 0);
@@ -260,9 +260,9 @@ public class polymerization : MonoBehaviour
     }
     public void ResetImage()
     {
-        foreach (var POIObj in POIObjs)
+        foreach (var pair in POIObjs)
         {
-            POIObj tempPOIObjUnit = POIObj.Value.GetComponent<POIObj>();
+            POIObj tempPOIObjUnit = pair.Value.GetComponent<POIObj>();
             if (itemSelect.hasSprite)
             {
                 int normalCount = tempPOIObjUnit.spriteNormal.AddUniValue(itemSelect.itemId, itemSelect.spriteNormal);
