@@ -150,9 +150,6 @@ public class PopupShowHide : MonoBehaviour
         DownloadHandlerTexture textureHandler = new DownloadHandlerTexture(true);
         uwr.downloadHandler = textureHandler;
         yield return uwr.SendWebRequest();
-        //获取贴图的原本大小
-        int width = 256;
-        int height = 256;
         //获取贴图
         
         if (isActiveAndEnabled)
