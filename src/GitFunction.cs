@@ -426,7 +426,7 @@ public class GitFunction : MonoBehaviour
               + Uri.EscapeDataString(password ?? "") + "&client_id=" + client1 + "&client_secret=" + client2 + "&scope=user_info issues gists";
         byte[] postBytes = System.Text.Encoding.UTF8.GetBytes(formData);
         using var request = new UnityWebRequest("https://gitee.com/oauth/token", "POST");
-        request.uploadHandler = (UploadHandler)new UploadHandlerRaw(postBytes);
+        request.uploadHandler = new UploadHandlerRaw(postBytes);
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/x-www-form-urlencoded");
         GameObject loading = Instantiate(JResource.LoadRes<GameObject>("Loading.prefab", JResource.MatchMode.AutoMatch));
@@ -1610,7 +1610,7 @@ public class GitFunction : MonoBehaviour
         var formData = "{\"access_token\":\"" + account_token + "\",\"files\":" + "{\"Data_MELTEVEL\":" + JsonConvert.SerializeObject(itemSelect) + ",\"Time_MELTEVEL\":" + JsonConvert.SerializeObject(itemTime) + "}}";
         byte[] postBytes = System.Text.Encoding.UTF8.GetBytes(formData);
         using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + ID, "PATCH");
-        request.uploadHandler = (UploadHandler)new UploadHandlerRaw(postBytes);
+        request.uploadHandler = new UploadHandlerRaw(postBytes);
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = null;
@@ -1737,7 +1737,7 @@ public class GitFunction : MonoBehaviour
         var formData = "{\"access_token\":\"" + account_token + "\",\"files\":" + "{\"Data_MELTEVEL\":" + JsonConvert.SerializeObject(itemSelect) + ",\"Time_MELTEVEL\":" + JsonConvert.SerializeObject(itemTime) + "}}";
         byte[] postBytes = System.Text.Encoding.UTF8.GetBytes(formData);
         using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + ID, "PATCH");
-        request.uploadHandler = (UploadHandler)new UploadHandlerRaw(postBytes);
+        request.uploadHandler = new UploadHandlerRaw(postBytes);
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = null;
@@ -1847,7 +1847,7 @@ public class GitFunction : MonoBehaviour
         var formData = "{\"access_token\":\"" + account_token + "\",\"files\":" + "{\"Save_MELTEVEL\":" + JsonConvert.SerializeObject(itemSelect) + "}}";
         byte[] postBytes = System.Text.Encoding.UTF8.GetBytes(formData);
         using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + ID, "PATCH");
-        request.uploadHandler = (UploadHandler)new UploadHandlerRaw(postBytes);
+        request.uploadHandler = new UploadHandlerRaw(postBytes);
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = null;
@@ -2083,7 +2083,7 @@ public class GitFunction : MonoBehaviour
         var formData = "{\"access_token\":\"" + account_token + "\",\"files\":" + "{\"Data_MELTEVEL\":" + JsonConvert.SerializeObject(itemSelect) + ",\"Time_MELTEVEL\":" + JsonConvert.SerializeObject(itemTime) + "},\"description\":" + JsonConvert.SerializeObject(autoSave ? description : copy ? description + " " + CommonTools.SetTranslation("复制") : description + " " + (gitFileDatas.Count + 1)) + "}";
         byte[] postBytes = System.Text.Encoding.UTF8.GetBytes(formData);
         using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/", "POST");
-        request.uploadHandler = (UploadHandler)new UploadHandlerRaw(postBytes);
+        request.uploadHandler = new UploadHandlerRaw(postBytes);
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = Instantiate(JResource.LoadRes<GameObject>("Loading.prefab", JResource.MatchMode.AutoMatch));
@@ -2274,7 +2274,7 @@ public class GitFunction : MonoBehaviour
         var formData = "{\"access_token\":\"" + account_token + "\",\"files\":" + "{\"Save_MELTEVEL\":" + JsonConvert.SerializeObject(itemSelect) + "},\"description\":" + "\"Save_MELTEVEL\"" + "}";
         byte[] postBytes = System.Text.Encoding.UTF8.GetBytes(formData);
         using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/", "POST");
-        request.uploadHandler = (UploadHandler)new UploadHandlerRaw(postBytes);
+        request.uploadHandler = new UploadHandlerRaw(postBytes);
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = Instantiate(JResource.LoadRes<GameObject>("Loading.prefab", JResource.MatchMode.AutoMatch));
