@@ -45,19 +45,16 @@ public class GitFunction : MonoBehaviour
     IEnumerator GetUserAvatar(string url)
     {
         using var www = new UnityWebRequest(url);
-        DownloadHandlerTexture texD1 = new DownloadHandlerTexture(true);
-        www.downloadHandler = texD1;
+        DownloadHandlerTexture textureHandler = new DownloadHandlerTexture(true);
+        www.downloadHandler = textureHandler;
         yield return www.SendWebRequest();
-        int width = 256;
-        int height = 256;
         try
         {
-            if (texD1.texture)
+            if (textureHandler.texture)
             {
-                Texture2D t2d1 = texD1.texture;
+                Texture2D texture = textureHandler.texture;
 
-                Sprite sprite1 = Sprite.Create(t2d1, new Rect(0, 0, t2d1.width, t2d1.height), new Vector2(0.5f, 0.5f));
-                UserAvatar.sprite = sprite1;
+                UserAvatar.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
             }
         }
         catch { }
