@@ -565,8 +565,7 @@ public class GitFunction : MonoBehaviour
     }
     IEnumerator _GetUserData(Action<JObject> success, Action<string> error)
     {
-        var accesstoken = "?access_token=" + account_token;
-        using var request = new UnityWebRequest("https://gitee.com/api/v5/user" + accesstoken, "GET");
+        using var request = new UnityWebRequest("https://gitee.com/api/v5/user?access_token=" + account_token, "GET");
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = Instantiate(JResource.LoadRes<GameObject>("Loading.prefab", JResource.MatchMode.AutoMatch));
@@ -645,8 +644,7 @@ public class GitFunction : MonoBehaviour
     }
     IEnumerator _GetGistList(Action<JArray> success, Action<string> error)
     {
-        var accesstoken = "?access_token=" + account_token;
-        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists" + accesstoken, "GET");
+        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists?access_token=" + account_token, "GET");
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = Instantiate(JResource.LoadRes<GameObject>("Loading.prefab", JResource.MatchMode.AutoMatch));
@@ -764,8 +762,7 @@ public class GitFunction : MonoBehaviour
     }
     IEnumerator _FirstGetGistList(Action<JArray> success, Action<string> error)
     {
-        var accesstoken = "?access_token=" + account_token;
-        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists" + accesstoken, "GET");
+        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists?access_token=" + account_token, "GET");
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = Instantiate(JResource.LoadRes<GameObject>("Loading.prefab", JResource.MatchMode.AutoMatch));
@@ -952,8 +949,7 @@ public class GitFunction : MonoBehaviour
     }
     IEnumerator _GetGistSingle(string ID, Action<GitFileData> success, Action<string> error)
     {
-        var accesstoken = ID + "?access_token=" + account_token;
-        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + accesstoken, "GET");
+        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + ID + "?access_token=" + account_token, "GET");
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = null;
@@ -1888,8 +1884,7 @@ public class GitFunction : MonoBehaviour
     }
     IEnumerator _UpdateGistDescription(string ID, string description, Action<GitFileData> success, Action<string> error)
     {
-        var accesstoken = ID + "?access_token=" + account_token + "&description=" + Uri.EscapeDataString(description ?? "");
-        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + accesstoken, "PATCH");
+        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + ID + "?access_token=" + account_token + "&description=" + Uri.EscapeDataString(description ?? ""), "PATCH");
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = Instantiate(JResource.LoadRes<GameObject>("Loading.prefab", JResource.MatchMode.AutoMatch));
@@ -1972,8 +1967,7 @@ public class GitFunction : MonoBehaviour
     }
     IEnumerator _DeleteGistFile(string ID, Action success, Action<string> error)
     {
-        var accesstoken = ID + "?access_token=" + account_token;
-        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + accesstoken, "DELETE");
+        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + ID + "?access_token=" + account_token, "DELETE");
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = Instantiate(JResource.LoadRes<GameObject>("Loading.prefab", JResource.MatchMode.AutoMatch));
