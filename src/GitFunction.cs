@@ -417,10 +417,10 @@ public class GitFunction : MonoBehaviour
     IEnumerator _Login(string account, string password, Action success, Action<string> error)
     {
         clientIndex = UnityEngine.Random.Range(0, array_Client_temp.Count);
-        string client1 = array_Client_temp[clientIndex][0];
-        string client2 = array_Client_temp[clientIndex][1];
+        string clientId = array_Client_temp[clientIndex][0];
+        string clientSecret = array_Client_temp[clientIndex][1];
         var formData = "grant_type=password&username=" + Uri.EscapeDataString(account ?? "") + "&password="
-              + Uri.EscapeDataString(password ?? "") + "&client_id=" + client1 + "&client_secret=" + client2 + "&scope=user_info issues gists";
+              + Uri.EscapeDataString(password ?? "") + "&client_id=" + clientId + "&client_secret=" + clientSecret + "&scope=user_info issues gists";
         byte[] postBytes = System.Text.Encoding.UTF8.GetBytes(formData);
         using var request = new UnityWebRequest("https://gitee.com/oauth/token", "POST");
         request.uploadHandler = new UploadHandlerRaw(postBytes);
