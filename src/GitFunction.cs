@@ -818,7 +818,7 @@ public class GitFunction : MonoBehaviour
         {
             JArray gitFileTotal = JArray.Parse(request.downloadHandler.text);
             gitFileDatas.Clear();
-            bool noSaveMara = true;
+            bool noSaveGist = true;
             foreach (JToken file in gitFileTotal)
             {
                 if (file["files"].ToObject<JObject>().ContainsKey("Data_MELTEVEL"))
@@ -876,7 +876,7 @@ public class GitFunction : MonoBehaviour
                         UnityEngine.Debug.LogError("FirstGitFileLoadError:" + file["files"]["Data_MELTEVEL"]["content"].ToString());
                     }
                 }
-                else if (noSaveMara && file["files"].ToObject<JObject>().ContainsKey("Save_MELTEVEL"))
+                else if (noSaveGist && file["files"].ToObject<JObject>().ContainsKey("Save_MELTEVEL"))
                 {
                     try
                     {
@@ -890,7 +890,7 @@ public class GitFunction : MonoBehaviour
                         PlayerPref.SetMapListString("MapList", MapSelect.Instance.IdleSave);
                         PlayerPref.LoadByGit(file["files"]["Save_MELTEVEL"]["content"].ToString());
                         PlayerPref.SetString("gitSaveId", file["id"].ToString());
-                        noSaveMara = false;
+                        noSaveGist = false;
                     }
                     catch
                     {
@@ -898,7 +898,7 @@ public class GitFunction : MonoBehaviour
                     }
                 }
             }
-            if (noSaveMara)
+            if (noSaveGist)
             {
                 UnityEngine.Debug.Log("没有存档记录刷新一次");
                 AddGistSave((res2) => {
