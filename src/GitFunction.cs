@@ -711,34 +711,34 @@ public class GitFunction : MonoBehaviour
                         try
                         {
                             temp.Time = file["files"]["Time_MELTEVEL"]["content"].ToString();
-                            Dictionary<string, string> s1 = JsonConvert.DeserializeObject<Dictionary<string, string>>(temp.Time);
-                            Dictionary<string, string> s2 = new Dictionary<string, string>();
-                            foreach (KeyValuePair<string, string> item in s1)
+                            Dictionary<string, string> timesByKey = JsonConvert.DeserializeObject<Dictionary<string, string>>(temp.Time);
+                            Dictionary<string, string> timesById = new Dictionary<string, string>();
+                            foreach (KeyValuePair<string, string> item in timesByKey)
                             {
                                 int result = MonoController.Instance.GetID(item.Key);
                                 if (result != -1)
                                 {
-                                    s2.Add(result.ToString(), item.Value);
+                                    timesById.Add(result.ToString(), item.Value);
                                 }
                             }
-                            temp.Time = JsonConvert.SerializeObject(s2);
+                            temp.Time = JsonConvert.SerializeObject(timesById);
                         }
 
                         catch
                         {
                             temp.Time = "{}";
                         }
-                        List<string> temp2 = JsonConvert.DeserializeObject<List<string>>(temp.Content);
-                        for (int i = 0; i < temp2.Count; i++)
+                        List<string> ids = JsonConvert.DeserializeObject<List<string>>(temp.Content);
+                        for (int i = 0; i < ids.Count; i++)
                         {
-                            temp2[i] = MonoController.Instance.GetID(temp2[i]).ToString();
-                            if (temp2[i] == "-1")
+                            ids[i] = MonoController.Instance.GetID(ids[i]).ToString();
+                            if (ids[i] == "-1")
                             {
-                                temp2.RemoveAt(i);
+                                ids.RemoveAt(i);
                                 i--;
                             }
                         }
-                        temp.Content = JsonConvert.SerializeObject(temp2);
+                        temp.Content = JsonConvert.SerializeObject(ids);
                         gitFileDatas.Add(file["id"].ToString(), temp);
                     }
                     catch
@@ -833,17 +833,17 @@ public class GitFunction : MonoBehaviour
                         try
                         {
                             temp.Time = file["files"]["Time_MELTEVEL"]["content"].ToString();
-                            Dictionary<string, string> s1 = JsonConvert.DeserializeObject<Dictionary<string, string>>(temp.Time);
-                            Dictionary<string, string> s2 = new Dictionary<string, string>();
-                            foreach (KeyValuePair<string, string> item in s1)
+                            Dictionary<string, string> timesByKey = JsonConvert.DeserializeObject<Dictionary<string, string>>(temp.Time);
+                            Dictionary<string, string> timesById = new Dictionary<string, string>();
+                            foreach (KeyValuePair<string, string> item in timesByKey)
                             {
                                 int result = MonoController.Instance.GetID(item.Key);
                                 if (result != -1)
                                 {
-                                    s2.Add(result.ToString(), item.Value);
+                                    timesById.Add(result.ToString(), item.Value);
                                 }
                             }
-                            temp.Time = JsonConvert.SerializeObject(s2);
+                            temp.Time = JsonConvert.SerializeObject(timesById);
                         }
 
                         catch
@@ -853,17 +853,17 @@ public class GitFunction : MonoBehaviour
                         }
                         try
                         {
-                            List<string> temp2 = JsonConvert.DeserializeObject<List<string>>(temp.Content);
-                            for (int i = 0; i < temp2.Count; i++)
+                            List<string> ids = JsonConvert.DeserializeObject<List<string>>(temp.Content);
+                            for (int i = 0; i < ids.Count; i++)
                             {
-                                temp2[i] = MonoController.Instance.GetID(temp2[i]).ToString();
-                                if (temp2[i] == "-1")
+                                ids[i] = MonoController.Instance.GetID(ids[i]).ToString();
+                                if (ids[i] == "-1")
                                 {
-                                    temp2.RemoveAt(i);
+                                    ids.RemoveAt(i);
                                     i--;
                                 }
                             }
-                            temp.Content = JsonConvert.SerializeObject(temp2);
+                            temp.Content = JsonConvert.SerializeObject(ids);
                             gitFileDatas.Add(file["id"].ToString(), temp);
                         }
                         catch
@@ -1021,11 +1021,11 @@ public class GitFunction : MonoBehaviour
                 temp.Time = "{}";
             }
 
-            List<string> WrongList = new List<string>();
+            List<string> ids = new List<string>();
             // 如果文件损坏
             try
             {
-                WrongList = JsonConvert.DeserializeObject<List<string>>(temp.Content);
+                ids = JsonConvert.DeserializeObject<List<string>>(temp.Content);
             }
             catch
             {
@@ -1033,29 +1033,29 @@ public class GitFunction : MonoBehaviour
                 UnityEngine.Debug.LogError("SingleLoadGistFiled:" + temp.Content);
                 yield break;
             }
-            for (int i = 0; i < WrongList.Count; i++)
+            for (int i = 0; i < ids.Count; i++)
             {
-                WrongList[i] = MonoController.Instance.GetID(WrongList[i]).ToString();
-                if (WrongList[i] == "-1")
+                ids[i] = MonoController.Instance.GetID(ids[i]).ToString();
+                if (ids[i] == "-1")
                 {
-                    WrongList.RemoveAt(i);
+                    ids.RemoveAt(i);
                     i--;
                 }
             }
-            temp.Content = JsonConvert.SerializeObject(WrongList);
+            temp.Content = JsonConvert.SerializeObject(ids);
             if (temp.Time != "{}")
             {
-                Dictionary<string, string> s1 = JsonConvert.DeserializeObject<Dictionary<string, string>>(temp.Time);
-                Dictionary<string, string> s2 = new Dictionary<string, string>();
-                foreach (KeyValuePair<string, string> item in s1)
+                Dictionary<string, string> timesByKey = JsonConvert.DeserializeObject<Dictionary<string, string>>(temp.Time);
+                Dictionary<string, string> timesById = new Dictionary<string, string>();
+                foreach (KeyValuePair<string, string> item in timesByKey)
                 {
                     int result = MonoController.Instance.GetID(item.Key);
                     if (result != -1)
                     {
-                        s2.Add(result.ToString(), item.Value);
+                        timesById.Add(result.ToString(), item.Value);
                     }
                 }
-                temp.Time = JsonConvert.SerializeObject(s2);
+                temp.Time = JsonConvert.SerializeObject(timesById);
             }
             gitFileDatas[ID] = temp;
             SaveController.Instance.saveFiles[ID].gitFileData = temp;
