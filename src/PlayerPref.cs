@@ -314,15 +314,14 @@ public static class PlayerPref
 
 	public static bool DeleteKey(string key)
 	{
-		bool flag = false;
-		flag = (playerPrefsSave.DicInt.Remove(key) || flag);
-		flag = (playerPrefsSave.DicFloat.Remove(key) || flag);
-		flag = (playerPrefsSave.DicBool.Remove(key) || flag);
-		flag = (playerPrefsSave.DicString.Remove(key) || flag);
-		flag = (playerPrefsSave.DicAreaString.Remove(key) || flag);
-		flag = (playerPrefsSave.DicMapListString.Remove(key) || flag);
+		bool removed = playerPrefsSave.DicInt.Remove(key);
+		removed = (playerPrefsSave.DicFloat.Remove(key) || removed);
+		removed = (playerPrefsSave.DicBool.Remove(key) || removed);
+		removed = (playerPrefsSave.DicString.Remove(key) || removed);
+		removed = (playerPrefsSave.DicAreaString.Remove(key) || removed);
+		removed = (playerPrefsSave.DicMapListString.Remove(key) || removed);
 		Save();
-		return flag;
+		return removed;
 	}
 
 	public static float GetFloat(string key, float defaultValue)
@@ -447,13 +446,12 @@ public static class PlayerPref
 
 	public static bool HasKey(string key)
 	{
-		bool flag = false;
-		flag = (playerPrefsSave.DicInt.ContainsKey(key) || flag);
-		flag = (playerPrefsSave.DicFloat.ContainsKey(key) || flag);
-		flag = (playerPrefsSave.DicBool.ContainsKey(key) || flag);
-		flag = (playerPrefsSave.DicString.ContainsKey(key) || flag);
-		flag = (playerPrefsSave.DicAreaString.ContainsKey(key) || flag);
-		return flag | playerPrefsSave.DicMapListString.ContainsKey(key);
+		bool found = playerPrefsSave.DicInt.ContainsKey(key);
+		found = (playerPrefsSave.DicFloat.ContainsKey(key) || found);
+		found = (playerPrefsSave.DicBool.ContainsKey(key) || found);
+		found = (playerPrefsSave.DicString.ContainsKey(key) || found);
+		found = (playerPrefsSave.DicAreaString.ContainsKey(key) || found);
+		return found | playerPrefsSave.DicMapListString.ContainsKey(key);
 	}
 
 	public static void Save()
