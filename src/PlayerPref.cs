@@ -80,9 +80,9 @@ public static class PlayerPref
 				{
 					try
 					{
-						string[] array = EncryptHelper.Decrypt(PlayerPrefs.GetString("ACCOUNT")).Split(',');
-						string text = array[0];
-						string text2 = array[1];
+						string[] parts = EncryptHelper.Decrypt(PlayerPrefs.GetString("ACCOUNT")).Split(',');
+						string account = parts[0];
+						string password = parts[1];
 						DicString.Add("ACCOUNT", PlayerPrefs.GetString("ACCOUNT"));
 					}
 					catch
