@@ -99,8 +99,7 @@ public static class PlayerPref
 				{
 					File.Create(path).Dispose();
 				}
-				string contents = JsonConvert.SerializeObject(this);
-				File.WriteAllText(path, contents);
+				File.WriteAllText(path, JsonConvert.SerializeObject(this));
 			}
 		}
 	}
@@ -461,8 +460,7 @@ public static class PlayerPref
 		{
 			File.Create(path).Dispose();
 		}
-		string contents = JsonConvert.SerializeObject(playerPrefsSave);
-		File.WriteAllText(path, contents);
+		File.WriteAllText(path, JsonConvert.SerializeObject(playerPrefsSave));
 	}
 
 	public static void SetFloat(string key, float value)
