@@ -136,20 +136,20 @@ public static class PlayerPref
 		if (HasKey("MapList"))
 		{
 			MapSelect.Instance.IdleSave = GetMapListString("MapList");
-			foreach (Map value in Enum.GetValues(typeof(Map)))
+			foreach (Map map in Enum.GetValues(typeof(Map)))
 			{
-				if (!MapSelect.Instance.IdleSave.ContainsKey(value))
+				if (!MapSelect.Instance.IdleSave.ContainsKey(map))
 				{
-					MapSelect.Instance.IdleSave.Add(value, new List<string>());
+					MapSelect.Instance.IdleSave.Add(map, new List<string>());
 				}
 			}
 		}
 		else
 		{
 			MapSelect.Instance.IdleSave = new Dictionary<Map, List<string>>();
-			foreach (Map value2 in Enum.GetValues(typeof(Map)))
+			foreach (Map map in Enum.GetValues(typeof(Map)))
 			{
-				MapSelect.Instance.IdleSave.Add(value2, new List<string>());
+				MapSelect.Instance.IdleSave.Add(map, new List<string>());
 			}
 		}
 		LanguageManager.Ins.SetShowLanguage(GetString("Language"));
@@ -232,20 +232,20 @@ public static class PlayerPref
 		if (HasKey("MapList"))
 		{
 			MapSelect.Instance.IdleSave = GetMapListString("MapList");
-			foreach (Map value in Enum.GetValues(typeof(Map)))
+			foreach (Map map in Enum.GetValues(typeof(Map)))
 			{
-				if (!MapSelect.Instance.IdleSave.ContainsKey(value))
+				if (!MapSelect.Instance.IdleSave.ContainsKey(map))
 				{
-					MapSelect.Instance.IdleSave.Add(value, new List<string>());
+					MapSelect.Instance.IdleSave.Add(map, new List<string>());
 				}
 			}
 		}
 		else
 		{
 			MapSelect.Instance.IdleSave = new Dictionary<Map, List<string>>();
-			foreach (Map value2 in Enum.GetValues(typeof(Map)))
+			foreach (Map map in Enum.GetValues(typeof(Map)))
 			{
-				MapSelect.Instance.IdleSave.Add(value2, new List<string>());
+				MapSelect.Instance.IdleSave.Add(map, new List<string>());
 			}
 		}
 		LanguageManager.Ins.SetShowLanguage(GetString("Language"));
