@@ -196,9 +196,7 @@ public class DownloadJson : MonoBehaviour
             {
                 return default(T);
             }
-            string str = File.ReadAllText(path);
-            T info = JsonConvert.DeserializeObject<T>(str);
-            return info;
+            return JsonConvert.DeserializeObject<T>(File.ReadAllText(path));
         }
         catch (Exception e)
         {

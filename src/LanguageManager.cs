@@ -72,8 +72,7 @@ public class LanguageManager : MonoBehaviour
             string path = Application.persistentDataPath + "/Resources/LANGUAGE/" + filename;
             if (File.Exists(path))
             {
-                T temp = JsonConvert.DeserializeObject<T>(File.ReadAllText(path));
-                return temp;
+                return JsonConvert.DeserializeObject<T>(File.ReadAllText(path));
             }
             else
             {

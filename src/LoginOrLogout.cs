@@ -56,8 +56,7 @@ public class LoginOrLogout : MonoBehaviour
             string filepath = Application.persistentDataPath + "/Resources/" + filename + ".json";
             if (!File.Exists(filepath))
                 return default(T);
-            T jsonObject = JsonConvert.DeserializeObject<T>(File.ReadAllText(filepath));
-            return jsonObject;
+            return JsonConvert.DeserializeObject<T>(File.ReadAllText(filepath));
         }
         catch (Exception e)
         {

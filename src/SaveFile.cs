@@ -32,8 +32,7 @@ public class SaveFile : MonoBehaviour
             string filepath = Application.persistentDataPath + "/Resources/WebFile/" + filename + ".json";
             if (!File.Exists(filepath))
                 return default(T);
-            T jsonObject = JsonConvert.DeserializeObject<T>(File.ReadAllText(filepath));
-            return jsonObject;
+            return JsonConvert.DeserializeObject<T>(File.ReadAllText(filepath));
         }
         catch (Exception e)
         {

@@ -28,8 +28,7 @@ public class TranslationSelect : MonoBehaviour, IPointerClickHandler
             string path = Application.persistentDataPath + "/Resources/" + filename + ".json";
             if (File.Exists(path))
             {
-                T temp = JsonConvert.DeserializeObject<T>(File.ReadAllText(path));
-                return temp;
+                return JsonConvert.DeserializeObject<T>(File.ReadAllText(path));
             }
             else
             {
