@@ -239,8 +239,7 @@ public class DownloadJson : MonoBehaviour
             }
             Dictionary<string, string> versionInfo = new Dictionary<string, string>();
             versionInfo.Add("version", vs);
-            string json = JsonConvert.SerializeObject(versionInfo);
-            File.WriteAllText(filename, json);
+            File.WriteAllText(filename, JsonConvert.SerializeObject(versionInfo));
 
             ///取出本地版本
             var version_self = ParseJson<Dictionary<string, string>>("version");
@@ -275,8 +274,7 @@ public class DownloadJson : MonoBehaviour
                                      errorTips.SetSort(10000);
                                  }
                                  else { 
-                                string str = UWR.downloadHandler.text;
-                                 JToken MD5 = Newtonsoft.Json.Linq.JObject.Parse(str);
+                                 JToken MD5 = Newtonsoft.Json.Linq.JObject.Parse(UWR.downloadHandler.text);
 
                                      ///拿到MD5
                                 if (MD5["MD5"].ToString() != CommonTools.GetMD5HashFromFile(Path.Combine(Application.dataPath, "YuanshendtUpdater.exe")))
@@ -689,7 +687,6 @@ public class DownloadJson : MonoBehaviour
 
     private void RequestAtlas(string tag, Action<SpriteAtlas> callback)
     {
-        SpriteAtlas sa = JResource.LoadRes<SpriteAtlas>(tag + ".spriteatlas", JResource.MatchMode.AutoMatch);
-        callback(sa);
+        callback(JResource.LoadRes<SpriteAtlas>(tag + ".spriteatlas", JResource.MatchMode.AutoMatch));
     }
 }
