@@ -545,11 +545,11 @@ public class DownloadJson : MonoBehaviour
         localFileJson.Clear();
         localLangJson.Clear();
 
-        string iconStr = string.Format("{0}", LocalFilePath);
+        string fileStr = string.Format("{0}", LocalFilePath);
 
-        if (Directory.Exists(iconStr))
+        if (Directory.Exists(fileStr))
         {
-            DirectoryInfo TheFolder = new DirectoryInfo(iconStr);
+            DirectoryInfo TheFolder = new DirectoryInfo(fileStr);
             FileInfo[] fileInfo = TheFolder.GetFiles("*", SearchOption.AllDirectories);
             for (int i = 0; i < fileInfo.Length; i++)
             {
