@@ -28,9 +28,9 @@ public class DataUpdate : MonoBehaviour
         {
             if (instance == null)
             {
-                GameObject canvas = new GameObject("DataUpdate");
+                GameObject go = new GameObject("DataUpdate");
                 DOTween.Init(true, true, LogBehaviour.Verbose).SetCapacity(20000, 50);
-                instance = canvas.AddComponent<DataUpdate>();
+                instance = go.AddComponent<DataUpdate>();
                 
             }
             return instance;
@@ -91,7 +91,7 @@ public class DataUpdate : MonoBehaviour
         text.key = "正在检测数据更新…";
         text.ReSetText();
         GetFiles();
-        MyUnityWebRequest.Instance.DownloadFile(DownloadJson.Instance.hotFileUpdateTime, DownloadJson.Instance.LocalFileUpdateTime, (res123) =>
+        MyUnityWebRequest.Instance.DownloadFile(DownloadJson.Instance.hotFileUpdateTime, DownloadJson.Instance.LocalFileUpdateTime, (updateTimeRequest) =>
         {
             // The MD5 list is requested only after the update-time file download calls back.
             MyUnityWebRequest.Instance.Get(DownloadJson.Instance.Md5FileUrl, (unityWebRequest) =>
