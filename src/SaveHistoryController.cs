@@ -86,8 +86,7 @@ public class SaveHistoryController : MonoBehaviour
                             gitFileData.Content = text;
                             gitFileData.Time = text1;
                             gitFileData.ID = finfo[i].Name.Replace("_saveTime.json", "");
-                            string text2 = Utils.ParseJson<string>(finfo[i].FullName);
-                            gitFileData.Date = text2;
+                            gitFileData.Date = Utils.ParseJson<string>(finfo[i].FullName);
                             gitFileDatas.Add(gitFileData);
                         }
                         catch
