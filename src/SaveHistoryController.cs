@@ -59,32 +59,32 @@ public class SaveHistoryController : MonoBehaviour
                 for (int i = 0; i < finfo.Length; i++)
                 {
                     GitFileData gitFileData = new GitFileData();
-                    string text = File.ReadAllText(finfo[i].FullName.Replace("_saveTime", GameController.Instance.webSaveMode ? "" : "_selected"));
-                    if (data != text)
+                    string selected = File.ReadAllText(finfo[i].FullName.Replace("_saveTime", GameController.Instance.webSaveMode ? "" : "_selected"));
+                    if (data != selected)
                     {
                         try
                         {
-                            JsonConvert.DeserializeObject<List<string>>(text);
-                            data = text;
+                            JsonConvert.DeserializeObject<List<string>>(selected);
+                            data = selected;
                         }
                         catch
                         {
                             continue;
                         }
-                        string text1;
+                        string times;
                         try
                         {
-                            text1 = File.ReadAllText(finfo[i].FullName.Replace("_saveTime", GameController.Instance.webSaveMode ? "_time" : "_time_selected"));
-                            JsonConvert.DeserializeObject<Dictionary<string, string>>(text1);
+                            times = File.ReadAllText(finfo[i].FullName.Replace("_saveTime", GameController.Instance.webSaveMode ? "_time" : "_time_selected"));
+                            JsonConvert.DeserializeObject<Dictionary<string, string>>(times);
                         }
                         catch
                         {
-                            text1 = "{}";
+                            times = "{}";
                         }
                         try
                         {
-                            gitFileData.Content = text;
-                            gitFileData.Time = text1;
+                            gitFileData.Content = selected;
+                            gitFileData.Time = times;
                             gitFileData.ID = finfo[i].Name.Replace("_saveTime.json", "");
                             gitFileData.Date = Utils.ParseJson<string>(finfo[i].FullName);
                             gitFileDatas.Add(gitFileData);
