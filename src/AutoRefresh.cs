@@ -9,21 +9,21 @@ public class AutoRefresh : MonoBehaviour
     {
         if (buttonSwitch.isOpen)
         {
-            Utils.DoubleTips("取消后所有可刷新的点位将不会自动刷新，请确认！", new System.Action(() =>
+            Utils.DoubleTips("取消后所有可刷新的点位将不会自动刷新，请确认！", () =>
             {
                 buttonSwitch.Switch();
-            }), null);
+            }, null);
         }
         else
         {
-            Utils.DoubleTips("勾选后所有可刷新的点位将会自动刷新，且将立即刷新一次已经刷新的点位，请确认！", new System.Action(() =>
+            Utils.DoubleTips("勾选后所有可刷新的点位将会自动刷新，且将立即刷新一次已经刷新的点位，请确认！", () =>
             {
                 buttonSwitch.Switch();
-                GitFunction.Instance.GetCurrentTime(new System.Action<string>((res) =>
+                GitFunction.Instance.GetCurrentTime((res) =>
                 {
                     GameController.Instance.coolDownFlush.Invoke();
-                }));
-            }), null);
+                });
+            }, null);
         }
     }
 }
