@@ -1,5 +1,5 @@
 /*
- * Plain data record holding a tag, the values tm, life and count, and an Action to invoke.
+ * Plain data record holding a tag, the values interval, life and count, and an Action to invoke.
  */
 using System;
 using UnityEngine;
@@ -10,7 +10,7 @@ using UnityEngine;
 public class TimerComponent
 {
     public int tag;
-    public float tm;
+    public float interval;
     public float life;
     public int count;
     public System.Action func;

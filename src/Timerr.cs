@@ -19,7 +19,7 @@ public class Timerr : MonoBehaviour
             instance = go.AddComponent<Timerr>();
             DontDestroyOnLoad(go);
         }
-        timers.Add(new TimerComponent { tag = ++lastTag, tm = seconds, life = seconds, func = func });
+        timers.Add(new TimerComponent { tag = ++lastTag, interval = seconds, life = seconds, func = func });
         return lastTag;
     }
 
@@ -40,7 +40,7 @@ public class Timerr : MonoBehaviour
             timer.life -= Time.deltaTime;
             if (timer.life <= 0)
             {
-                timer.life += timer.tm;
+                timer.life += timer.interval;
                 timer.count++;
                 timer.func();
             }
