@@ -30,13 +30,13 @@ public static class PlayerPref
 			string path = Application.persistentDataPath + "/PlayerPrefs.json";
 			try
 			{
-				PlayerPrefsSave playerPrefsSave = JsonConvert.DeserializeObject<PlayerPrefsSave>(File.ReadAllText(path));
-				DicInt = playerPrefsSave.DicInt;
-				DicFloat = playerPrefsSave.DicFloat;
-				DicBool = playerPrefsSave.DicBool;
-				DicString = playerPrefsSave.DicString;
-				DicAreaString = playerPrefsSave.DicAreaString;
-				DicMapListString = playerPrefsSave.DicMapListString;
+				PlayerPrefsSave loaded = JsonConvert.DeserializeObject<PlayerPrefsSave>(File.ReadAllText(path));
+				DicInt = loaded.DicInt;
+				DicFloat = loaded.DicFloat;
+				DicBool = loaded.DicBool;
+				DicString = loaded.DicString;
+				DicAreaString = loaded.DicAreaString;
+				DicMapListString = loaded.DicMapListString;
 			}
 			catch
 			{
@@ -110,13 +110,13 @@ public static class PlayerPref
 
 	public static void LoadByGit(string jsonText)
 	{
-		PlayerPrefsSave playerPrefsSave = JsonConvert.DeserializeObject<PlayerPrefsSave>(jsonText);
-		PlayerPref.playerPrefsSave.DicInt = playerPrefsSave.DicInt;
-		PlayerPref.playerPrefsSave.DicFloat = playerPrefsSave.DicFloat;
-		PlayerPref.playerPrefsSave.DicBool = playerPrefsSave.DicBool;
-		PlayerPref.playerPrefsSave.DicString = playerPrefsSave.DicString;
-		PlayerPref.playerPrefsSave.DicAreaString = playerPrefsSave.DicAreaString;
-		PlayerPref.playerPrefsSave.DicMapListString = playerPrefsSave.DicMapListString;
+		PlayerPrefsSave loaded = JsonConvert.DeserializeObject<PlayerPrefsSave>(jsonText);
+		playerPrefsSave.DicInt = loaded.DicInt;
+		playerPrefsSave.DicFloat = loaded.DicFloat;
+		playerPrefsSave.DicBool = loaded.DicBool;
+		playerPrefsSave.DicString = loaded.DicString;
+		playerPrefsSave.DicAreaString = loaded.DicAreaString;
+		playerPrefsSave.DicMapListString = loaded.DicMapListString;
 		if (HasKey("BXSwitch"))
 		{
 			BXSwitch.Instance.AreaOpen = GetAreaString("BXSwitch");
@@ -206,13 +206,13 @@ public static class PlayerPref
 
 	public static void LoadLocal()
 	{
-		PlayerPrefsSave playerPrefsSave = JsonConvert.DeserializeObject<PlayerPrefsSave>(File.ReadAllText(Application.persistentDataPath + "/PlayerPrefs.json"));
-		PlayerPref.playerPrefsSave.DicInt = playerPrefsSave.DicInt;
-		PlayerPref.playerPrefsSave.DicFloat = playerPrefsSave.DicFloat;
-		PlayerPref.playerPrefsSave.DicBool = playerPrefsSave.DicBool;
-		PlayerPref.playerPrefsSave.DicString = playerPrefsSave.DicString;
-		PlayerPref.playerPrefsSave.DicAreaString = playerPrefsSave.DicAreaString;
-		PlayerPref.playerPrefsSave.DicMapListString = playerPrefsSave.DicMapListString;
+		PlayerPrefsSave loaded = JsonConvert.DeserializeObject<PlayerPrefsSave>(File.ReadAllText(Application.persistentDataPath + "/PlayerPrefs.json"));
+		playerPrefsSave.DicInt = loaded.DicInt;
+		playerPrefsSave.DicFloat = loaded.DicFloat;
+		playerPrefsSave.DicBool = loaded.DicBool;
+		playerPrefsSave.DicString = loaded.DicString;
+		playerPrefsSave.DicAreaString = loaded.DicAreaString;
+		playerPrefsSave.DicMapListString = loaded.DicMapListString;
 		if (HasKey("BXSwitch"))
 		{
 			BXSwitch.Instance.AreaOpen = GetAreaString("BXSwitch");
