@@ -98,13 +98,13 @@ public class DownloadTipController : MonoBehaviour
 	public void CancelDownload()
 	{
 		mb = MessageBox.Show("提示！", "您确定要取消下载吗？", "确定", "取消");
-		mb.onComplete = (System.Action<MessageBox.EventId>)System.Delegate.Combine(mb.onComplete, (System.Action<MessageBox.EventId>)delegate(MessageBox.EventId id)
+		mb.onComplete += delegate(MessageBox.EventId id)
 		{
 			if (id == MessageBox.EventId.Ok && cancelDownloadCallback != null)
 			{
 				cancelDownloadCallback();
 			}
-		});
+		};
 	}
 
 	private void LateUpdate()
