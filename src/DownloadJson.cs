@@ -196,9 +196,7 @@ public class DownloadJson : MonoBehaviour
             {
                 return default(T);
             }
-            string str = File.ReadAllText(path);
-            T info = JsonConvert.DeserializeObject<T>(str);
-            return info;
+            return JsonConvert.DeserializeObject<T>(File.ReadAllText(path));
         }
         catch (Exception e)
         {
@@ -241,8 +239,7 @@ public class DownloadJson : MonoBehaviour
             }
             Dictionary<string, string> versionInfo = new Dictionary<string, string>();
             versionInfo.Add("version", vs);
-            string json = JsonConvert.SerializeObject(versionInfo);
-            File.WriteAllText(filename, json);
+            File.WriteAllText(filename, JsonConvert.SerializeObject(versionInfo));
 
             ///取出本地版本
             var version_self = ParseJson<Dictionary<string, string>>("version");
@@ -277,8 +274,7 @@ public class DownloadJson : MonoBehaviour
                                      errorTips.SetSort(10000);
                                  }
                                  else { 
-                                string str = UWR.downloadHandler.text;
-                                 JToken MD5 = Newtonsoft.Json.Linq.JObject.Parse(str);
+                                 JToken MD5 = Newtonsoft.Json.Linq.JObject.Parse(UWR.downloadHandler.text);
 
                                      ///拿到MD5
                                 if (MD5["MD5"].ToString() != CommonTools.GetMD5HashFromFile(Path.Combine(Application.dataPath, "YuanshendtUpdater.exe")))
@@ -549,11 +545,11 @@ public class DownloadJson : MonoBehaviour
         localFileJson.Clear();
         localLangJson.Clear();
 
-        string iconStr = string.Format("{0}", LocalFilePath);
+        string fileStr = string.Format("{0}", LocalFilePath);
 
-        if (Directory.Exists(iconStr))
+        if (Directory.Exists(fileStr))
         {
-            DirectoryInfo TheFolder = new DirectoryInfo(iconStr);
+            DirectoryInfo TheFolder = new DirectoryInfo(fileStr);
             FileInfo[] fileInfo = TheFolder.GetFiles("*", SearchOption.AllDirectories);
             for (int i = 0; i < fileInfo.Length; i++)
             {
@@ -691,7 +687,6 @@ public class DownloadJson : MonoBehaviour
 
     private void RequestAtlas(string tag, Action<SpriteAtlas> callback)
     {
-        SpriteAtlas sa = JResource.LoadRes<SpriteAtlas>(tag + ".spriteatlas", JResource.MatchMode.AutoMatch);
-        callback(sa);
+        callback(JResource.LoadRes<SpriteAtlas>(tag + ".spriteatlas", JResource.MatchMode.AutoMatch));
     }
 }

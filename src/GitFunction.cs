@@ -45,19 +45,16 @@ public class GitFunction : MonoBehaviour
     IEnumerator GetUserAvatar(string url)
     {
         using var www = new UnityWebRequest(url);
-        DownloadHandlerTexture texD1 = new DownloadHandlerTexture(true);
-        www.downloadHandler = texD1;
+        DownloadHandlerTexture textureHandler = new DownloadHandlerTexture(true);
+        www.downloadHandler = textureHandler;
         yield return www.SendWebRequest();
-        int width = 256;
-        int height = 256;
         try
         {
-            if (texD1.texture)
+            if (textureHandler.texture)
             {
-                Texture2D t2d1 = texD1.texture;
+                Texture2D texture = textureHandler.texture;
 
-                Sprite sprite1 = Sprite.Create(t2d1, new Rect(0, 0, t2d1.width, t2d1.height), new Vector2(0.5f, 0.5f));
-                UserAvatar.sprite = sprite1;
+                UserAvatar.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
             }
         }
         catch { }
@@ -420,13 +417,13 @@ public class GitFunction : MonoBehaviour
     IEnumerator _Login(string account, string password, Action success, Action<string> error)
     {
         clientIndex = UnityEngine.Random.Range(0, array_Client_temp.Count);
-        string client1 = array_Client_temp[clientIndex][0];
-        string client2 = array_Client_temp[clientIndex][1];
+        string clientId = array_Client_temp[clientIndex][0];
+        string clientSecret = array_Client_temp[clientIndex][1];
         var formData = "grant_type=password&username=" + Uri.EscapeDataString(account ?? "") + "&password="
-              + Uri.EscapeDataString(password ?? "") + "&client_id=" + client1 + "&client_secret=" + client2 + "&scope=user_info issues gists";
+              + Uri.EscapeDataString(password ?? "") + "&client_id=" + clientId + "&client_secret=" + clientSecret + "&scope=user_info issues gists";
         byte[] postBytes = System.Text.Encoding.UTF8.GetBytes(formData);
         using var request = new UnityWebRequest("https://gitee.com/oauth/token", "POST");
-        request.uploadHandler = (UploadHandler)new UploadHandlerRaw(postBytes);
+        request.uploadHandler = new UploadHandlerRaw(postBytes);
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/x-www-form-urlencoded");
         GameObject loading = Instantiate(JResource.LoadRes<GameObject>("Loading.prefab", JResource.MatchMode.AutoMatch));
@@ -568,8 +565,7 @@ public class GitFunction : MonoBehaviour
     }
     IEnumerator _GetUserData(Action<JObject> success, Action<string> error)
     {
-        var accesstoken = "?access_token=" + account_token;
-        using var request = new UnityWebRequest("https://gitee.com/api/v5/user" + accesstoken, "GET");
+        using var request = new UnityWebRequest("https://gitee.com/api/v5/user?access_token=" + account_token, "GET");
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = Instantiate(JResource.LoadRes<GameObject>("Loading.prefab", JResource.MatchMode.AutoMatch));
@@ -648,8 +644,7 @@ public class GitFunction : MonoBehaviour
     }
     IEnumerator _GetGistList(Action<JArray> success, Action<string> error)
     {
-        var accesstoken = "?access_token=" + account_token;
-        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists" + accesstoken, "GET");
+        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists?access_token=" + account_token, "GET");
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = Instantiate(JResource.LoadRes<GameObject>("Loading.prefab", JResource.MatchMode.AutoMatch));
@@ -716,34 +711,34 @@ public class GitFunction : MonoBehaviour
                         try
                         {
                             temp.Time = file["files"]["Time_MELTEVEL"]["content"].ToString();
-                            Dictionary<string, string> s1 = JsonConvert.DeserializeObject<Dictionary<string, string>>(temp.Time);
-                            Dictionary<string, string> s2 = new Dictionary<string, string>();
-                            foreach (KeyValuePair<string, string> item in s1)
+                            Dictionary<string, string> timesByKey = JsonConvert.DeserializeObject<Dictionary<string, string>>(temp.Time);
+                            Dictionary<string, string> timesById = new Dictionary<string, string>();
+                            foreach (KeyValuePair<string, string> item in timesByKey)
                             {
                                 int result = MonoController.Instance.GetID(item.Key);
                                 if (result != -1)
                                 {
-                                    s2.Add(result.ToString(), item.Value);
+                                    timesById.Add(result.ToString(), item.Value);
                                 }
                             }
-                            temp.Time = JsonConvert.SerializeObject(s2);
+                            temp.Time = JsonConvert.SerializeObject(timesById);
                         }
 
                         catch
                         {
                             temp.Time = "{}";
                         }
-                        List<string> temp2 = JsonConvert.DeserializeObject<List<string>>(temp.Content);
-                        for (int i = 0; i < temp2.Count; i++)
+                        List<string> ids = JsonConvert.DeserializeObject<List<string>>(temp.Content);
+                        for (int i = 0; i < ids.Count; i++)
                         {
-                            temp2[i] = MonoController.Instance.GetID(temp2[i]).ToString();
-                            if (temp2[i] == "-1")
+                            ids[i] = MonoController.Instance.GetID(ids[i]).ToString();
+                            if (ids[i] == "-1")
                             {
-                                temp2.RemoveAt(i);
+                                ids.RemoveAt(i);
                                 i--;
                             }
                         }
-                        temp.Content = JsonConvert.SerializeObject(temp2);
+                        temp.Content = JsonConvert.SerializeObject(ids);
                         gitFileDatas.Add(file["id"].ToString(), temp);
                     }
                     catch
@@ -767,8 +762,7 @@ public class GitFunction : MonoBehaviour
     }
     IEnumerator _FirstGetGistList(Action<JArray> success, Action<string> error)
     {
-        var accesstoken = "?access_token=" + account_token;
-        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists" + accesstoken, "GET");
+        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists?access_token=" + account_token, "GET");
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = Instantiate(JResource.LoadRes<GameObject>("Loading.prefab", JResource.MatchMode.AutoMatch));
@@ -824,7 +818,7 @@ public class GitFunction : MonoBehaviour
         {
             JArray gitFileTotal = JArray.Parse(request.downloadHandler.text);
             gitFileDatas.Clear();
-            bool noSaveMara = true;
+            bool noSaveGist = true;
             foreach (JToken file in gitFileTotal)
             {
                 if (file["files"].ToObject<JObject>().ContainsKey("Data_MELTEVEL"))
@@ -839,17 +833,17 @@ public class GitFunction : MonoBehaviour
                         try
                         {
                             temp.Time = file["files"]["Time_MELTEVEL"]["content"].ToString();
-                            Dictionary<string, string> s1 = JsonConvert.DeserializeObject<Dictionary<string, string>>(temp.Time);
-                            Dictionary<string, string> s2 = new Dictionary<string, string>();
-                            foreach (KeyValuePair<string, string> item in s1)
+                            Dictionary<string, string> timesByKey = JsonConvert.DeserializeObject<Dictionary<string, string>>(temp.Time);
+                            Dictionary<string, string> timesById = new Dictionary<string, string>();
+                            foreach (KeyValuePair<string, string> item in timesByKey)
                             {
                                 int result = MonoController.Instance.GetID(item.Key);
                                 if (result != -1)
                                 {
-                                    s2.Add(result.ToString(), item.Value);
+                                    timesById.Add(result.ToString(), item.Value);
                                 }
                             }
-                            temp.Time = JsonConvert.SerializeObject(s2);
+                            temp.Time = JsonConvert.SerializeObject(timesById);
                         }
 
                         catch
@@ -859,17 +853,17 @@ public class GitFunction : MonoBehaviour
                         }
                         try
                         {
-                            List<string> temp2 = JsonConvert.DeserializeObject<List<string>>(temp.Content);
-                            for (int i = 0; i < temp2.Count; i++)
+                            List<string> ids = JsonConvert.DeserializeObject<List<string>>(temp.Content);
+                            for (int i = 0; i < ids.Count; i++)
                             {
-                                temp2[i] = MonoController.Instance.GetID(temp2[i]).ToString();
-                                if (temp2[i] == "-1")
+                                ids[i] = MonoController.Instance.GetID(ids[i]).ToString();
+                                if (ids[i] == "-1")
                                 {
-                                    temp2.RemoveAt(i);
+                                    ids.RemoveAt(i);
                                     i--;
                                 }
                             }
-                            temp.Content = JsonConvert.SerializeObject(temp2);
+                            temp.Content = JsonConvert.SerializeObject(ids);
                             gitFileDatas.Add(file["id"].ToString(), temp);
                         }
                         catch
@@ -882,7 +876,7 @@ public class GitFunction : MonoBehaviour
                         UnityEngine.Debug.LogError("FirstGitFileLoadError:" + file["files"]["Data_MELTEVEL"]["content"].ToString());
                     }
                 }
-                else if (noSaveMara && file["files"].ToObject<JObject>().ContainsKey("Save_MELTEVEL"))
+                else if (noSaveGist && file["files"].ToObject<JObject>().ContainsKey("Save_MELTEVEL"))
                 {
                     try
                     {
@@ -896,7 +890,7 @@ public class GitFunction : MonoBehaviour
                         PlayerPref.SetMapListString("MapList", MapSelect.Instance.IdleSave);
                         PlayerPref.LoadByGit(file["files"]["Save_MELTEVEL"]["content"].ToString());
                         PlayerPref.SetString("gitSaveId", file["id"].ToString());
-                        noSaveMara = false;
+                        noSaveGist = false;
                     }
                     catch
                     {
@@ -904,7 +898,7 @@ public class GitFunction : MonoBehaviour
                     }
                 }
             }
-            if (noSaveMara)
+            if (noSaveGist)
             {
                 UnityEngine.Debug.Log("没有存档记录刷新一次");
                 AddGistSave((res2) => {
@@ -955,8 +949,7 @@ public class GitFunction : MonoBehaviour
     }
     IEnumerator _GetGistSingle(string ID, Action<GitFileData> success, Action<string> error)
     {
-        var accesstoken = ID + "?access_token=" + account_token;
-        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + accesstoken, "GET");
+        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + ID + "?access_token=" + account_token, "GET");
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = null;
@@ -1028,11 +1021,11 @@ public class GitFunction : MonoBehaviour
                 temp.Time = "{}";
             }
 
-            List<string> WrongList = new List<string>();
+            List<string> ids = new List<string>();
             // 如果文件损坏
             try
             {
-                WrongList = JsonConvert.DeserializeObject<List<string>>(temp.Content);
+                ids = JsonConvert.DeserializeObject<List<string>>(temp.Content);
             }
             catch
             {
@@ -1040,29 +1033,29 @@ public class GitFunction : MonoBehaviour
                 UnityEngine.Debug.LogError("SingleLoadGistFiled:" + temp.Content);
                 yield break;
             }
-            for (int i = 0; i < WrongList.Count; i++)
+            for (int i = 0; i < ids.Count; i++)
             {
-                WrongList[i] = MonoController.Instance.GetID(WrongList[i]).ToString();
-                if (WrongList[i] == "-1")
+                ids[i] = MonoController.Instance.GetID(ids[i]).ToString();
+                if (ids[i] == "-1")
                 {
-                    WrongList.RemoveAt(i);
+                    ids.RemoveAt(i);
                     i--;
                 }
             }
-            temp.Content = JsonConvert.SerializeObject(WrongList);
+            temp.Content = JsonConvert.SerializeObject(ids);
             if (temp.Time != "{}")
             {
-                Dictionary<string, string> s1 = JsonConvert.DeserializeObject<Dictionary<string, string>>(temp.Time);
-                Dictionary<string, string> s2 = new Dictionary<string, string>();
-                foreach (KeyValuePair<string, string> item in s1)
+                Dictionary<string, string> timesByKey = JsonConvert.DeserializeObject<Dictionary<string, string>>(temp.Time);
+                Dictionary<string, string> timesById = new Dictionary<string, string>();
+                foreach (KeyValuePair<string, string> item in timesByKey)
                 {
                     int result = MonoController.Instance.GetID(item.Key);
                     if (result != -1)
                     {
-                        s2.Add(result.ToString(), item.Value);
+                        timesById.Add(result.ToString(), item.Value);
                     }
                 }
-                temp.Time = JsonConvert.SerializeObject(s2);
+                temp.Time = JsonConvert.SerializeObject(timesById);
             }
             gitFileDatas[ID] = temp;
             SaveController.Instance.saveFiles[ID].gitFileData = temp;
@@ -1610,7 +1603,7 @@ public class GitFunction : MonoBehaviour
         var formData = "{\"access_token\":\"" + account_token + "\",\"files\":" + "{\"Data_MELTEVEL\":" + JsonConvert.SerializeObject(itemSelect) + ",\"Time_MELTEVEL\":" + JsonConvert.SerializeObject(itemTime) + "}}";
         byte[] postBytes = System.Text.Encoding.UTF8.GetBytes(formData);
         using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + ID, "PATCH");
-        request.uploadHandler = (UploadHandler)new UploadHandlerRaw(postBytes);
+        request.uploadHandler = new UploadHandlerRaw(postBytes);
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = null;
@@ -1737,7 +1730,7 @@ public class GitFunction : MonoBehaviour
         var formData = "{\"access_token\":\"" + account_token + "\",\"files\":" + "{\"Data_MELTEVEL\":" + JsonConvert.SerializeObject(itemSelect) + ",\"Time_MELTEVEL\":" + JsonConvert.SerializeObject(itemTime) + "}}";
         byte[] postBytes = System.Text.Encoding.UTF8.GetBytes(formData);
         using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + ID, "PATCH");
-        request.uploadHandler = (UploadHandler)new UploadHandlerRaw(postBytes);
+        request.uploadHandler = new UploadHandlerRaw(postBytes);
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = null;
@@ -1847,7 +1840,7 @@ public class GitFunction : MonoBehaviour
         var formData = "{\"access_token\":\"" + account_token + "\",\"files\":" + "{\"Save_MELTEVEL\":" + JsonConvert.SerializeObject(itemSelect) + "}}";
         byte[] postBytes = System.Text.Encoding.UTF8.GetBytes(formData);
         using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + ID, "PATCH");
-        request.uploadHandler = (UploadHandler)new UploadHandlerRaw(postBytes);
+        request.uploadHandler = new UploadHandlerRaw(postBytes);
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = null;
@@ -1891,8 +1884,7 @@ public class GitFunction : MonoBehaviour
     }
     IEnumerator _UpdateGistDescription(string ID, string description, Action<GitFileData> success, Action<string> error)
     {
-        var accesstoken = ID + "?access_token=" + account_token + "&description=" + Uri.EscapeDataString(description ?? "");
-        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + accesstoken, "PATCH");
+        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + ID + "?access_token=" + account_token + "&description=" + Uri.EscapeDataString(description ?? ""), "PATCH");
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = Instantiate(JResource.LoadRes<GameObject>("Loading.prefab", JResource.MatchMode.AutoMatch));
@@ -1975,8 +1967,7 @@ public class GitFunction : MonoBehaviour
     }
     IEnumerator _DeleteGistFile(string ID, Action success, Action<string> error)
     {
-        var accesstoken = ID + "?access_token=" + account_token;
-        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + accesstoken, "DELETE");
+        using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/" + ID + "?access_token=" + account_token, "DELETE");
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = Instantiate(JResource.LoadRes<GameObject>("Loading.prefab", JResource.MatchMode.AutoMatch));
@@ -2083,7 +2074,7 @@ public class GitFunction : MonoBehaviour
         var formData = "{\"access_token\":\"" + account_token + "\",\"files\":" + "{\"Data_MELTEVEL\":" + JsonConvert.SerializeObject(itemSelect) + ",\"Time_MELTEVEL\":" + JsonConvert.SerializeObject(itemTime) + "},\"description\":" + JsonConvert.SerializeObject(autoSave ? description : copy ? description + " " + CommonTools.SetTranslation("复制") : description + " " + (gitFileDatas.Count + 1)) + "}";
         byte[] postBytes = System.Text.Encoding.UTF8.GetBytes(formData);
         using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/", "POST");
-        request.uploadHandler = (UploadHandler)new UploadHandlerRaw(postBytes);
+        request.uploadHandler = new UploadHandlerRaw(postBytes);
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = Instantiate(JResource.LoadRes<GameObject>("Loading.prefab", JResource.MatchMode.AutoMatch));
@@ -2274,7 +2265,7 @@ public class GitFunction : MonoBehaviour
         var formData = "{\"access_token\":\"" + account_token + "\",\"files\":" + "{\"Save_MELTEVEL\":" + JsonConvert.SerializeObject(itemSelect) + "},\"description\":" + "\"Save_MELTEVEL\"" + "}";
         byte[] postBytes = System.Text.Encoding.UTF8.GetBytes(formData);
         using var request = new UnityWebRequest("https://gitee.com/api/v5/gists/", "POST");
-        request.uploadHandler = (UploadHandler)new UploadHandlerRaw(postBytes);
+        request.uploadHandler = new UploadHandlerRaw(postBytes);
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json;charset=UTF-8");
         GameObject loading = Instantiate(JResource.LoadRes<GameObject>("Loading.prefab", JResource.MatchMode.AutoMatch));

@@ -30,13 +30,13 @@ public static class PlayerPref
 			string path = Application.persistentDataPath + "/PlayerPrefs.json";
 			try
 			{
-				PlayerPrefsSave playerPrefsSave = JsonConvert.DeserializeObject<PlayerPrefsSave>(File.ReadAllText(path));
-				DicInt = playerPrefsSave.DicInt;
-				DicFloat = playerPrefsSave.DicFloat;
-				DicBool = playerPrefsSave.DicBool;
-				DicString = playerPrefsSave.DicString;
-				DicAreaString = playerPrefsSave.DicAreaString;
-				DicMapListString = playerPrefsSave.DicMapListString;
+				PlayerPrefsSave loaded = JsonConvert.DeserializeObject<PlayerPrefsSave>(File.ReadAllText(path));
+				DicInt = loaded.DicInt;
+				DicFloat = loaded.DicFloat;
+				DicBool = loaded.DicBool;
+				DicString = loaded.DicString;
+				DicAreaString = loaded.DicAreaString;
+				DicMapListString = loaded.DicMapListString;
 			}
 			catch
 			{
@@ -80,9 +80,9 @@ public static class PlayerPref
 				{
 					try
 					{
-						string[] array = EncryptHelper.Decrypt(PlayerPrefs.GetString("ACCOUNT")).Split(',');
-						string text = array[0];
-						string text2 = array[1];
+						string[] parts = EncryptHelper.Decrypt(PlayerPrefs.GetString("ACCOUNT")).Split(',');
+						string account = parts[0];
+						string password = parts[1];
 						DicString.Add("ACCOUNT", PlayerPrefs.GetString("ACCOUNT"));
 					}
 					catch
@@ -99,8 +99,7 @@ public static class PlayerPref
 				{
 					File.Create(path).Dispose();
 				}
-				string contents = JsonConvert.SerializeObject(this);
-				File.WriteAllText(path, contents);
+				File.WriteAllText(path, JsonConvert.SerializeObject(this));
 			}
 		}
 	}
@@ -111,13 +110,13 @@ public static class PlayerPref
 
 	public static void LoadByGit(string jsonText)
 	{
-		PlayerPrefsSave playerPrefsSave = JsonConvert.DeserializeObject<PlayerPrefsSave>(jsonText);
-		PlayerPref.playerPrefsSave.DicInt = playerPrefsSave.DicInt;
-		PlayerPref.playerPrefsSave.DicFloat = playerPrefsSave.DicFloat;
-		PlayerPref.playerPrefsSave.DicBool = playerPrefsSave.DicBool;
-		PlayerPref.playerPrefsSave.DicString = playerPrefsSave.DicString;
-		PlayerPref.playerPrefsSave.DicAreaString = playerPrefsSave.DicAreaString;
-		PlayerPref.playerPrefsSave.DicMapListString = playerPrefsSave.DicMapListString;
+		PlayerPrefsSave loaded = JsonConvert.DeserializeObject<PlayerPrefsSave>(jsonText);
+		playerPrefsSave.DicInt = loaded.DicInt;
+		playerPrefsSave.DicFloat = loaded.DicFloat;
+		playerPrefsSave.DicBool = loaded.DicBool;
+		playerPrefsSave.DicString = loaded.DicString;
+		playerPrefsSave.DicAreaString = loaded.DicAreaString;
+		playerPrefsSave.DicMapListString = loaded.DicMapListString;
 		if (HasKey("BXSwitch"))
 		{
 			BXSwitch.Instance.AreaOpen = GetAreaString("BXSwitch");
@@ -137,20 +136,20 @@ public static class PlayerPref
 		if (HasKey("MapList"))
 		{
 			MapSelect.Instance.IdleSave = GetMapListString("MapList");
-			foreach (Map value in Enum.GetValues(typeof(Map)))
+			foreach (Map map in Enum.GetValues(typeof(Map)))
 			{
-				if (!MapSelect.Instance.IdleSave.ContainsKey(value))
+				if (!MapSelect.Instance.IdleSave.ContainsKey(map))
 				{
-					MapSelect.Instance.IdleSave.Add(value, new List<string>());
+					MapSelect.Instance.IdleSave.Add(map, new List<string>());
 				}
 			}
 		}
 		else
 		{
 			MapSelect.Instance.IdleSave = new Dictionary<Map, List<string>>();
-			foreach (Map value2 in Enum.GetValues(typeof(Map)))
+			foreach (Map map in Enum.GetValues(typeof(Map)))
 			{
-				MapSelect.Instance.IdleSave.Add(value2, new List<string>());
+				MapSelect.Instance.IdleSave.Add(map, new List<string>());
 			}
 		}
 		LanguageManager.Ins.SetShowLanguage(GetString("Language"));
@@ -207,13 +206,13 @@ public static class PlayerPref
 
 	public static void LoadLocal()
 	{
-		PlayerPrefsSave playerPrefsSave = JsonConvert.DeserializeObject<PlayerPrefsSave>(File.ReadAllText(Application.persistentDataPath + "/PlayerPrefs.json"));
-		PlayerPref.playerPrefsSave.DicInt = playerPrefsSave.DicInt;
-		PlayerPref.playerPrefsSave.DicFloat = playerPrefsSave.DicFloat;
-		PlayerPref.playerPrefsSave.DicBool = playerPrefsSave.DicBool;
-		PlayerPref.playerPrefsSave.DicString = playerPrefsSave.DicString;
-		PlayerPref.playerPrefsSave.DicAreaString = playerPrefsSave.DicAreaString;
-		PlayerPref.playerPrefsSave.DicMapListString = playerPrefsSave.DicMapListString;
+		PlayerPrefsSave loaded = JsonConvert.DeserializeObject<PlayerPrefsSave>(File.ReadAllText(Application.persistentDataPath + "/PlayerPrefs.json"));
+		playerPrefsSave.DicInt = loaded.DicInt;
+		playerPrefsSave.DicFloat = loaded.DicFloat;
+		playerPrefsSave.DicBool = loaded.DicBool;
+		playerPrefsSave.DicString = loaded.DicString;
+		playerPrefsSave.DicAreaString = loaded.DicAreaString;
+		playerPrefsSave.DicMapListString = loaded.DicMapListString;
 		if (HasKey("BXSwitch"))
 		{
 			BXSwitch.Instance.AreaOpen = GetAreaString("BXSwitch");
@@ -233,20 +232,20 @@ public static class PlayerPref
 		if (HasKey("MapList"))
 		{
 			MapSelect.Instance.IdleSave = GetMapListString("MapList");
-			foreach (Map value in Enum.GetValues(typeof(Map)))
+			foreach (Map map in Enum.GetValues(typeof(Map)))
 			{
-				if (!MapSelect.Instance.IdleSave.ContainsKey(value))
+				if (!MapSelect.Instance.IdleSave.ContainsKey(map))
 				{
-					MapSelect.Instance.IdleSave.Add(value, new List<string>());
+					MapSelect.Instance.IdleSave.Add(map, new List<string>());
 				}
 			}
 		}
 		else
 		{
 			MapSelect.Instance.IdleSave = new Dictionary<Map, List<string>>();
-			foreach (Map value2 in Enum.GetValues(typeof(Map)))
+			foreach (Map map in Enum.GetValues(typeof(Map)))
 			{
-				MapSelect.Instance.IdleSave.Add(value2, new List<string>());
+				MapSelect.Instance.IdleSave.Add(map, new List<string>());
 			}
 		}
 		LanguageManager.Ins.SetShowLanguage(GetString("Language"));
@@ -314,15 +313,14 @@ public static class PlayerPref
 
 	public static bool DeleteKey(string key)
 	{
-		bool flag = false;
-		flag = (playerPrefsSave.DicInt.Remove(key) || flag);
-		flag = (playerPrefsSave.DicFloat.Remove(key) || flag);
-		flag = (playerPrefsSave.DicBool.Remove(key) || flag);
-		flag = (playerPrefsSave.DicString.Remove(key) || flag);
-		flag = (playerPrefsSave.DicAreaString.Remove(key) || flag);
-		flag = (playerPrefsSave.DicMapListString.Remove(key) || flag);
+		bool removed = playerPrefsSave.DicInt.Remove(key);
+		removed = (playerPrefsSave.DicFloat.Remove(key) || removed);
+		removed = (playerPrefsSave.DicBool.Remove(key) || removed);
+		removed = (playerPrefsSave.DicString.Remove(key) || removed);
+		removed = (playerPrefsSave.DicAreaString.Remove(key) || removed);
+		removed = (playerPrefsSave.DicMapListString.Remove(key) || removed);
 		Save();
-		return flag;
+		return removed;
 	}
 
 	public static float GetFloat(string key, float defaultValue)
@@ -447,13 +445,12 @@ public static class PlayerPref
 
 	public static bool HasKey(string key)
 	{
-		bool flag = false;
-		flag = (playerPrefsSave.DicInt.ContainsKey(key) || flag);
-		flag = (playerPrefsSave.DicFloat.ContainsKey(key) || flag);
-		flag = (playerPrefsSave.DicBool.ContainsKey(key) || flag);
-		flag = (playerPrefsSave.DicString.ContainsKey(key) || flag);
-		flag = (playerPrefsSave.DicAreaString.ContainsKey(key) || flag);
-		return flag | playerPrefsSave.DicMapListString.ContainsKey(key);
+		bool found = playerPrefsSave.DicInt.ContainsKey(key);
+		found = (playerPrefsSave.DicFloat.ContainsKey(key) || found);
+		found = (playerPrefsSave.DicBool.ContainsKey(key) || found);
+		found = (playerPrefsSave.DicString.ContainsKey(key) || found);
+		found = (playerPrefsSave.DicAreaString.ContainsKey(key) || found);
+		return found | playerPrefsSave.DicMapListString.ContainsKey(key);
 	}
 
 	public static void Save()
@@ -463,8 +460,7 @@ public static class PlayerPref
 		{
 			File.Create(path).Dispose();
 		}
-		string contents = JsonConvert.SerializeObject(playerPrefsSave);
-		File.WriteAllText(path, contents);
+		File.WriteAllText(path, JsonConvert.SerializeObject(playerPrefsSave));
 	}
 
 	public static void SetFloat(string key, float value)
